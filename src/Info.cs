@@ -11,7 +11,7 @@ public class info : super_class  {
 	public string dialog;						// main dialog
 	public Sprite image;
 	// InfoObject Activation performs the action of releasing item I AM SO DUMB LMAO.
-	public ItemType release_item = ItemType.empty;
+	public ItemType release_item = ItemType.None;
 	public _keys release_key;
 	
 	private float dmp_angle = 0f;
@@ -26,7 +26,7 @@ public class info : super_class  {
 		if (get_done() == false)
 		{
 			// Release item, could be empty and denotes empty.
-			if (release_item != ItemType.empty)
+			if (release_item != ItemType.None)
 				_explorer.release_collectible(release_item, transform.position, null);
 
 			// Release phantom keys.

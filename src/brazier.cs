@@ -77,7 +77,7 @@ public class brazier : super_class
 
     internal override void state_appear_update()
     {
-        _state_machine.change_state((int)state.IDLE);
+        _state_machine.change_state((int)state.idle);
     }
 
     internal override void state_idle_enter()

@@ -39,12 +39,12 @@ public class brush : super_class
     public void destroy()
     {
         // An explicit contains overrides the prefab default. Random spawns on every destroy, and
-        // Null spawns nothing.
+        // None spawns nothing.
         ItemType c = br_info.default_contains;
-        if (contains != ItemType.Null)
+        if (contains != ItemType.None)
             c = contains;
 
-        if (c != ItemType.Random && c != ItemType.Null)
+        if (c != ItemType.Random && c != ItemType.None)
         {
             bool spawn = true;
 

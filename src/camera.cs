@@ -121,8 +121,8 @@ public class camera : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        // The camera stays frozen in the br state.
-        if (_gamedata._explorer.get_player().get_state() == actor.state.br)
+        // The camera stays frozen in the fall state.
+        if (_gamedata._explorer.get_player().get_state() == (int)player_state.fall)
             return;
 
         camera_setup cset = setups[current_setup];
@@ -213,8 +213,8 @@ public class camera : MonoBehaviour
 
         float fc = 30.0f;
 
-        // Field of view narrows from 30 to 20 in the dv state.
-        if (_gamedata._explorer.get_player().get_state() == actor.state.dv)
+        // Field of view narrows from 30 to 20 in the dialog state.
+        if (_gamedata._explorer.get_player().get_state() == (int)player_state.dialog)
             fc = 20.0f;
 
         cam.fieldOfView = Mathf.SmoothDampAngle(cam.fieldOfView, fc, ref dmp_fov, 0.25f, 500.0f);

@@ -102,10 +102,10 @@ public class carryable : super_class
     {
         // A fixed item drops only once, guarded by the done state. Random drops on every destroy.
         ItemType c = cr_info.default_contains;
-        if (contains != ItemType.Null)
+        if (contains != ItemType.None)
             c = contains;
 
-        if (c != ItemType.Random && c != ItemType.Null)
+        if (c != ItemType.Random && c != ItemType.None)
         {
             if (get_done() == false)
             {

@@ -11,7 +11,7 @@ public class carryable_info : MonoBehaviour {
 	public _group group;
 	public Transform prefab_destroy_efx;
 	public AudioClip destroy_snd;
-	public ItemType default_contains = ItemType.none;
+	public ItemType default_contains = ItemType.None;
 
 	// Use this for initialization
 	void Start () {

@@ -171,7 +171,7 @@ public class chasing_enemy : super_class
 
 	public void warn(Vector3 target)
 	{
-		if (_state_machine.get_state()==(int)state.Hide || _state_machine.get_state()==(int)state.RespawnWait)
+		if (_state_machine.get_state()==(int)state.hide || _state_machine.get_state()==(int)state.respawning)
 			return;
 
 		AnimatorStateInfo plr_s = animator.GetCurrentAnimatorStateInfo(0);
@@ -207,7 +207,7 @@ public class chasing_enemy : super_class
 		warned=true;
 		warn_target=target;
 		target_point=warn_target;
-		_state_machine.change_state((int)state.Walk,0f);
+		_state_machine.change_state((int)state.walk,0f);
 	}
 
 	public override bool _post_initialize(bool soft = false)
@@ -813,7 +813,7 @@ public class chasing_enemy : super_class
 			
 			if (plr_attackable && attack_wait_time<=0f)
 			{
-				_state_machine.change_state((int)state.Attack,0f);
+				_state_machine.change_state((int)state.attack,0f);
 			}
 			else
 			{
@@ -828,11 +828,11 @@ public class chasing_enemy : super_class
 							// change state
 							if (plr_attackable) 
 							{
-								_state_machine.change_state((int)state.Attack,0f);
+								_state_machine.change_state((int)state.attack,0f);
 							}
 							else
 							{
-								_state_machine.change_state((int)state.Idle,0f);
+								_state_machine.change_state((int)state.idle,0f);
 							}
 						}	
 					}
@@ -845,7 +845,7 @@ public class chasing_enemy : super_class
 			if (en_info.type==enemy_info.EnemyType.armour && distance_to_player>=en_info.attack_exit_distance)
 			{
 				armour_active=false;
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 			}
 		}
 	}
@@ -952,7 +952,7 @@ public class chasing_enemy : super_class
 
 		if (en_info.hits_before_hide>0 && hits>=en_info.hits_before_hide)
 		{
-			_state_machine.change_state((int)state.Hide,0f);
+			_state_machine.change_state((int)state.hide,0f);
 		}
 
 		switch (en_info.type)
@@ -964,7 +964,7 @@ public class chasing_enemy : super_class
 		case enemy_info.EnemyType.ghost:
 		case enemy_info.EnemyType.armour:
 		case enemy_info.EnemyType.spider_child:
-			_state_machine.change_state((int)state.Idle,0f);
+			_state_machine.change_state((int)state.idle,0f);
 			break;
 			
 		case enemy_info.EnemyType.cactus_b:
@@ -1003,7 +1003,7 @@ public class chasing_enemy : super_class
 						_instance.gameObject.GetComponent<SphereCollider>().enabled=true;
 						
 						_instance.transform.position=save_enemy_pos;
-						_state_machine.change_state((int)state.Idle,0f);
+						_state_machine.change_state((int)state.idle,0f);
 						if (ht_attack_exit!=-1)	animator.Play(ht_attack_exit);
 						break;
 					}
@@ -1011,7 +1011,7 @@ public class chasing_enemy : super_class
 				}
 				else
 				{
-					_state_machine.change_state((int)state.Idle,0f);
+					_state_machine.change_state((int)state.idle,0f);
 				}
 				
 				
@@ -1046,7 +1046,7 @@ public class chasing_enemy : super_class
 
 			if (distance_to_player<=en_info.attack_distance || (en_info.check_occlusion && occlusion_cond) )
 			{
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 			}
 
 			
@@ -1081,7 +1081,7 @@ public class chasing_enemy : super_class
 			// facing.
 			if (Mathf.Abs(Mathf.DeltaAngle(rot.y,ang+180f))>30f)
 			{
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 			}
 			
 			
@@ -1108,7 +1108,7 @@ public class chasing_enemy : super_class
 		{
 			if (distance_to_player>=en_info.attack_exit_distance)
 			{
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 			}
 		}
 		
@@ -1213,7 +1213,7 @@ public class chasing_enemy : super_class
 			
 			generate_wait_time=0f;
 			// si no hay childs salimos
-			_state_machine.change_state((int)state.Idle,0f);
+			_state_machine.change_state((int)state.idle,0f);
 			
 			return;
 		}
@@ -1390,7 +1390,7 @@ public class chasing_enemy : super_class
 		
 		if (plr_s.fullPathHash != ht_appear)
 		{
-			_state_machine.change_state((int)state.Idle,0f);
+			_state_machine.change_state((int)state.idle,0f);
 		}
 	}
 
@@ -1559,7 +1559,7 @@ public class chasing_enemy : super_class
 
 						bobo_chase_forever=true;
 						
-						_state_machine.change_state((int)state.Walk,0f);
+						_state_machine.change_state((int)state.walk,0f);
 					}
 				}
 			}
@@ -1569,13 +1569,13 @@ public class chasing_enemy : super_class
 
 		if (bobo_chase_forever)
 		{
-			_state_machine.change_state((int)state.Walk,0f);
+			_state_machine.change_state((int)state.walk,0f);
 		}
 
 
 		if (en_info.hits_before_hide>0 && hits>=en_info.hits_before_hide)
 		{
-			_state_machine.change_state((int)state.Hide,0f);
+			_state_machine.change_state((int)state.hide,0f);
 		}
 
 		if (timer>0f)
@@ -1586,7 +1586,7 @@ public class chasing_enemy : super_class
 			{
 				if (en_info.walk_range>0f || (path!=null && path.get_n_points ()>2))
 				{
-					_state_machine.change_state((int)state.Walk,0f);
+					_state_machine.change_state((int)state.walk,0f);
 				}
 			}
 
@@ -1704,7 +1704,7 @@ public class chasing_enemy : super_class
 		
 		if (plr_attackable && attack_wait_time<=0f)
 		{
-			_state_machine.change_state((int)state.Attack,0f);
+			_state_machine.change_state((int)state.attack,0f);
 		}
 
 		
@@ -1851,13 +1851,13 @@ public class chasing_enemy : super_class
 		
 		// chequeo desnivel
 		
-		if (_state_machine.get_state()!=(int)state.Killed)
+		if (_state_machine.get_state()!=(int)state.killed)
 		{
 			// An enemy more than 10 units vertically from its spawner's transform counts as fallen
 			// and is killed.
 			if (Mathf.Abs(_instance.transform.position.y-transform.position.y)>10f)
 			{
-				_state_machine.change_state((int)state.Killed,0f);
+				_state_machine.change_state((int)state.killed,0f);
 			}
 		}
 		
@@ -2155,7 +2155,7 @@ public class chasing_enemy : super_class
 				// end respawn start
 				
 				
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 				
 			}
 		}
@@ -2296,12 +2296,12 @@ public class chasing_enemy : super_class
 		// A hit on an enemy with no life left forces the Killed state and counts as not landed.
 		if (life<=0f)
 		{
-			_state_machine.change_state((int)state.Killed,0f);
+			_state_machine.change_state((int)state.killed,0f);
 			
 			return false;
 		}
 		
-		if (_state_machine.get_state()==(int)state.Hide || _state_machine.get_state()==(int)state.RespawnWait)
+		if (_state_machine.get_state()==(int)state.hide || _state_machine.get_state()==(int)state.respawning)
 			return false;
 		
 		if (invulnerable_enabled)
@@ -2398,9 +2398,9 @@ public class chasing_enemy : super_class
 		{
 			bobo_chase_forever=true;
 
-			if (_state_machine.get_state()==(int)state.Idle && a.fullPathHash==ht_idle)
+			if (_state_machine.get_state()==(int)state.idle && a.fullPathHash==ht_idle)
 			{
-				_state_machine.change_state((int)state.Walk,0f);
+				_state_machine.change_state((int)state.walk,0f);
 			}
 
 			return false;
@@ -2422,7 +2422,7 @@ public class chasing_enemy : super_class
 		
 		if (life<=0f)
 		{			
-			_state_machine.change_state((int)state.Killed,0f);
+			_state_machine.change_state((int)state.killed,0f);
 		}
 
 		else
@@ -2451,13 +2451,13 @@ public class chasing_enemy : super_class
 			// further hits until Hide resets hits.
 			if (en_info.hits_before_hide>0 && hits>=en_info.hits_before_hide)
 			{
-				_state_machine.change_state((int)state.Hide,0f);
+				_state_machine.change_state((int)state.hide,0f);
 			}
 			else
 			{
 				// activar animacion de recibir daño
 				
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 				
 			}
 			
@@ -2512,7 +2512,7 @@ public class chasing_enemy : super_class
 					next_path_point=true;
 				}
 			
-				_state_machine.change_state((int)state.Idle,0f);
+				_state_machine.change_state((int)state.idle,0f);
 				
 			}
 		}
@@ -2576,7 +2576,7 @@ public class chasing_enemy : super_class
 		// Reaching the target clears the warned flag, so the next walk picks its own target again.
 		if (Mathf.Abs(d.x*d.x+d.z*d.z)<=0.25f)
 		{
-			_state_machine.change_state((int)state.Idle,0f);
+			_state_machine.change_state((int)state.idle,0f);
 			warned=false;
 		}
 
@@ -2587,7 +2587,7 @@ public class chasing_enemy : super_class
 		{
 			// algo ha hecho colision, generar otro punto
 			
-			if (_state_machine.get_state()==(int)state.Walk)
+			if (_state_machine.get_state()==(int)state.walk)
 			{
 				wall_time+=Time.deltaTime;
 				

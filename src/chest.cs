@@ -33,19 +33,19 @@ public class chest : super_class {
 
 		post_initialize(soft);
 		
-		// A remembered, already opened chest starts in STILL so the opening is not replayed.
+		// A remembered, already opened chest starts in stop so the opening is not replayed.
 		if (memorize && get_done()){
-			_state_machine.set_initial_state((int) state.STILL);
+			_state_machine.set_initial_state((int) state.stop);
 		}
 				
 	}
 
 	//////////////////////////////////////////////////////////////
 	internal override void state_idle_update(){
-		// A chest marked done while idling goes straight to STILL.
+		// A chest marked done while idling goes straight to stop.
 		if (memorize && get_done()){
 
-			_state_machine.change_state((int) state.STILL, 0);
+			_state_machine.change_state((int) state.stop, 0);
 		}
  
 	}
@@ -54,7 +54,7 @@ public class chest : super_class {
 	internal override void state_appear_update(){
 		if (memorize && get_done()){
 
-			_state_machine.change_state((int) state.STILL, 0);
+			_state_machine.change_state((int) state.stop, 0);
 		}
 	}
 
@@ -64,13 +64,13 @@ public class chest : super_class {
 
 		// release collectable
 		ItemType collectible = ch_info.default_contains;
-		if (contains != ItemType.DoNotChange){
+		if (contains != ItemType.None){
 			collectible = contains;
 		}
 
-		// Random and Nothing drop nothing, and the get_done check before done() makes the contents
+		// Random and None drop nothing, and the get_done check before done() makes the contents
 		// drop only once.
-		if (collectible != ItemType.Random && collectible != ItemType.Nothing && ! get_done()){
+		if (collectible != ItemType.Random && collectible != ItemType.None && ! get_done()){
 			Debug.Log("releasing collectible");
 			_gamedata._explorer.release_collectible(collectible, _instance.transform.position);
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class chest_info : MonoBehaviour 
 {
  	public _group group;
-  	public ItemType default_contains = ItemType.none;
+  	public ItemType default_contains = ItemType.None;
    
 	// Use this for initialization
 	void Start () 

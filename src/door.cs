@@ -73,13 +73,13 @@ public class door : super_class
 		// current is_open.
 		if ((need_key || need_boss_key != 0) && memorize) {
 			if (get_done()) {
-				_state_machine.set_initial_state( (int)super_class.state.OPEN);
+				_state_machine.set_initial_state( (int)super_class.state.open);
 			}
 		} else {
 			if (is_open) {
-				_state_machine.set_initial_state ( (int)super_class.state.OPEN);
+				_state_machine.set_initial_state ( (int)super_class.state.open);
 			} else {
-				_state_machine.set_initial_state ( (int)super_class.state.CLOSED);
+				_state_machine.set_initial_state ( (int)super_class.state.closed);
 			}
 		}
 

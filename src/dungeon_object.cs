@@ -319,7 +319,7 @@ public class dungeon_object : super_class {
 				// Respawn is requested only once lives reach zero. A hit with lives left just
 				// calls hitme.
 				if (_gamedata.plr_data.lives <= 0)
-					_state_machine.change_state((int)state.respawn);
+					_state_machine.change_state((int)state.respawning);
 			}
 		
 		// TIMER LOGIC. WHEN INACTIVE IS SHUT OFF OR DIE.
@@ -368,7 +368,7 @@ public class dungeon_object : super_class {
 			{
 				_explorer.get_player().hitme(1);
 				if (_gamedata.plr_data.lives <= 0)
-					_state_machine.change_state((int)state.respawn);
+					_state_machine.change_state((int)state.respawning);
 			}
 
 		// SPECIFIC MANUAL DETECTION AI LOGIC
@@ -472,7 +472,7 @@ public class dungeon_object : super_class {
 	internal override void state_idle_update()
 	{
 		// THIS IS A DUMMY OBJECT
-		if (obj_info.type == object_info.ObjectType.dummy)
+		if (obj_info.type == object_info.ObjectType.none)
 			return;
 
 		// Warming check.

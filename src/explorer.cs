@@ -251,7 +251,7 @@ public class explorer : MonoBehaviour {
 
 			dark_halo bl = dark_halo.gameObject.GetComponent<dark_halo>();
 
-			bl.eye.texture =  _gamedata.plr_data.current_item == (int)ItemType.ITT_torch ? _gamedata.game_params.dark_with_lamp : _gamedata.game_params.dark_without_lamp;
+			bl.eye.texture =  _gamedata.plr_data.current_item == (int)ItemType.Itm_Lantern ? _gamedata.game_params.dark_with_lamp : _gamedata.game_params.dark_without_lamp;
 			bl.light = light_dst;
 			bl.gameObject.SetActive (true);
 
@@ -353,7 +353,7 @@ public class explorer : MonoBehaviour {
 		}
 
 		if(Input.GetButtonDown("Fire3")) {
-			int[] args = new int[]{100, (int)ItemType.ITT_none};
+			int[] args = new int[]{100, (int)ItemType.None};
 			button_click(args);
 		}
 	}
@@ -488,11 +488,11 @@ public class explorer : MonoBehaviour {
 		if(_gamedata.dialog_npc != null && !_gamedata.dialog_npc.get_done()) {
 
 			if(_gamedata.dialog_npc.give_me_key != _keys.none) _gamedata.dialog_is_autoquestion = true; else
-			if(_gamedata.dialog_npc.give_me_item != ItemType.ITT_none && _gamedata.dialog_npc.quantity > 0) {
+			if(_gamedata.dialog_npc.give_me_item != ItemType.None && _gamedata.dialog_npc.quantity > 0) {
 
 				_gamedata.dialog_is_question = true;
 
-				if(_gamedata.dialog_npc.give_me_item != ItemType.ITT_none) {
+				if(_gamedata.dialog_npc.give_me_item != ItemType.None) {
 
 					item itm = _game.get_item((int)_gamedata.dialog_npc.give_me_item);
 					if(itm != null && !itm.hide_in_dialog) {

@@ -561,7 +561,7 @@ public class game : MonoBehaviour
         // gives CoinA.
         int r = Mathf.FloorToInt(UnityEngine.Random.value * 6.0f);
         //Forza casualità
-        if (type == (int)ItemType.Itm_Random_A)
+        if (type == (int)ItemType.Random)
         {
             // rfix is 0 to 9. 1 gives a big heart, 2 gives coins, and 3 or 4 give bombs or arrows
             // if their key is owned. 0 and 5 to 9 give nothing, so at least 60% of rolls drop
@@ -640,7 +640,7 @@ public class game : MonoBehaviour
         item i = get_item(type);
 
         // consume_item only spends if the type is configured and the count stays at or above zero.
-        // Asking for more than is owned does nothing. Itm_Random_A goes through the random roll,
+        // Asking for more than is owned does nothing. Random goes through the random roll,
         // so it should not be passed here.
         if ((i != null) && (_gamedata.plr_data.collectibles_count[type] - value >= 0))
         {
@@ -668,9 +668,9 @@ public class game : MonoBehaviour
                     case ItemType.CoinC:
                         audio_source.PlayOneShot(snd_coin_increase);
                         save_basis = true;
-                        // Any coin adds to the Itm_Money counter, not to its own type, and both
+                        // Any coin adds to the Coins counter, not to its own type, and both
                         // the basic and collectible data are saved.
-                        _gamedata.plr_data.collectibles_count[(int)ItemType.Itm_Money] += (short)value;
+                        _gamedata.plr_data.collectibles_count[(int)ItemType.Coins] += (short)value;
                         save_collect = true;
                         break;
                     case ItemType.Heart:
@@ -722,13 +722,13 @@ public class game : MonoBehaviour
                         add_dungeon_key();
                         break;
                     case ItemType.Arrows:
-                        // Ammo pickups fill the Exp_ counters, kept apart from the weapon item
-                        // types that unlock the weapon.
-                        _gamedata.plr_data.collectibles_count[(int)ItemType.Exp_Arrow] += (short)value;
+                        // Ammo is counted under the weapon's own type, which the bow and the
+                        // bombs spend from.
+                        _gamedata.plr_data.collectibles_count[(int)ItemType.Itm_Bow] += (short)value;
                         save_collect = true;
                         break;
                     case ItemType.Bombs:
-                        _gamedata.plr_data.collectibles_count[(int)ItemType.Exp_Bomb] += (short)value;
+                        _gamedata.plr_data.collectibles_count[(int)ItemType.Itm_Bomb] += (short)value;
                         save_collect = true;
                         break;
                     case ItemType.Clt_1:

@@ -154,9 +154,9 @@ public class ground_switch : super_class {
 		// Detectar si el jugador esta
 		if (check_transform_over(_explorer.get_player().transform))
 		{
-			// A player-group switch accepts every kind of toucher. Other groups accept only
+			// A switch of no group accepts every kind of toucher. Other groups accept only
 			// matching enemies, carryables or blocks, and never the player.
-			if (swc_info.group == group.player)
+			if (swc_info.group == _group.none)
 				add_to_touchers(_explorer.get_player().transform);
 		}
 		else
@@ -171,7 +171,7 @@ public class ground_switch : super_class {
 			{
 				if (enemics_map[i].gameObject.activeSelf && check_transform_over(enemics_map[i]._instance.transform))
 				{
-					if (swc_info.group == group.player || enemics_map[i].get_group() == swc_info.group)
+					if (swc_info.group == _group.none || enemics_map[i].get_group() == swc_info.group)
 						add_to_touchers(enemics_map[i].transform);
 				}
 				else
@@ -187,7 +187,7 @@ public class ground_switch : super_class {
 			{
 				if (carriables_map[i].gameObject.activeSelf && check_transform_over(carriables_map[i].transform))
 				{
-					if (swc_info.group == group.player || carriables_map[i].get_group() == swc_info.group)
+					if (swc_info.group == _group.none || carriables_map[i].get_group() == swc_info.group)
 						add_to_touchers(carriables_map[i].transform);
 				}
 				else
@@ -203,7 +203,7 @@ public class ground_switch : super_class {
 			{
 				if (obstacles_map[i].gameObject.activeSelf && check_transform_over(obstacles_map[i].get_real_transform()))
 				{
-					if (swc_info.group == group.player || obstacles_map != null && obstacles_map[i].get_group() == swc_info.group)
+					if (swc_info.group == _group.none || obstacles_map != null && obstacles_map[i].get_group() == swc_info.group)
 						add_to_touchers(obstacles_map[i].transform );
 				}
 				else

@@ -7,14 +7,14 @@ using UnityEngine.UI;
 public class item : MonoBehaviour 
 {
 	[Header("Generic parameters")]
- 	public ItemType type = ItemType.none;
+ 	public ItemType type = ItemType.None;
  	public int quantity = 1; 
  	private float speed = 1.0f;
   	public bool check_terrain = false;
  	
 	[Space(32)]
     [Header("Item parameters")]
-	public _keys key = _keys._none;
+	public _keys key = _keys.none;
 	public Sprite icon = null;
 	public bool hud_inventory = false;	
  	public bool rechargeable = false;

@@ -66,7 +66,7 @@ public class joypad : MonoBehaviour
 		else
 		{
 			// Outside dialogs the item button shows only when an item is equipped.
-			if(_gamedata.plr_data.current_item!=ItemType.none)
+			if(_gamedata.plr_data.current_item!=(int)ItemType.None)
 			{
 					btn_item.gameObject.SetActive(true);
 			}

@@ -50,7 +50,7 @@ public class link_to_node : MonoBehaviour
   /// <summary>
   /// Only the node, camera, canvas and autodestroy are kept; the other arguments are unused here.
   /// </summary>
-  public void pop(Transform atch ,Camera cam , Canvas cnv , Transform rcvr  ,int id , int data=0 , bool _autodestroy=true)
+  public void pop(Transform atch ,Camera cam , Canvas cnv , Transform rcvr  ,int id=0 , int data=0 , bool _autodestroy=true)
   {
   	
   	autodestroy = _autodestroy;

@@ -80,9 +80,9 @@ public class npc : super_class
     public void npc_release_item()
     {
         // The player's item is consumed before anything is released; quantity is taken even when
-        // give_me_item is NONE, so the cast index must stay valid.
+        // give_me_item is None, so the cast index must stay valid.
         _gamedata._game.consume_item((int)give_me_item, quantity);
-        if (release_item != ItemType.NONE)
+        if (release_item != ItemType.None)
             _explorer.release_collectible(release_item, _instance.transform.position, null, true);
         _explorer.set_key(release_key, true, true);
         if (memorize) done();
@@ -96,12 +96,12 @@ public class npc : super_class
     {
         // The item check comes before the key check, so an NPC asking for both only ever tests the
         // item.
-        if (give_me_item != ItemType.NONE && _gamedata.plr_data.collectibles_count[(int)give_me_item] < quantity)
+        if (give_me_item != ItemType.None && _gamedata.plr_data.collectibles_count[(int)give_me_item] < quantity)
         {
             return 2;
         }
         else
-        if (give_me_item != ItemType.NONE && _gamedata.plr_data.collectibles_count[(int)give_me_item] >= quantity)
+        if (give_me_item != ItemType.None && _gamedata.plr_data.collectibles_count[(int)give_me_item] >= quantity)
         {
             if (!get_done())
             {
@@ -113,7 +113,7 @@ public class npc : super_class
             return 1;
         }
         else
-        if (give_me_key != _keys.NONE && _gamedata._explorer.get_key(give_me_key))
+        if (give_me_key != _keys.none && _gamedata._explorer.get_key(give_me_key))
         {
             if (!get_done())
             {
@@ -137,11 +137,11 @@ public class npc : super_class
 
         // An NPC that asks for nothing gives its reward on dialog end; with memorize set it gives
         // it only once, otherwise on every dialog.
-        if (give_me_item == ItemType.NONE && give_me_key == _keys.NONE)
+        if (give_me_item == ItemType.None && give_me_key == _keys.none)
         {
             if (!memorize || !get_done())
             {
-                if (release_item != ItemType.NONE)
+                if (release_item != ItemType.None)
                     _explorer.release_collectible(release_item, _instance.transform.position, null, true);
                 _explorer.set_key(release_key, true, true);
                 if (memorize) done();
@@ -175,7 +175,7 @@ public class npc : super_class
             trigger_dialog_done = true;
             is_trigger_dialog = false;
         }
-        _state_machine.change_state((int)state.dialog_wait);
+        _state_machine.change_state((int)state.dialog);
 
     }
 
@@ -189,13 +189,13 @@ public class npc : super_class
 
         // The "given" text is shown once the reward is owned or the exchange is recorded, so it
         // also shows if the player got the key or item elsewhere.
-        if (release_key != _keys.NONE)
+        if (release_key != _keys.none)
             if (_explorer.get_key(release_key) || get_done())
                 return _gamedata.get_dialog(dialog_given);
-        if (release_item != ItemType.NONE)
+        if (release_item != ItemType.None)
             if (_gamedata.plr_data.collectibles_count[(int)release_item] > 0 || get_done())
                 return _gamedata.get_dialog(dialog_given);
-        if (give_me_key != _keys.NONE && _explorer.get_key(give_me_key))
+        if (give_me_key != _keys.none && _explorer.get_key(give_me_key))
             return _gamedata.get_dialog(dialog_yesitem);
 
         return _gamedata.get_dialog(dialog);

@@ -1178,10 +1178,10 @@ public class player : MonoBehaviour {
                                 animator.Play("Shield");
                             }
                             break;
-                        case (int)ItemType.Itm_Dynamite:
+                        case (int)ItemType.Itm_Bomb:
                             if (carry_bomb == null && _gamedata.plr_data.collectibles_count[(int)_it.type] > 0)
                             {
-                                Transform _pref = _gamedata._game.get_item((int)ItemType.Itm_Dynamite).ammo_prefab;
+                                Transform _pref = _gamedata._game.get_item((int)ItemType.Itm_Bomb).ammo_prefab;
                                 if (_pref != null)
                                 {
                                     hide_sword();
@@ -2478,7 +2478,7 @@ public class player : MonoBehaviour {
         if (_st != null)
         {
 
-            if (_st.external_link != dungeon_index.none || _st.linked_stair != null)
+            if (_st.external_link != _links.none || _st.linked_stair != null)
             {
 
                 float d = Vector3.Dot(_hit.transform.forward, transform.forward);
@@ -2535,7 +2535,7 @@ public class player : MonoBehaviour {
         }
         if (_dr != null)
         {
-            if (_dr.external_link != dungeon_index.none || _dr.linked_door != null)
+            if (_dr.external_link != _links.none || _dr.linked_door != null)
             {
 
                 if (_dr.need_click == true)
@@ -2637,7 +2637,7 @@ public class player : MonoBehaviour {
             carry_object = null;
         }
 
-        if (dor.external_link != dungeon_index.none)
+        if (dor.external_link != _links.none)
         {
             // Door exits play for 2.5 s. The room is cleaned before the linked target is entered.
             _state_machine.change_state(6, 2.5f); // exit animation

@@ -6,6 +6,17 @@ using UnityEngine;
 /// </summary>
 public class state_machine
 {
+	// State ids, matching game_state.
+	public const int ID_NONE = 0;
+	public const int ID_FRONT = 1;
+	public const int ID_EXPLORE = 2;
+	public const int ID_QUESTIONS = 3;
+	public const int ID_AR = 5;
+	public const int ID_QUIT = 8;
+	public const int ID_SLOTS = 9;
+	public const int ID_CONFIRM = 10;
+	public const int ID_THE_END = 11;
+
 	public delegate void state_enter();
 	public delegate void state_exit();
 	public delegate void state_update();

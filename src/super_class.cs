@@ -246,7 +246,7 @@ public class super_class : MonoBehaviour
 
 	public bool is_activable()
 	{
-		if (Activation.disappear_on_key != _keys._NONE) {
+		if (Activation.disappear_on_key != _keys.none) {
 			if (_explorer.get_key(Activation.disappear_on_key) && Activation.disappear_on_key_status == _key_status.On)
 				return false;
 			if (!_explorer.get_key(Activation.disappear_on_key) && Activation.disappear_on_key_status == _key_status.Off)
@@ -375,7 +375,7 @@ public class super_class : MonoBehaviour
 
 		// The disappear key is applied last and overrides whatever the activators decided. Only
 		// the On status triggers here; Off is handled only by is_activable refusing activation.
-		if (Activation.disappear_on_key != _keys._NONE) {
+		if (Activation.disappear_on_key != _keys.none) {
 			if (_explorer.get_key(Activation.disappear_on_key)) {
 				switch (Activation.disappear_on_key_status) {
 					case _key_status.On:

@@ -1,0 +1,169 @@
+// The start: stands in for the Unity player and the game's scene files. It loads "run_main", runs
+// the frame loop and reads the commands from standard input (README, "Running the game").
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        run(Console.In, Console.Out);
+        return 0;
+    }
+
+    // Runs the game from a fresh start on the given commands; at their end the game quits. What the
+    // game prints (Debug.Log, analytics hits, opened URLs) and what show prints go to output.
+    public static void run(TextReader commands, TextWriter output)
+    {
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            start();
+            string line;
+            while (!Engine.quit_requested && (line = commands.ReadLine()) != null)
+                command(line, output);
+            if (!Engine.quit_requested) Application.Quit();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+    }
+
+    // Registers the scenes and loads "run_main", whose run_main component loads "game".
+    public static void start()
+    {
+        scenes.register();
+        Engine.load_scene("run_main");
+    }
+
+    static void frames(int n)
+    {
+        for (int i = 0; i < n && !Engine.quit_requested; i++) Engine.frame();
+    }
+
+    // Runs one command line and its frames.
+    public static void command(string line, TextWriter o)
+    {
+        string[] c = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (c.Length == 0 || c[0].StartsWith("#")) return;
+        try
+        {
+            switch (c[0])
+            {
+                case "frames":
+                    frames(int.Parse(c[1]));
+                    return;
+                case "tap":
+                    tap(c[1], o);
+                    return;
+                case "key":
+                    KeyCode k = Enum.Parse<KeyCode>(c[1], true);
+                    Input.set_key(k, true);
+                    frames(1);
+                    Input.set_key(k, false);
+                    return;
+                case "hold":
+                    Input.set_button(c[1], true);
+                    frames(int.Parse(c[2]));
+                    Input.set_button(c[1], false);
+                    return;
+                case "stick":
+                    Input.set_axis("Horizontal", float.Parse(c[1], System.Globalization.CultureInfo.InvariantCulture));
+                    Input.set_axis("Vertical", float.Parse(c[2], System.Globalization.CultureInfo.InvariantCulture));
+                    frames(int.Parse(c[3]));
+                    Input.set_axis("Horizontal", 0);
+                    Input.set_axis("Vertical", 0);
+                    return;
+                case "card":
+                    card(int.Parse(c[1]), c[2] == "found", o);
+                    return;
+                case "show":
+                    show(o);
+                    return;
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
+        {
+        }
+        o.WriteLine("? commands: frames N | tap NAME | key K | hold Fire1|Fire2|Fire3 N | stick X Y N | card N found|lost | show");
+    }
+
+    // The mouse goes down at the centre of the first active UI object of that name for one frame
+    // and up the next, as a finger's tap.
+    static void tap(string name, TextWriter o)
+    {
+        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform);
+        if (g == null)
+        {
+            o.WriteLine("no " + name + " on screen");
+            return;
+        }
+        RectTransform rt = (RectTransform)g.transform;
+        Vector3 s = rt.lossyScale;
+        Vector3 p = rt.position + new Vector3((0.5f - rt.pivot.x) * rt.sizeDelta.x * s.x, (0.5f - rt.pivot.y) * rt.sizeDelta.y * s.y, 0);
+        if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)
+        {
+            o.WriteLine(name + " is off screen");
+            return;
+        }
+        Input.set_mouse(p, true);
+        frames(1);
+        Input.set_mouse(p, false);
+        frames(1);
+    }
+
+    // The AR camera finds or loses card n: image target n of the card scanning screen.
+    static void card(int n, bool found, TextWriter o)
+    {
+        GameObject b = Engine.all_objects.FirstOrDefault(x => x.name == "bracelet" && x.activeInHierarchy);
+        if (b == null || n < 0 || n >= b.GetComponent<bracelet>().image_targets.Length)
+        {
+            o.WriteLine("no card " + n + " in view");
+            return;
+        }
+        b.GetComponent<bracelet>().image_targets[n].GetComponent<Vuforia.TrackableBehaviour>()
+            .set_status(found ? Vuforia.TrackableBehaviour.Status.TRACKED : Vuforia.TrackableBehaviour.Status.NOT_FOUND);
+    }
+
+    static object field(object o, string name)
+    {
+        return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    // The game state, the screens shown, the texts in view and the player's figures.
+    static void show(TextWriter o)
+    {
+        GameObject go = GameObject.Find("game");
+        game g = go != null ? go.GetComponent<game>() : null;
+        if (g == null)
+        {
+            o.WriteLine("state: loading");
+            return;
+        }
+        int next = (int)field(g, "next_state");
+        o.WriteLine("state: " + (game_state)((state_machine)field(g, "_state_machine")).get_state()
+            + (next != 0 ? " -> " + (game_state)next : ""));
+        Transform[] roots = { g.state_front, g.main_buttons, g.slots_buttons, g.confirm_buttons, g.state_questions, g.state_explorer, g.state_the_end, g.state_ar };
+        o.WriteLine("screens: " + string.Join(" ", roots.Where(t => t != null && t.gameObject.activeInHierarchy).Select(t => t.name)));
+        foreach (GameObject t in Engine.all_objects)
+        {
+            Text tx = t.activeInHierarchy ? t.GetComponent<Text>() : null;
+            if (tx != null && tx.enabled && !string.IsNullOrEmpty(tx.text))
+                o.WriteLine("  " + t.name + ": " + tx.text.Replace("\n", " / "));
+        }
+        game_data gd = game_data.Instance();
+        player_data p = gd.plr_data;
+        room r = gd._explorer != null && g.state_explorer.gameObject.activeInHierarchy ? gd._explorer.get_room() : null;
+        o.WriteLine("player: lives " + p.lives + "/" + p.lives_max + ", coins " + p.collectibles_count[(int)ItemType.Coins]
+            + (r != null ? ", keys " + g.get_dungeon_keys() : "") + ", item " + (ItemType)p.current_item
+            + (r != null ? ", room " + r.name : ""));
+        o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
+            .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
+    }
+}

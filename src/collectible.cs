@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// An item type and how many of it, as game_parameters.initial_collectibles lists them.
+/// </summary>
+[System.Serializable]
+public class collectible {
+
+	public enum pickup { none = 0 }
+
+	public ItemType type;
+	public int count;
+}
