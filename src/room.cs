@@ -198,6 +198,8 @@ public class room : MonoBehaviour {
 	}
 
 	bool waits_for(super_class o, _keys k) {
+		if (k == _keys.none)
+			return false;
 		if (o.Activation.disappear_on_key == k)
 			return true;
 		if (o.Activation.key_activators != null)
@@ -299,6 +301,7 @@ public class room : MonoBehaviour {
 	}
 
 	public void release_collectible(ItemType type, Vector3 p, super_class uid = null, bool autocollect = false) {
-		_explorer.release_collectible(type, p, uid, autocollect);
+		if (_explorer != null)
+			_explorer.release_collectible(type, p, uid, autocollect);
 	}
 }

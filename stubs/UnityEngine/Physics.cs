@@ -113,7 +113,8 @@ namespace UnityEngine
         {
             List<Collider> triggers = new List<Collider>();
             List<CharacterController> controllers = new List<CharacterController>();
-            foreach (Collider c in colliders.ToArray())
+            colliders.RemoveAll(c => c == null);
+            foreach (Collider c in colliders)
             {
                 if (c is CharacterController cc) controllers.Add(cc);
                 else if (c.isTrigger && live(c)) triggers.Add(c);
@@ -160,8 +161,7 @@ namespace UnityEngine
 
         static void send(Collider to, string message, Collider other)
         {
-            if (to == null || to.gameObject == null || !to.gameObject.activeInHierarchy) return;
-            to.gameObject.SendMessage(message, other);
+            if (to != null && to.gameObject.activeInHierarchy) to.gameObject.SendMessage(message, other);
         }
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => cast_all(ray, 0f, maxDistance);
@@ -586,7 +586,8 @@ namespace UnityEngine
             transform.position = start + offset;
             for (int j = 0; j < hits.Count; j++)
             {
-                if (!Physics.live(this) || hits[j] == null) break;
+                if (!Physics.live(this)) break;
+                if (hits[j] == null) continue;
                 ControllerColliderHit h = new ControllerColliderHit();
                 h.collider = hits[j];
                 h.controller = this;
