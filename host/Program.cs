@@ -28,6 +28,8 @@ public static class Program
             while (!Engine.quit_requested && (line = commands.ReadLine()) != null)
                 command(line, output);
             if (!Engine.quit_requested) Application.Quit();
+            // As the Unity player does on quitting, the preferences are written to disk.
+            PlayerPrefs.Save();
         }
         finally
         {
@@ -155,7 +157,7 @@ public static class Program
         {
             Text tx = t.activeInHierarchy ? t.GetComponent<Text>() : null;
             if (tx != null && tx.enabled && !string.IsNullOrEmpty(tx.text))
-                o.WriteLine("  " + t.name + ": " + tx.text.Replace("\n", " / "));
+                o.WriteLine("  " + (t.transform.parent != null ? t.transform.parent.name + "/" : "") + t.name + ": " + tx.text.Replace("\n", " / "));
         }
         game_data gd = game_data.Instance();
         player_data p = gd.plr_data;

@@ -21,6 +21,7 @@ public static class scenes
         GameObject g = new GameObject();
         g.name = name;
         if (parent != null) g.transform.SetParent(parent);
+        g.transform.localPosition = new Vector3(0, 0, 0);
         return g;
     }
 
@@ -38,10 +39,10 @@ public static class scenes
         foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             Type t = f.FieldType;
-            if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(o) != null) continue;
+            if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || f.GetValue(o) != null) continue;
             if (t == typeof(string)) f.SetValue(o, "");
             else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
-            else if (t.IsClass && t.IsSerializable && t.Assembly == o.GetType().Assembly && t.GetConstructor(Type.EmptyTypes) != null)
+            else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly == o.GetType().Assembly && t.GetConstructor(Type.EmptyTypes) != null)
             {
                 object v = Activator.CreateInstance(t);
                 f.SetValue(o, v);
@@ -91,7 +92,6 @@ public static class scenes
     {
         Image i = ui(name, parent, x, y, w, h).gameObject.AddComponent<Image>();
         i.sprite = sprite;
-        i.material = new Material();
         return i;
     }
 
@@ -204,9 +204,10 @@ public static class scenes
             b.data = n;
         }
 
-        // the end
+        // the end, hidden in the scene until the game ends
         RectTransform the_end = screen("the_end");
         label(the_end, "str_the_end");
+        the_end.gameObject.SetActive(false);
 
         // the game object's scripts, wired to all of the above
         add<input>(game_obj);
@@ -230,6 +231,8 @@ public static class scenes
         g.snd_shovel_dig = clip("snd_shovel_dig");
         g.snd_shovel_fail = clip("snd_shovel_fail");
         ex._game = g;
+        // state_ar, the card screen, comes with the AR job; state_map, state_sea and state_shop
+        // are reached from no screen and stay empty.
     }
 
     static void fill_parameters(game_parameters gp, actor_shop_items shop_items)
@@ -304,6 +307,37 @@ public static class scenes
     static void make_animator(GameObject man)
     {
         Animator a = man.AddComponent<Animator>();
+        anim_extra_state_machine steps = events(anim_cmd.Step, 25, 25, anim_cmd.Step, 75, 75);
+        steps.loop = true;
+        a.add_state("Idle", 1, true, steps);
+        foreach (string st in new[] { "IdleLamp", "IdleCarry", "Push_Idle", "Push", "Shield", "Bow", "Falling" })
+            a.add_state(st, 1, true);
+        a.add_state("Die", 1.5f, false);
+        foreach (string st in new[] { "Punch", "Sword1", "Sword2" })
+            a.add_state(st, 0.5f, false, events(anim_cmd.Hit, 30, 60));
+        a.add_state("Shovel", 1, false, events(anim_cmd.Action, 50, 50));
+        foreach (string st in new[] { "Collect", "Launch", "Hit" })
+            a.add_state(st, 0.5f, false);
+        foreach (string st in new[] { "Punch", "Sword1", "Sword2", "Shovel", "Collect", "Launch", "Hit" })
+            a.add_transition(st, "Idle");
+    }
+
+    // A state behaviour firing the given events: command, start and end in percent of the clip.
+    static anim_extra_state_machine events(params object[] ev)
+    {
+        anim_extra_state_machine b = new anim_extra_state_machine();
+        defaults(b);
+        b.extra.events = new extra_efx_event[ev.Length / 3];
+        for (int i = 0; i < ev.Length / 3; i++)
+        {
+            extra_efx_event e = new extra_efx_event();
+            defaults(e);
+            e.command = (anim_cmd)ev[3 * i];
+            e.time_range.rangeStart = (int)ev[3 * i + 1];
+            e.time_range.rangeEnd = (int)ev[3 * i + 2];
+            b.extra.events[i] = e;
+        }
+        return b;
     }
 
     // ---------------- the explorer, its hud, player and camera ----------------
@@ -463,6 +497,8 @@ public static class scenes
         // the player, a direct child of the explorer
         GameObject po = go("player", eo.transform);
         CharacterController cc = po.AddComponent<CharacterController>();
+        cc.center = new Vector3(0, 1, 0);
+        cc.radius = 0.4f;
         add<input>(po);
         player pl = add<player>(po);
         pl._camera = c;
