@@ -28,8 +28,6 @@ public static class Program
             while (!Engine.quit_requested && (line = commands.ReadLine()) != null)
                 command(line, output);
             if (!Engine.quit_requested) Application.Quit();
-            // As the Unity player does on quitting, the preferences are written to disk.
-            PlayerPrefs.Save();
         }
         finally
         {

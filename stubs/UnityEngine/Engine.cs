@@ -85,6 +85,8 @@ namespace UnityEngine
         {
             if (quit_requested) return;
             foreach (MonoBehaviour b in behaviours.ToArray()) if (!b.dead && b.go.activeInHierarchy) send(b, "OnApplicationQuit");
+            // As the Unity player does on quitting, the preferences are written to disk.
+            PlayerPrefs.Save();
             quit_requested = true;
         }
 
