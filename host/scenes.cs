@@ -208,6 +208,7 @@ public static class scenes
         RectTransform the_end = screen("the_end");
         label(the_end, "str_the_end");
         the_end.gameObject.SetActive(false);
+        Transform ar = build_ar();
 
         // the game object's scripts, wired to all of the above
         add<input>(game_obj);
@@ -220,6 +221,7 @@ public static class scenes
         g.state_explorer = ex.transform;
         g.state_questions = questions;
         g.state_the_end = the_end;
+        g.state_ar = ar;
         g.fader_canvas = fd;
         g.main_buttons = main_buttons;
         g.slots_buttons = slots_buttons;
@@ -231,8 +233,7 @@ public static class scenes
         g.snd_shovel_dig = clip("snd_shovel_dig");
         g.snd_shovel_fail = clip("snd_shovel_fail");
         ex._game = g;
-        // state_ar, the card screen, comes with the AR job; state_map, state_sea and state_shop
-        // are reached from no screen and stay empty.
+        // state_map, state_sea and state_shop are reached from no screen and stay empty.
     }
 
     static void fill_parameters(game_parameters gp, actor_shop_items shop_items)
@@ -338,6 +339,78 @@ public static class scenes
             b.extra.events[i] = e;
         }
         return b;
+    }
+
+    // ---------------- the card scanning screen ----------------
+    // "bracelet", hidden in the scene until AR is entered: child 0 the AR camera (with the sound
+    // of taps), the intro, the overlays and buttons, and the eight image targets.
+    static Transform build_ar()
+    {
+        RectTransform br = screen("bracelet");
+        bracelet b = add<bracelet>(br.gameObject);
+        add<input>(br.gameObject);
+        br.gameObject.AddComponent<AudioSource>();
+        GameObject cam = go("ARCamera", br);
+        b.camera = cam.AddComponent<Camera>();
+        cam.AddComponent<AudioSource>();
+        cam.AddComponent<Vuforia.VuforiaBehaviour>();
+        b.instructions = image("instructions", br, 0, 0, Screen.width, Screen.height);
+        b.text = label(br, "str_ar_instructions");
+        b.text.transform.localPosition = new Vector3(0, 250, 0);
+        b.autofoc = button("ar_focus", br, 0, -200, 160, 160, br, 1255).GetComponent<Image>();
+        b.aftext = label(br, "str_ar_focus");
+        b.aftext.transform.localPosition = new Vector3(0, -310, 0);
+        add<focus>(cam).text = b.aftext;
+        button("ar_back", br, -540, 300, 160, 80, br, 255, 0, "str_back");
+        b.back_button = image("back_button", br, 540, 300, 160, 80).transform;
+        b.prizes = ui("prizes", br, 0, 0, Screen.width, Screen.height);
+        b.prize_heart = prize("prize_heart", 100, "str_prize_heart");
+        b.prize_coins = prize("prize_coins", 0, "str_prize_coins");
+        b.prize_weapon = image("prize_weapon", br, 0, -100, 300, 80).transform;
+        label(b.prize_weapon, "str_prize_weapon");
+        b.prize_weapon.gameObject.SetActive(false);
+        RawImage front = ui("front", br, 0, 0, Screen.width, Screen.height).gameObject.AddComponent<RawImage>();
+        front.texture = texture;
+        b.front = front;
+        b.prefabs = new Transform[] { ar_actor(0), ar_actor(1) };
+        b.image_targets = new Transform[8];
+        for (int i = 0; i < 8; i++)
+        {
+            GameObject t = go("card_" + i, br);
+            t.AddComponent<Vuforia.MultiTargetBehaviour>();
+            t.AddComponent<Vuforia.WireframeTrackableEventHandler>();
+            b.image_targets[i] = t.transform;
+        }
+        b.sound_select = clip("sound_select");
+        b.voices = new AudioClip[10];
+        for (int i = 0; i < 10; i++) b.voices[i] = clip("voice_" + i);
+        br.gameObject.SetActive(false);
+        return br;
+    }
+
+    // A prize notice: prize_hud and an Image, its text the first child.
+    static Transform prize(string name, float y, string key)
+    {
+        Image i = image(name, null, 0, y, 300, 80);
+        label(i.transform, key);
+        add<prize_hud>(i.gameObject);
+        return prefab(i.gameObject);
+    }
+
+    // A character shown on a card: actor id 0 or 1, with the talk and sword animations.
+    static Transform ar_actor(int id)
+    {
+        GameObject a = go("ar_actor_" + id);
+        add<actor>(a).id = id;
+        a.AddComponent<AudioSource>();
+        Animator an = a.AddComponent<Animator>();
+        an.add_state("Idle", 1, true);
+        an.add_state("TalkCard", 2, false);
+        an.add_state("CardSword1", 1, false, events(anim_cmd.Hit, 40, 60));
+        an.add_state("CardSword2", 1, false, events(anim_cmd.Hit, 40, 60));
+        foreach (string st in new[] { "TalkCard", "CardSword1", "CardSword2" })
+            an.add_transition(st, "Idle");
+        return prefab(a);
     }
 
     // ---------------- the explorer, its hud, player and camera ----------------

@@ -173,6 +173,17 @@ public class host_tests : IDisposable
 	}
 
 	[Fact]
+	public void the_cards_button_opens_the_ar_screen_with_the_slots_player_and_back_returns_to_front()
+	{
+		run(boot + to_slots + play_0 + back);
+		string o = run(boot + to_slots + "tap ar_0\nframes 70\nshow\nkey S\nframes 200\ntap ar_back\nframes 70\nshow\n");
+		string ar = o.Substring(o.IndexOf("state:")).Replace("\r", "");
+		Assert.StartsWith("state: ar\nscreens: bracelet\n", ar);
+		Assert.Contains("coins 10,", ar.Substring(0, ar.IndexOf("key flags")));
+		Assert.StartsWith("state: front\nscreens: front main_buttons\n", last_show(o));
+	}
+
+	[Fact]
 	public void taps_do_nothing_while_white_or_while_a_change_is_pending()
 	{
 		string o = run("tap slots\nframes 70\nshow\ntap slots\ntap btn_questions\nframes 70\nshow\n");
