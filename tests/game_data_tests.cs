@@ -11,7 +11,7 @@ using Xunit;
 public class game_data_tests
 {
 	// A fresh player on its own prefs file, with no game_data left from another run.
-	static void reset(string prefs)
+	internal static void reset(string prefs)
 	{
 		System.Environment.SetEnvironmentVariable("PLAYERPREFS", prefs);
 		Engine.reset();

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -28,9 +27,7 @@ public class host_tests : IDisposable
 
 	void fresh()
 	{
-		Environment.SetEnvironmentVariable("PLAYERPREFS", prefs);
-		Engine.reset();
-		typeof(game_data).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		game_data_tests.reset(prefs);
 	}
 
 	static string last_show(string output) { return output.Substring(output.LastIndexOf("state:")).Replace("\r", ""); }
