@@ -78,11 +78,7 @@ namespace UnityEngine
         // Called by the player loop once a frame, after Update: advances every enabled, active animation.
         internal static void step_all(float dt)
         {
-            var all = new List<Animation>();
-            foreach (GameObject go in new List<GameObject>(Engine.all_objects))
-                if (go.activeInHierarchy)
-                    all.AddRange(go.GetComponents<Animation>());
-            foreach (Animation a in all)
+            foreach (Animation a in Engine.in_scene<Animation>())
                 if (a != null && a.enabled)
                     a.step(dt);
         }
@@ -338,11 +334,7 @@ namespace UnityEngine
         // Called by the player loop once a frame, after Update: advances every enabled, active animator.
         internal static void step_all(float dt)
         {
-            var all = new List<Animator>();
-            foreach (GameObject go in new List<GameObject>(Engine.all_objects))
-                if (go.activeInHierarchy)
-                    all.AddRange(go.GetComponents<Animator>());
-            foreach (Animator a in all)
+            foreach (Animator a in Engine.in_scene<Animator>())
                 if (a != null && a.enabled)
                     a.step(dt);
         }

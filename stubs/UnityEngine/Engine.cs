@@ -93,6 +93,16 @@ namespace UnityEngine
         // Every live GameObject of the running scene, active or not (prefabs are not), in creation order.
         public static IEnumerable<GameObject> all_objects => objects.FindAll(g => !g.root.asset);
 
+        // The components of type T on the active objects of the scene, gathered before any of them runs.
+        internal static List<T> in_scene<T>()
+        {
+            var all = new List<T>();
+            foreach (GameObject go in all_objects)
+                if (go.activeInHierarchy)
+                    all.AddRange(go.GetComponents<T>());
+            return all;
+        }
+
         // The hierarchy becomes an asset out of the running scene: no messages, not found, inactive in
         // hierarchy. Objects parented under it later belong to it too, so a builder may make the root a
         // prefab first and build below it (components added before get their Awake, as in the scene).
