@@ -1,11 +1,12 @@
 // The game's scenes, as the scene files would hold them: "run_main" hands over to "game", which
 // holds the screens, the explorer and the prefabs, with the inspector fields set. Art is blank.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class scenes
+public static partial class scenes
 {
     public static void register()
     {
@@ -238,15 +239,15 @@ public static class scenes
 
     static void fill_parameters(game_parameters gp, actor_shop_items shop_items)
     {
-        gp.islands = new Transform[] { build_island() };
-        gp.items = new item[] {
-            item_prefab("itm_empty", ItemType.Itm_Empty, _keys.item_empty, true),
-            item_prefab("itm_shield", ItemType.Itm_Shield, _keys.item_shield, true),
-            item_prefab("coin", ItemType.CoinA, _keys.none, false),
-            item_prefab("heart", ItemType.Heart, _keys.none, false),
-            item_prefab("big_heart", ItemType.BigHeart, _keys.none, false),
-            item_prefab("key", ItemType.Key, _keys.none, false),
-        };
+        parms = gp;
+        gp.items = new item[0];
+        add_item("itm_empty", ItemType.Itm_Empty, _keys.item_empty, true);
+        add_item("itm_shield", ItemType.Itm_Shield, _keys.item_shield, true);
+        add_item("itm_sword", ItemType.Itm_Sword, _keys.item_sword, true);
+        add_item("coin", ItemType.CoinA, _keys.none, false);
+        add_item("heart", ItemType.Heart, _keys.none, false);
+        add_item("big_heart", ItemType.BigHeart, _keys.none, false);
+        add_item("key", ItemType.Key, _keys.none, false);
         gp.map_materials = new Material[] { new Material(), new Material(), new Material() };
         gp.hint_icons = new Sprite[] { sprite, sprite, sprite, sprite, sprite };
         gp.hint_texts = new string[] { "open", "click", "push", "talk", "grab" };
@@ -257,6 +258,7 @@ public static class scenes
         trigger.size = new Vector3(2, 2, 0.5f);
         gp.doors = new Transform[] { prefab(door) };
         gp.stairs = new Transform[] { prefab(go("stair")) };
+        gp.islands = new Transform[] { build_island(), build_island_b(), things_island(), fight_island(), puzzles_island() };
         gp.initial_keys_owned = new _keys[] { _keys.item_shield };
         collectible coins = new collectible();
         coins.type = ItemType.CoinA;
@@ -292,8 +294,14 @@ public static class scenes
         shop_items.shields = new Transform[] { prefab(go("shield")) };
     }
 
-    static item item_prefab(string name, ItemType type, _keys key, bool inventory)
+    // The game's parameters, which the island builders fill their prefab banks and items into.
+    static game_parameters parms;
+
+    // An item prefab appended to game_parameters.items, unless one of its type is there already.
+    static item add_item(string name, ItemType type, _keys key, bool inventory)
     {
+        item found = Array.Find(parms.items, x => x.type == type);
+        if (found != null) return found;
         GameObject g = go(name);
         item i = add<item>(g);
         i.type = type;
@@ -301,7 +309,15 @@ public static class scenes
         i.icon = sprite;
         i.hud_inventory = inventory;
         prefab(g);
+        parms.items = parms.items.Append(i).ToArray();
         return i;
+    }
+
+    // Appends a prefab to one of game_parameters' banks and gives the prefab_idx that names it.
+    static int bank(ref Transform[] b, Transform prefab)
+    {
+        b = b.Append(prefab).ToArray();
+        return b.Length - 1;
     }
 
     // The player's animator, with the states the code plays and its Hit and Action events.
@@ -624,58 +640,5 @@ public static class scenes
             hi.check = image("check", r, -30, 30, 30, 30).transform;
         }
         return prefab(r.gameObject);
-    }
-
-    // ---------------- the island ----------------
-    // Two rooms joined by the doors named door_ab; door_start (JUMP_START) is where a new game
-    // begins.
-    static Transform build_island()
-    {
-        GameObject io = go("isola_a");
-        island isl = add<island>(io);
-        isl.music = clip("music_island");
-        isl.music_night = clip("music_island_night");
-        isl.ambient_color = new Color(0.5f, 0.5f, 0.5f, 1);
-        isl.ambient_color_night = new Color(0.2f, 0.2f, 0.4f, 1);
-        room a = make_room("room_a", io.transform, 0);
-        room b = make_room("room_b", io.transform, 30);
-        make_door("door_start", a.transform, new Vector3(0, 0, -5), 0).jump = _jumps.JUMP_START;
-        make_door("door_ab", a.transform, new Vector3(5, 0, 0), -90);
-        make_door("door_ab", b.transform, new Vector3(25, 0, 0), 90);
-        GameObject mc = go("map", io.transform);
-        add<map_container>(mc);
-        BoxCollider mb = mc.AddComponent<BoxCollider>();
-        mb.isTrigger = true;
-        mb.center = new Vector3(15, 0, 0);
-        mb.size = new Vector3(50, 10, 20);
-        return prefab(io);
-    }
-
-    static room make_room(string name, Transform island, float x)
-    {
-        GameObject ro = go(name, island);
-        ro.transform.localPosition = new Vector3(x, 0, 0);
-        room r = add<room>(ro);
-        GameObject per = go("perimeter", ro.transform);
-        add<naps_path>(per);
-        for (int i = 0; i < 4; i++)
-        {
-            GameObject p = go("p" + i, per.transform);
-            add<naps_path_point>(p);
-            p.transform.position = new Vector3(x + (i == 1 || i == 2 ? 6 : -6), 0, i < 2 ? -6 : 6);
-        }
-        GameObject floor = go("floor", ro.transform);
-        BoxCollider fc = floor.AddComponent<BoxCollider>();
-        fc.center = new Vector3(0, -0.5f, 0);
-        fc.size = new Vector3(12, 1, 12);
-        return r;
-    }
-
-    static door make_door(string name, Transform room, Vector3 position, float yaw)
-    {
-        GameObject d = go(name, room);
-        d.transform.position = position;
-        d.transform.rotation = Quaternion.Euler(0, yaw, 0);
-        return add<door>(d);
     }
 }

@@ -5,37 +5,10 @@ using UnityEngine;
 using Xunit;
 
 // The start and the menus, run through the host's scenes and command loop as a player would.
-public class host_tests : IDisposable
+public class host_tests : game_run
 {
-	readonly string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
-
-	const string boot = "frames 60\n";
-	const string to_slots = "tap slots\nframes 70\n";
-	const string play_0 = "tap load_0\nframes 70\n";
-	const string back = "key Escape\nframes 70\n";
-
-	public void Dispose() { File.Delete(prefs); }
-
-	// One run of the game, as a new process on the same preferences file.
-	string run(string commands)
-	{
-		fresh();
-		StringWriter o = new StringWriter();
-		Program.run(new StringReader(commands), o);
-		return o.ToString();
-	}
-
-	void fresh()
-	{
-		game_data_tests.reset(prefs);
-	}
-
-	static string last_show(string output) { return output.Substring(output.LastIndexOf("state:")).Replace("\r", ""); }
-
 	// What show says of the screen, without the player's figures.
 	static string screen_of(string show) { return show.Substring(0, show.IndexOf("player:")); }
-
-	static int count(string s, string what) { return s.Split(what).Length - 1; }
 
 	[Fact]
 	public void first_start_writes_the_default_slots_and_logs_boot()
