@@ -7,7 +7,9 @@ public static partial class scenes
     {
         GameObject io = new_island("isola_fight");
         room r = make_room("room_fight", io.transform, 0);
-        make_door("door_back", r.transform, new Vector3(0, 0, -5.5f), 0).external_link = _links.LINK_D;
+        door back = make_door("door_back", r.transform, new Vector3(0, 0, -5.5f), 0);
+        back.external_link = _links.LINK_D;
+        back.jump = _jumps.JUMP_D;
         map(io, new Vector3(0, 0, 0), new Vector3(20, 10, 20));
         return prefab(io);
     }

@@ -292,6 +292,7 @@ public static partial class scenes
         add<actor_character>(character).skins = new Transform[] { prefab(man) };
         shop_items.characters = new Transform[] { prefab(character) };
         shop_items.shields = new Transform[] { prefab(go("shield")) };
+        shop_items.weapons = new Transform[] { prefab(go("weapon_sword")) };
     }
 
     // The game's parameters, which the island builders fill their prefab banks and items into.
