@@ -76,9 +76,11 @@ public static class Program
                 case "stick":
                     Input.set_axis("Horizontal", float.Parse(c[1], System.Globalization.CultureInfo.InvariantCulture));
                     Input.set_axis("Vertical", float.Parse(c[2], System.Globalization.CultureInfo.InvariantCulture));
+                    if (c.Length > 4) Input.set_button(c[4], true);
                     frames(int.Parse(c[3]));
                     Input.set_axis("Horizontal", 0);
                     Input.set_axis("Vertical", 0);
+                    if (c.Length > 4) Input.set_button(c[4], false);
                     return;
                 case "card":
                     card(int.Parse(c[1]), c[2] == "found", o);
@@ -91,7 +93,7 @@ public static class Program
         catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
         {
         }
-        o.WriteLine("? commands: frames N | tap NAME | key K | hold Fire1|Fire2|Fire3 N | stick X Y N | card N found|lost | show");
+        o.WriteLine("? commands: frames N | tap NAME | key K | hold Fire1|Fire2|Fire3 N | stick X Y N [B] | card N found|lost | show");
     }
 
     // The mouse goes down at the centre of the first active UI object of that name for one frame
@@ -136,6 +138,22 @@ public static class Program
         return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 
+    static string state_of(super_class x)
+    {
+        int st = ((state_machine)field(x, "_state_machine")).get_state();
+        return st < 0 ? "standing" : ((super_class.state)st).ToString();
+    }
+
+    // Where a carryable or a block stands, and a block's sounds.
+    static string at(super_class x)
+    {
+        Transform t = (Transform)field(x, "_instance");
+        if (t == null || !(x is carryable || x is moveable_block)) return "";
+        AudioSource a = t.GetComponent<AudioSource>();
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, " at {0:0.0},{1:0.0},{2:0.0}", t.position.x, t.position.y, t.position.z)
+            + (a != null && a.played.Count > 0 ? " " + string.Join("/", a.played.Select(c => c.name)) : "");
+    }
+
     // The game state, the screens shown, the texts in view and the player's figures.
     static void show(TextWriter o)
     {
@@ -165,5 +183,19 @@ public static class Program
             + (r != null ? ", room " + r.name : ""));
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
+        if (r != null)
+        {
+            // the items and puzzles: ammo, the dark halo's light, night, the player's last sounds, the room's objects
+            dark_halo dh = gd._explorer.dark_halo.GetComponent<dark_halo>();
+            o.WriteLine("puzzles: arrows " + p.collectibles_count[(int)ItemType.Itm_Bow] + ", bombs " + p.collectibles_count[(int)ItemType.Itm_Bomb]
+                + ", halo " + (dh.gameObject.activeInHierarchy ? dh.light.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "off")
+                + ", night " + (gd.key_is_on((int)_keys.night) ? "on" : "off")
+                + ", sounds " + string.Join("/", gd._explorer.get_player().GetComponent<AudioSource>().played.TakeLast(3).Select(c => c.name))
+                + ", efx " + string.Join(" ", Engine.all_objects.Where(g => g.activeInHierarchy && g.name.EndsWith("(Clone)")
+                    && (g.GetComponent<arrow>() != null || g.GetComponent<bomb>() != null || g.GetComponents<Component>().Length == 1))
+                    .GroupBy(g => g.name.Replace("(Clone)", "")).Select(e => e.Key + (e.Count() > 1 ? " x" + e.Count() : ""))));
+            o.WriteLine("objects: " + string.Join(", ", r.get_objects().Where(x => !(x is door) && !(x is stair)).Select(x => x.name + " "
+                + (x.gameObject.activeSelf ? state_of(x) : "off") + at(x))));
+        }
     }
 }

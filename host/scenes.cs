@@ -286,7 +286,9 @@ public static partial class scenes
         GameObject man = go("man");
         add<actor>(man);
         man.AddComponent<AudioSource>();
-        go("Bip001", man.transform);
+        Transform bip = go("Bip001", man.transform).transform;
+        bip.localPosition = new Vector3(0, 1, 0);
+        bip.localRotation = Quaternion.Euler(-90, 0, 0);
         make_animator(man);
         GameObject character = go("character_0");
         add<actor_character>(character).skins = new Transform[] { prefab(man) };
@@ -328,12 +330,14 @@ public static partial class scenes
         anim_extra_state_machine steps = events(anim_cmd.Step, 25, 25, anim_cmd.Step, 75, 75);
         steps.loop = true;
         a.add_state("Idle", 1, true, steps);
-        foreach (string st in new[] { "IdleLamp", "IdleCarry", "Push_Idle", "Push", "Shield", "Bow", "Falling" })
+        foreach (string st in new[] { "IdleLamp", "IdleCarry", "Push_Idle", "Shield", "Bow", "Falling" })
             a.add_state(st, 1, true);
         a.add_state("Die", 1.5f, false);
         foreach (string st in new[] { "Punch", "Sword1", "Sword2" })
             a.add_state(st, 0.5f, false, events(anim_cmd.Hit, 30, 60));
         a.add_state("Shovel", 1, false, events(anim_cmd.Action, 50, 50));
+        a.add_state("Push", 1, false);
+        a.add_transition("Push", "Push_Idle");
         foreach (string st in new[] { "Collect", "Launch", "Hit" })
             a.add_state(st, 0.5f, false);
         foreach (string st in new[] { "Punch", "Sword1", "Sword2", "Shovel", "Collect", "Launch", "Hit" })
