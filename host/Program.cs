@@ -194,8 +194,9 @@ public static class Program
                 + ", efx " + string.Join(" ", Engine.all_objects.Where(g => g.activeInHierarchy && g.name.EndsWith("(Clone)")
                     && (g.GetComponent<arrow>() != null || g.GetComponent<bomb>() != null || g.GetComponents<Component>().Length == 1))
                     .GroupBy(g => g.name.Replace("(Clone)", "")).Select(e => e.Key + (e.Count() > 1 ? " x" + e.Count() : ""))));
-            o.WriteLine("objects: " + string.Join(", ", r.get_objects().Where(x => !(x is door) && !(x is stair)).Select(x => x.name + " "
-                + (x.gameObject.activeSelf ? state_of(x) : "off") + at(x))));
+            string[] objs = r.get_objects().Where(x => !(x is door) && !(x is stair)).Select(x => x.name + " "
+                + (x.gameObject.activeSelf ? state_of(x) : "off") + at(x)).ToArray();
+            if (objs.Length > 0) o.WriteLine("objects: " + string.Join(", ", objs));
         }
     }
 }

@@ -286,6 +286,7 @@ public static partial class scenes
         GameObject man = go("man");
         add<actor>(man);
         man.AddComponent<AudioSource>();
+        // the biped's root bone, a metre up with its z axis up as models have it: carried things ride on it
         Transform bip = go("Bip001", man.transform).transform;
         bip.localPosition = new Vector3(0, 1, 0);
         bip.localRotation = Quaternion.Euler(-90, 0, 0);
