@@ -80,17 +80,20 @@ public static partial class scenes
         piece<carryable>("pot", r, ref parms.carryables, new Vector3(0, 0, 1), prefab(pot_prefab.gameObject)).contains = ItemType.CoinA;
         piece<lever>("lever_night", r, ref parms.levers, new Vector3(0, 0, 6), thing("lever_tall", new Vector3(0, 1.5f, 0), new Vector3(0.6f, 3, 0.6f), false)).operates_on_key = _keys.night;
 
-        // east: the block and the switch it is pushed onto, the player's switch, the key-driven objects
+        // east: the block and the switch of its group it is pushed onto, the player's switch, the key-driven objects
         Transform block_p = thing("block", new Vector3(0, 0.5f, 0), new Vector3(1, 1, 1), false);
         block_p.gameObject.AddComponent<AudioSource>();
         moveable_info mi = add<moveable_info>(block_p.gameObject);
+        mi.group = _group.Group_A;
         mi.push_sound = clip("snd_push");
         mi.stop_sound = clip("snd_push_stop");
         moveable_block mb = piece<moveable_block>("block", r, ref parms.moveables, new Vector3(2.5f, 0, -3.5f), block_p);
         box(mb.gameObject, new Vector3(0.75f, 0.5f, 0), new Vector3(2.5f, 1, 1), true);
         Transform switch_prefab = thing("switch", new Vector3(0, 0.05f, 0), new Vector3(1, 0.1f, 1), true);
         add<switch_info>(switch_prefab.gameObject);
-        piece<ground_switch>("switch_block", r, ref parms.switches, new Vector3(3.5f, 0, -3.5f), switch_prefab).operates_on_key = _keys.room_7;
+        Transform switch_a = thing("switch_a", new Vector3(0, 0.05f, 0), new Vector3(1, 0.1f, 1), true);
+        add<switch_info>(switch_a.gameObject).group = _group.Group_A;
+        piece<ground_switch>("switch_block", r, ref parms.switches, new Vector3(3.5f, 0, -3.5f), switch_a).operates_on_key = _keys.room_7;
         piece<ground_switch>("switch_step", r, ref parms.switches, new Vector3(2.5f, 0, -1.5f), switch_prefab).operates_on_key = _keys.room_6;
         keyed("gate", r, new Vector3(-18, 0, 3), super_class.ActivationType.Open, _keys.room_2);
         keyed("rock", r, new Vector3(-18, 0, -1.5f), super_class.ActivationType.None).Activation.disappear_on_key = _keys.room_5;

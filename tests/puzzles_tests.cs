@@ -161,6 +161,14 @@ public class puzzles_tests : game_run
 	}
 
 	[Fact]
+	public void a_switch_of_a_group_is_not_held_by_the_player()
+	{
+		string s = last_show(play(arrive + "stick 0 1 30\nstick 1 0 53\nstick 0 -1 30\nframes 5\nshow\n"));
+		Assert.Contains("key flags: item_empty", s);
+		Assert.Contains("switch_block idle", s);
+	}
+
+	[Fact]
 	public void keys_set_out_of_their_order_leave_the_gate_closed()
 	{
 		string s = last_show(play(arrive + "stick 0 1 30\nstick 1 0 38\nstick -1 0 38\nstick 0 -1 30\n" + push + "stick 0 1 30\nframes 5\nshow\n"));
