@@ -1,7 +1,8 @@
 // isola_puzzles: the items and the puzzles (JOBS.md 9), reached from isola_a's door_puzzles.
-// One room: west of the door the items lie in a row (walking west picks them all up), with the bow's
-// target, the shovel zone, the bomb wall and its lever, the braziers and a brush beyond them; north
-// the pot and the night lever; east the block, the ground switches and the key-driven objects.
+// One room: west of the door the items lie in a row (walking west picks them all up) up to a kerb,
+// with a brush at the kerb, the bow's target past it, the shovel zone, the bomb wall and its lever
+// and the braziers; north the pot and the night lever; east the block, the ground switches and the
+// key-driven objects.
 using UnityEngine;
 
 public static partial class scenes
@@ -37,6 +38,7 @@ public static partial class scenes
         add_item("itm_lantern", ItemType.Itm_Lantern, _keys.item_lantern, true);
         add_item("arrows", ItemType.Arrows, _keys.none, false);
         add_item("bombs", ItemType.Bombs, _keys.none, false);
+        // two metres apart: at a run each is credited (0.35 s after it is reached) before the next is reached
         ItemType[] row = { ItemType.Itm_Bow, ItemType.Arrows, ItemType.Itm_Bomb, ItemType.Bombs, ItemType.Itm_Shovel, ItemType.Itm_Lantern, ItemType.Itm_Sword };
         for (int i = 0; i < row.Length; i++)
         {
@@ -49,7 +51,8 @@ public static partial class scenes
             it.quantity = src.type == ItemType.Arrows || src.type == ItemType.Bombs ? 3 : 1;
         }
 
-        // west: the bow's target, the shovel zone, the bomb wall and lever, braziers, a brush
+        // west: the kerb that stops the walk, the bow's target, the shovel zone, the bomb wall and lever,
+        // braziers (one goes out after 3 s), a brush
         box(go("kerb", r.transform), new Vector3(-15.5f, 0.25f, -3.5f), new Vector3(1, 0.5f, 3), false);
         box(go("target", r.transform), new Vector3(-19, 1, -3.5f), new Vector3(1, 2, 1), false);
         zone z = piece<zone>("shovel_zone", r, ref parms.zones, new Vector3(-14.6f, 0, -1.5f), thing("zone_shovel", new Vector3(0, 0.5f, 0), new Vector3(2, 1, 2), true));
