@@ -163,6 +163,20 @@ public static class Program
         o.WriteLine("player: lives " + p.lives + "/" + p.lives_max + ", coins " + p.collectibles_count[(int)ItemType.Coins]
             + (r != null ? ", keys " + g.get_dungeon_keys() : "") + ", item " + (ItemType)p.current_item
             + (r != null ? ", room " + r.name : ""));
+        if (g.state_ar.gameObject.activeInHierarchy)
+        {
+            // the card screen: the camera's focus, the characters on the cards, the prizes shown
+            bracelet b = g.state_ar.GetComponent<bracelet>();
+            o.WriteLine("focus: " + Vuforia.CameraDevice.Instance.focus_mode);
+            for (int i = 0; i < b.image_targets.Length; i++)
+                foreach (actor a in b.image_targets[i].GetComponentsInChildren<actor>())
+                    o.WriteLine("  card " + i + ": " + a.name + " plays " + a.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.name
+                        + (a.GetComponent<ar_jack>().attached_sword != null ? ", sword in hand" : ""));
+            int clashes = Engine.all_objects.Count(x => x.name == g.ptc_sparkles.name + "(Clone)");
+            if (clashes > 0) o.WriteLine("  sword clashes: " + clashes);
+            foreach (prize_hud ph in b.prizes.GetComponentsInChildren<prize_hud>())
+                o.WriteLine("  prize: " + ph.name + ((bool)field(ph, "given") ? ", already given" : ""));
+        }
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
     }

@@ -292,7 +292,11 @@ public static partial class scenes
         add<actor_character>(character).skins = new Transform[] { prefab(man) };
         shop_items.characters = new Transform[] { prefab(character) };
         shop_items.shields = new Transform[] { prefab(go("shield")) };
-        shop_items.weapons = new Transform[] { prefab(go("weapon_sword")) };
+        // the sword the characters wear: its collider marks the blade, where two swords clash
+        GameObject sword = go("weapon_sword");
+        add<actor_weapon>(sword);
+        sword.AddComponent<SphereCollider>().isTrigger = true;
+        shop_items.weapons = new Transform[] { prefab(sword) };
     }
 
     // The game's parameters, which the island builders fill their prefab banks and items into.
@@ -393,11 +397,15 @@ public static partial class scenes
         b.image_targets = new Transform[8];
         for (int i = 0; i < 8; i++)
         {
+            // the cards lie on the table in a ring, so any two characters are a sword's reach apart
             GameObject t = go("card_" + i, br);
+            t.transform.localPosition = new Vector3(70 * Mathf.Cos(i * Mathf.PI / 4), 0, 70 * Mathf.Sin(i * Mathf.PI / 4));
             t.AddComponent<Vuforia.MultiTargetBehaviour>();
             t.AddComponent<Vuforia.WireframeTrackableEventHandler>();
             b.image_targets[i] = t.transform;
         }
+        // the coins prize is collected under Coins, which needs an item of that type
+        add_item("coins", ItemType.Coins, _keys.none, false);
         b.sound_select = clip("sound_select");
         b.voices = new AudioClip[10];
         for (int i = 0; i < 10; i++) b.voices[i] = clip("voice_" + i);
@@ -414,11 +422,14 @@ public static partial class scenes
         return prefab(i.gameObject);
     }
 
-    // A character shown on a card: actor id 0 or 1, with the talk and sword animations.
+    // A character shown on a card: actor id 0 or 1, with the talk and sword animations and the
+    // mounts actor puts the sword and the shield on, half a unit before it.
     static Transform ar_actor(int id)
     {
         GameObject a = go("ar_actor_" + id);
         add<actor>(a).id = id;
+        go("sword", a.transform).AddComponent<MeshRenderer>().transform.localPosition = new Vector3(0, 1, 0.5f);
+        go("shield", a.transform).AddComponent<MeshRenderer>().transform.localPosition = new Vector3(-0.3f, 1, 0.3f);
         a.AddComponent<AudioSource>();
         Animator an = a.AddComponent<Animator>();
         an.add_state("Idle", 1, true);

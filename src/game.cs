@@ -666,6 +666,7 @@ public class game : MonoBehaviour
                     case ItemType.CoinA:
                     case ItemType.CoinB:
                     case ItemType.CoinC:
+                    case ItemType.Coins:
                         audio_source.PlayOneShot(snd_coin_increase);
                         save_basis = true;
                         // Any coin adds to the Coins counter, not to its own type, and both

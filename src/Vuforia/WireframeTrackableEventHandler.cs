@@ -4,7 +4,8 @@ namespace Vuforia
 {
     /// <summary>
     /// A custom handler that implements the ITrackableEventHandler interface.
-    /// Changed to enable and disable renderer, collider and wireframe
+    /// Changed to enable and disable renderer, collider and wireframe, and to hand the card found
+    /// or lost on to the bracelet: the card id is this target's index in its image_targets.
     /// </summary>
     public class WireframeTrackableEventHandler : MonoBehaviour,
                                                 ITrackableEventHandler
@@ -91,6 +92,8 @@ namespace Vuforia
             // mTrackableBehaviour is set whenever this runs through the registration made in
             // Start.
             Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " found");
+            bracelet b = GameObject.Find("bracelet").GetComponent<bracelet>();
+            b.found(System.Array.IndexOf(b.image_targets, transform));
         }
 
 
@@ -121,6 +124,8 @@ namespace Vuforia
             }
 
             Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " lost");
+            bracelet b = GameObject.Find("bracelet").GetComponent<bracelet>();
+            b.lost(System.Array.IndexOf(b.image_targets, transform));
         }
 
         #endregion // PRIVATE_METHODS
