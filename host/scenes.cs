@@ -397,9 +397,10 @@ public static partial class scenes
         b.image_targets = new Transform[8];
         for (int i = 0; i < 8; i++)
         {
-            // the cards lie on the table in a ring, so any two characters are a sword's reach apart
+            // the cards lie in a row on the table, each beside its partner (0 4 1 5 2 6 3 7): the
+            // characters of neighbouring cards are a sword's reach apart
             GameObject t = go("card_" + i, br);
-            t.transform.localPosition = new Vector3(70 * Mathf.Cos(i * Mathf.PI / 4), 0, 70 * Mathf.Sin(i * Mathf.PI / 4));
+            t.transform.localPosition = new Vector3(-350 + 100 * (2 * (i % 4) + i / 4), 0, 0);
             t.AddComponent<Vuforia.MultiTargetBehaviour>();
             t.AddComponent<Vuforia.WireframeTrackableEventHandler>();
             b.image_targets[i] = t.transform;
