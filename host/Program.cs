@@ -163,6 +163,12 @@ public static class Program
         o.WriteLine("player: lives " + p.lives + "/" + p.lives_max + ", coins " + p.collectibles_count[(int)ItemType.Coins]
             + (r != null ? ", keys " + g.get_dungeon_keys() : "") + ", item " + (ItemType)p.current_item
             + (r != null ? ", room " + r.name : ""));
+        if (r != null)
+        {
+            Vector3 pp = gd._explorer.get_player().transform.position;
+            o.WriteLine("position: " + string.Join(" ", new[] { pp.x, pp.y, pp.z }.Select(v => (Math.Round(v, 1) + 0).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)))
+                + ", camera setup " + gd._explorer._camera.current_setup + ", floor " + r.floor + ", island " + gd.get_string(gd._explorer.get_island().title));
+        }
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
     }
