@@ -73,7 +73,7 @@ public static partial class scenes
         return prefab(d);
     }
 
-    // The walls round a room's floor, with a gap at each door on its edge.
+    // The walls round a room's floor, with a gap at each door on its edge that is walked through.
     static void walls(room r)
     {
         Vector3 o = r.transform.position;
@@ -84,7 +84,7 @@ public static partial class scenes
             var gaps = new System.Collections.Generic.List<float> { -6 };
             foreach (Transform t in r.transform)
             {
-                if (t.GetComponent<door>() == null) continue;
+                if (t.GetComponent<door>() == null || t.GetComponent<door>().need_click) continue;
                 Vector3 l = t.position - o;
                 if (Mathf.Abs((along_x ? l.z : l.x) - edge) < 1.5f) gaps.Add(along_x ? l.x : l.z);
             }
