@@ -463,7 +463,7 @@ public static partial class scenes
         dh.dlg_yes = image("dlg_yes", dialog, 300, -120, 100, 60).transform;
         dh.dlg_no = image("dlg_no", dialog, 420, -120, 100, 60).transform;
         ex.dialog_info = image("dialog_info", hr, 0, 0, 400, 300);
-        ex.dialog_giveme = image("dialog_giveme", hr, 380, -180, 80, 80);
+        ex.dialog_giveme = image("dialog_giveme", dialog, 380, 70, 80, 80);
         ex.dialog_giveme_quantity = text("quantity", ex.dialog_giveme.transform, 0, -30, "", 80, 30);
 
         RectTransform life = ui("lifebar", hr, -400, 320, 400, 40);

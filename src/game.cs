@@ -799,11 +799,11 @@ public class game : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the screen roots that are assigned. state_the_end is not in this list, so it stays
-    /// visible until hidden elsewhere.
+    /// Hides the screen roots that are assigned.
     /// </summary>
     private void close_all()
     {
+        if (state_the_end != null) state_the_end.gameObject.SetActive(false);
         if (state_questions != null) state_questions.gameObject.SetActive(false);
         if (state_front != null) state_front.gameObject.SetActive(false);
         if (state_map != null) state_map.gameObject.SetActive(false);
