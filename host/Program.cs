@@ -163,6 +163,11 @@ public static class Program
         o.WriteLine("player: lives " + p.lives + "/" + p.lives_max + ", coins " + p.collectibles_count[(int)ItemType.Coins]
             + (r != null ? ", keys " + g.get_dungeon_keys() : "") + ", item " + (ItemType)p.current_item
             + (r != null ? ", room " + r.name : ""));
+        if (r != null)
+        {
+            Image[] hearts = g._hud.lifebar.GetComponentsInChildren<Image>().Where(i => i.name.StartsWith("h")).ToArray();
+            o.WriteLine("lifebar: " + hearts.Count(i => i.color.r > 0) + " of " + hearts.Length + " hearts full");
+        }
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
     }

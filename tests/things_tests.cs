@@ -23,6 +23,7 @@ public class things_tests : game_run
 		Assert.Contains("room room_things", s);
 		Assert.Contains("player: lives 4/4, coins 15, keys 1,", s);
 		Assert.Contains("coins/text: 15", s);
+		Assert.Contains("lifebar: 4 of 4 hearts full", s);
 		Assert.Contains("keys/text: 1", s);
 		Assert.Contains("item_sword", s);
 	}
@@ -33,7 +34,7 @@ public class things_tests : game_run
 		string o = run(to_things + "stick -1 0 25\nframes 40\nshow\nstick 1 0 45\nframes 40\nstick -1 0 45\nframes 40\nshow\n");
 		Assert.Contains("lives 3/3,", o);
 		// after the big heart, the heart's place is empty
-		Assert.Contains("lives 3/4,", last_show(o));
+		Assert.Contains("lifebar: 3 of 4 hearts full", last_show(o));
 	}
 
 	[Fact]
