@@ -182,6 +182,8 @@ public static class Program
             Vector3 pp = gd._explorer.get_player().transform.position;
             o.WriteLine("position: " + string.Join(" ", new[] { pp.x, pp.y, pp.z }.Select(v => (Math.Round(v, 1) + 0).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)))
                 + ", camera setup " + gd._explorer._camera.current_setup + ", floor " + r.floor + ", island " + gd.get_string(gd._explorer.get_island().title));
+            Image[] hearts = g._hud.lifebar.GetComponentsInChildren<Image>().Where(i => i.name.StartsWith("h")).ToArray();
+            o.WriteLine("lifebar: " + hearts.Count(i => i.color.r > 0) + " of " + hearts.Length + " hearts full");
         }
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
