@@ -188,8 +188,8 @@ public class item : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Skips the remaining wait and starts the flight, only if already collected and not yet
-	/// flying.
+	/// Skips the remaining wait and starts the flight, only if already collected (and credited)
+	/// and not yet flying.
 	/// </summary>
 	public void speedup()
 	{
@@ -198,7 +198,7 @@ public class item : MonoBehaviour
 			_explorer.get_player().start_collect_dialog(this);
  		}
 		
-		if(flying_time<=0 && collected)
+		if(flying_time<=0 && collected && collecting_time<=0)
 		{
 			wait_time = 0.0f;
 			flying_time = 0.35f;
