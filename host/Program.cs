@@ -98,7 +98,7 @@ public static class Program
     // and up the next, as a finger's tap.
     static void tap(string name, TextWriter o)
     {
-        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform);
+        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform) ?? unnamed(name);
         if (g == null)
         {
             o.WriteLine("no " + name + " on screen");
@@ -116,6 +116,23 @@ public static class Program
         frames(1);
         Input.set_mouse(p, false);
         frames(1);
+    }
+
+    // The buttons the game makes without a name of their own: an inventory slot by its item's name
+    // (itm_shield), a button by the text on it (JUMP_C), a row's button by the row's text and the
+    // button's name (room_1/btn, Clt_1/btn_add).
+    static GameObject unnamed(string name)
+    {
+        GameObject game = GameObject.Find("game");
+        item it = game == null ? null : Array.Find(game.GetComponent<game>()._game._game_parameters.items, x => x.name == name);
+        if (it != null)
+            return Engine.all_objects.FirstOrDefault(x => x.activeInHierarchy && x.transform.parent != null && x.transform.parent.GetComponent<hud_item>() != null
+                && x.GetComponent<canvas_button>() != null && x.GetComponent<canvas_button>().data == (int)it.type);
+        string[] p = name.Split('/');
+        GameObject label = Engine.all_objects.FirstOrDefault(x => x.activeInHierarchy && x.GetComponent<Text>() != null && x.GetComponent<Text>().text == p[0]);
+        if (label == null || label.transform.parent == null) return null;
+        Transform b = p.Length > 1 ? label.transform.parent.FindChild(p[1]) : label.transform.parent;
+        return b != null && b.gameObject.activeInHierarchy && b.GetComponent<canvas_button>() != null ? b.gameObject : null;
     }
 
     // The AR camera finds or loses card n: image target n of the card scanning screen.
@@ -165,5 +182,34 @@ public static class Program
             + (r != null ? ", room " + r.name : ""));
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
+        if (r != null) show_hud(g, o);
+    }
+
+    // Exploring: the inventory's slots, the map's rooms and door markers, the tutorial hints and the
+    // hints over objects, and the debug panels shown.
+    static void show_hud(game g, TextWriter o)
+    {
+        hud h = g._hud;
+        explorer ex = game_data.Instance()._explorer;
+        item[] items = g._game._game_parameters.items;
+        Func<Transform, string> slots = col => string.Join(" ", col.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.GetComponent<hud_item>() != null).Select(t =>
+        {
+            hud_item hi = t.GetComponent<hud_item>();
+            item it = Array.Find(items, x => (int)x.type == hi.image.GetComponent<canvas_button>().data);
+            return (it != null ? it.name : "?") + (hi.check.gameObject.activeSelf ? "*" : "") + (hi.info.gameObject.activeSelf ? " x" + hi.value.text : "");
+        }));
+        if (h.inventory.gameObject.activeInHierarchy)
+            o.WriteLine("inventory: weapons " + slots(h.inventory_weapons) + "; items " + slots(h.inventory_items) + "; collectibles "
+                + string.Join(" ", h.inventory_collectibles.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => "x" + t.GetComponent<hud_collectible>().value.text)));
+        if (h.inventory_map.gameObject.activeInHierarchy)
+            o.WriteLine("map: " + string.Join(", ", h.mesh_map.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t =>
+                t.name.Substring(t.name.IndexOf(' ') + 1) + " " + (t.GetComponent<MeshRenderer>().materials.Length > 0 && t.GetComponent<MeshRenderer>().materials[0] != null ? t.GetComponent<MeshRenderer>().materials[0].name : "-")))
+                + "; doors " + string.Join(" ", ex.get_hud_map_overlays().Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.GetComponent<map_element>())
+                    .Select(m => (m.idx == 1 ? "done" : m.idx == 2 ? "undone" : "point") + (m.hide ? "" : "(here)"))));
+        if (h.tutorial.gameObject.activeInHierarchy)
+            o.WriteLine("tutorial: " + string.Join(" ", h.tutorial.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+        o.WriteLine("hints: " + string.Join(", ", ex.get_hud_hint().Cast<Transform>().Where(t => t.gameObject.activeInHierarchy && t.GetComponent<hint>() != null).Select(t =>
+            t.GetComponent<hint>().hint_txt.text + " over " + t.GetComponent<link_to_node>().get_attached_node().parent.name)));
+        if (h.dbg_keys.gameObject.activeSelf) o.WriteLine("debug: " + string.Join(" ", new[] { h.dbg_keys, h.dbg_collectibles, h.dbg_jumps, h.dbg_save }.Where(t => t.gameObject.activeSelf).Select(t => t.name)));
     }
 }

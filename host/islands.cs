@@ -51,6 +51,13 @@ public static partial class scenes
         mb.isTrigger = true;
         mb.center = center;
         mb.size = size;
+        // each door's marker on the minimap, on its room's perimeter
+        foreach (door d in island.GetComponentsInChildren<door>())
+        {
+            GameObject mp = go("marker_" + d.name, d.transform.parent.FindChild("perimeter"));
+            mp.transform.position = d.transform.position;
+            add<map_info_point>(mp).reference = d.transform;
+        }
     }
 
     static room make_room(string name, Transform island, float x)

@@ -141,6 +141,7 @@ public static partial class scenes
 
         explorer ex = build_explorer();
         fill_parameters(gp, shop_items);
+        hud_items();
 
         // fader
         RectTransform fd = screen("fader");
@@ -249,6 +250,7 @@ public static partial class scenes
         add_item("big_heart", ItemType.BigHeart, _keys.none, false);
         add_item("key", ItemType.Key, _keys.none, false);
         gp.map_materials = new Material[] { new Material(), new Material(), new Material() };
+        for (int i = 0; i < 3; i++) gp.map_materials[i].name = new[] { "unvisited", "visited", "current" }[i];
         gp.hint_icons = new Sprite[] { sprite, sprite, sprite, sprite, sprite };
         gp.hint_texts = new string[] { "open", "click", "push", "talk", "grab" };
         GameObject door = go("door");
@@ -256,6 +258,9 @@ public static partial class scenes
         trigger.isTrigger = true;
         trigger.center = new Vector3(0, 1, 0);
         trigger.size = new Vector3(2, 2, 0.5f);
+        default_parameters door_hint = add<default_parameters>(door);
+        door_hint.show_hint = _hint_type.open;
+        door_hint.hint_offset_3d = new Vector3(0, 2.5f, 0);
         gp.doors = new Transform[] { prefab(door) };
         gp.stairs = new Transform[] { prefab(go("stair")) };
         gp.islands = new Transform[] { build_island(), build_island_b(), things_island(), fight_island(), puzzles_island() };
@@ -440,6 +445,10 @@ public static partial class scenes
         Camera cam = co.AddComponent<Camera>();
         cam.fieldOfView = 30;
         cam.nearClipPlane = 0.3f;
+        // where the scene leaves it: over the start, looking down on room_a (the hints over the
+        // objects of the first room are placed before the camera follows the player)
+        co.transform.position = new Vector3(0, 8, -12);
+        co.transform.LookAt(new Vector3(0, 0, -4));
         camera c = add<camera>(co);
         c.setups = new camera_setup[] { new camera_setup(), new camera_setup() };
         c.setups[0].offset_distance = 8;
@@ -453,7 +462,12 @@ public static partial class scenes
         hr.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         hud h = add<hud>(hr.gameObject);
         ex._hud = hr;
-        h.camera = co.transform;
+        // the hud's camera, which its buttons made at start test taps with: it sees the hud's plane
+        // as the screen, pixel for pixel
+        GameObject hc = go("hud_camera", eo.transform);
+        hc.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, -Screen.height / 2 / (float)Math.Tan(Math.PI / 6));
+        hc.AddComponent<Camera>().fieldOfView = 60;
+        h.camera = hc.transform;
 
         RectTransform dialog = ui("dialog", hr, 0, -250, 900, 180);
         dialog.gameObject.AddComponent<Image>().sprite = sprite;
@@ -506,14 +520,19 @@ public static partial class scenes
         h.inventory_weapons = ui("weapons", inv, -120, 0, 100, 600);
         h.inventory_items = ui("items", inv, 0, -80, 600, 100);
         h.inventory_collectibles = ui("collectibles", inv, 120, 0, 100, 600);
-        RectTransform map = ui("map", inv, 0, 100, 400, 300);
+        // the map: in the inventory, and over the game by the map button (hud function 1)
+        RectTransform map = ui("map", hr, 0, 100, 400, 300);
         h.inventory_map = map;
         ui("player", map, 0, 0, 20, 20);
         ex._hud_map = map;
         ex._hud_map_overlays = ui("overlays", map, 0, 0, 400, 300);
         h.map_name = text("map_name", inv, 0, 300, "");
         h.map_floor = text("map_floor", inv, 0, 260, "");
-        h.btn_map = button("btn_map", inv, -560, -300, 100, 80, hr, 1).transform;
+        h.hud_map_name = text("hud_map_name", hr, 0, 300, "");
+        h.hud_map_floor = text("hud_map_floor", hr, 0, 260, "");
+        h.hud_map_name.gameObject.SetActive(false);
+        h.hud_map_floor.gameObject.SetActive(false);
+        h.btn_map = button("btn_map", hr, 580, 0, 80, 60, hr, 1).transform;
         h.btn_inv = button("btn_inv", inv, -440, -300, 100, 80, eo.transform, 100).transform;
         RectTransform desc = ui("item_description", inv, 0, -200, 600, 150);
         text("text", ui("description", desc, 0, 0, 500, 140), 0, 0, "", 480, 130);
@@ -538,10 +557,12 @@ public static partial class scenes
         dk.eye = ui("eye", halo, 0, 0, Screen.width, Screen.height).gameObject.AddComponent<RawImage>();
         ex.dark_halo = halo;
 
-        // debug panels behind hud function 30
-        h.dbg_keys = ui("dbg_keys", hr, -400, 0, 300, 600);
-        h.dbg_collectibles = ui("dbg_collectibles", hr, 0, 0, 300, 600);
-        h.dbg_jumps = ui("dbg_jumps", hr, 400, 0, 300, 600);
+        // debug panels behind hud function 30, hung from the top of the screen (their rows go down
+        // from y = -80)
+        RectTransform dbg_top = ui("dbg_top", hr, 0, Screen.height / 2, Screen.width, 0);
+        h.dbg_keys = ui("dbg_keys", dbg_top, -400, -80, 300, 600);
+        h.dbg_collectibles = ui("dbg_collectibles", dbg_top, 0, -80, 300, 600);
+        h.dbg_jumps = ui("dbg_jumps", dbg_top, 400, -80, 300, 600);
         h.dbg_save = button("dbg_save", hr, 580, -200, 80, 60, hr, 3).transform;
         button("dbg", hr, 580, 100, 80, 60, hr, 30);
 
@@ -618,6 +639,16 @@ public static partial class scenes
         return ex;
     }
 
+    // The inventory's own items: a collectible shown with its count (the debug panel adds and takes
+    // it) and a one-off item with a description (the portal key a pickup gives).
+    static void hud_items()
+    {
+        add_item("shell", ItemType.Clt_1, _keys.none, true).npc_collectible = true;
+        item pk = add_item("portal_key", ItemType.ExtraKey_1, _keys.extra_1, true);
+        pk.itm_collectible = true;
+        pk.description_dialog = "dlg_desc_portal_key";
+    }
+
     // An inventory slot: hud_item or hud_collectible on the root, the button child named btn.
     static Transform slot_prefab(string name, string btn, int fn)
     {
@@ -639,7 +670,10 @@ public static partial class scenes
             hi.info = info;
             hi.value = value;
             hi.check = image("check", r, -30, 30, 30, 30).transform;
+            hi.check.gameObject.SetActive(false);
         }
+        // the count and the check mark show when the inventory fills the slot with them
+        info.gameObject.SetActive(false);
         return prefab(r.gameObject);
     }
 }

@@ -474,7 +474,7 @@ public class hud : MonoBehaviour {
                 }
                 break;
             case 1:
-                // Flips the map state on each press. map_on and map_off have empty bodies here.
+                // Flips the map state on each press.
                 map_status ^= b;
                 if(map_status) {
                     map_on();
@@ -506,7 +506,19 @@ public class hud : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Shows only the first 20 collectible rows, as update_keys_page does for the keys, with the
+    /// panel at y = -80.
+    /// </summary>
     private void update_collectibles_page() {
+        int above_cols = 20;
+        for(int j=0;j<g_cols.Length;j++) {
+            g_cols[j].gameObject.SetActive(j<above_cols);
+        }
+
+        RectTransform rt = dbg_collectibles.gameObject.GetComponent<RectTransform>();
+        Vector3 pos  = rt.anchoredPosition3D;
+        rt.anchoredPosition3D = new Vector3(pos.x,-80,0);
     }
 
     /// <summary>
@@ -602,10 +614,28 @@ public class hud : MonoBehaviour {
         }
     }
     
+    /// <summary>
+    /// The map over the game: the island's rooms and door markers as the inventory shows them,
+    /// with the island's name and the floor.
+    /// </summary>
     public void map_on() {
+        _explorer.get_island().update_map(mesh_map, _explorer.get_room().floor);
+        mesh_map.gameObject.SetActive(true);
+        inventory_map.gameObject.SetActive(true);
+        hud_map_name.text = _gamedata.get_string(_explorer.get_island().title);
+        hud_map_floor.text = _gamedata.get_string("str_floor") + " " + _explorer.get_room().floor.ToString();
+        hud_map_name.gameObject.SetActive(true);
+        hud_map_floor.gameObject.SetActive(true);
+        _explorer.get_hud_map_overlays().gameObject.SetActive(true);
+        _explorer.update_map_overlays();
     }
     
     public void map_off() {
+        mesh_map.gameObject.SetActive(false);
+        inventory_map.gameObject.SetActive(false);
+        hud_map_name.gameObject.SetActive(false);
+        hud_map_floor.gameObject.SetActive(false);
+        _explorer.get_hud_map_overlays().gameObject.SetActive(false);
     }
     
     public bool get_inventory_on() {
