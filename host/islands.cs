@@ -123,6 +123,14 @@ public static partial class scenes
         mb.isTrigger = true;
         mb.center = center;
         mb.size = size;
+        // each door's marker on the minimap, on its room's perimeter
+        foreach (door d in island.GetComponentsInChildren<door>())
+        {
+            if (!new Bounds(center, size).Contains(d.transform.position)) continue;
+            GameObject mp = go("marker_" + d.name, d.transform.parent.FindChild("perimeter"));
+            mp.transform.position = d.transform.position;
+            add<map_info_point>(mp).reference = d.transform;
+        }
         return m;
     }
 
