@@ -6,8 +6,9 @@ public static partial class scenes
 {
     // ---------------- the island ----------------
     // room_a, where a new game begins at door_start (JUMP_START), holds the hub doors to the job
-    // islands and door_ab to room_b. room_b holds a key on the floor, the locked door_bc to room_c,
-    // the stair up to room_up on floor 1 and door_cove, used with the action button, to isola_b.
+    // islands and door_ab to room_b. room_b holds a key on the floor, the locked door_bc to room_c
+    // (where the portal key lies), the stair up to room_up on floor 1 and door_cove, used with the
+    // action button, to isola_b.
     static Transform build_island()
     {
         GameObject io = new_island("isola_a");
@@ -38,6 +39,11 @@ public static partial class scenes
         GameObject key = go("key", b.transform);
         key.transform.position = new Vector3(26.5f, 0.5f, -3);
         add<item>(key).type = ItemType.Key;
+        GameObject portal_key = go("portal_key", c.transform);
+        portal_key.transform.position = new Vector3(58, 0.5f, 0);
+        item pk = add<item>(portal_key);
+        pk.type = ItemType.ExtraKey_1;
+        pk.key = _keys.extra_1;
         foreach (room r in new[] { a, b, c, up }) walls(r);
         map(io, new Vector3(30, 0, 0), new Vector3(80, 10, 20));
         map(io, new Vector3(90, 4, 0), new Vector3(20, 10, 20)).floor = 1;
