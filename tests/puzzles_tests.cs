@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 // The items and the puzzles of isola_puzzles, reached from the start through door_puzzles.
@@ -11,38 +8,15 @@ public class puzzles_tests : game_run
 	// Walked west along the row of items to the kerb: bow, arrows, bombs, shovel, lantern, sword.
 	const string items = arrive + "stick -1 0 240\nframes 30\n";
 
-	// "equip T" as the inventory's weapon slot of type T sends it to the explorer ({10, type});
-	// the other lines go to the host as typed.
-	protected string play(string commands)
-	{
-		fresh();
-		StringWriter o = new StringWriter();
-		Program.run(new inventory_taps(commands), o);
-		return o.ToString();
-	}
+	// The item of that name taken in hand from the inventory.
+	static string equip(string item) { return "hold Fire3 2\nframes 10\ntap " + item + "\nframes 10\n"; }
 
-	class inventory_taps : StringReader
-	{
-		public inventory_taps(string s) : base(s) { }
-
-		public override string ReadLine()
-		{
-			string l = base.ReadLine();
-			if (l != null && l.StartsWith("equip "))
-			{
-				game_data.Instance()._explorer.button_click(new[] { 10, (int)Enum.Parse<ItemType>(l.Substring(6)), 0, 0 });
-				return "frames 5";
-			}
-			return l;
-		}
-	}
-
-	static string shot = "hold Fire2 10\nframes 10\n";
+	const string shot = "hold Fire2 10\nframes 10\n";
 
 	[Fact]
 	public void the_bow_fires_an_arrow_on_release_that_sticks_in_the_target_and_explodes()
 	{
-		string o = play(items + "equip Itm_Bow\nshow\nhold Fire2 20\nframes 20\nshow\nframes 100\nshow\n");
+		string o = run(items + equip("itm_bow") + "show\nhold Fire2 20\nframes 20\nshow\nframes 100\nshow\n");
 		Assert.Contains("key flags: item_empty item_sword item_shield item_bombs item_bow item_shovel item_lantern", o);
 		Assert.Contains("arrows 3,", o);
 		string flying = o.Substring(o.IndexOf("use plr item 3"));
@@ -55,7 +29,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void each_shot_uses_one_arrow_and_none_fires_without_arrows()
 	{
-		string s = last_show(play(items + "equip Itm_Bow\n" + shot + shot + shot + shot + "frames 120\nshow\n"));
+		string s = last_show(run(items + equip("itm_bow") + shot + shot + shot + shot + "frames 120\nshow\n"));
 		Assert.Contains("arrows 0,", s);
 		Assert.Contains("efx arrow_explosion x3\n", s);
 	}
@@ -63,7 +37,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void a_dropped_bomb_explodes_after_3s_breaking_the_wall_and_pulling_the_lever_and_a_thrown_one_on_landing()
 	{
-		string o = play(items + "equip Itm_Bomb\nstick 0 1 60\nhold Fire2 5\nframes 5\nhold Fire1 5\nframes 150\nshow\nframes 30\nshow\n"
+		string o = run(items + equip("itm_bomb") + "stick 0 1 60\nhold Fire2 5\nframes 5\nhold Fire1 5\nframes 150\nshow\nframes 30\nshow\n"
 			+ "hold Fire2 5\nframes 40\nstick 1 0 2 Fire1\nframes 80\nshow\n");
 		string before = o.Substring(0, o.IndexOf("bomb destroyed"));
 		Assert.Contains("bomb dropped", before);
@@ -80,7 +54,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void the_shovel_sparks_outside_its_zone_and_digs_the_zone_once()
 	{
-		string o = play(items + "equip Itm_Shovel\nhold Fire2 5\nframes 70\nshow\nstick 0 1 30\nhold Fire2 5\nframes 100\nshow\nhold Fire2 5\nframes 100\nshow\n");
+		string o = run(items + equip("itm_shovel") + "hold Fire2 5\nframes 70\nshow\nstick 0 1 30\nhold Fire2 5\nframes 100\nshow\nhold Fire2 5\nframes 100\nshow\n");
 		string[] shows = o.Replace("\r", "").Split("state:");
 		Assert.Contains("sounds step_stone/step_stone/snd_shovel_fail, efx shovel_sparkles\n", shows[shows.Length - 3]);
 		Assert.Contains("coins 11,", shows[shows.Length - 2]);
@@ -94,7 +68,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void the_lantern_lights_the_braziers_it_touches_the_halo_shows_their_share_and_a_timed_one_goes_out()
 	{
-		string o = play(items + "equip Itm_Lantern\nhold Fire2 5\nframes 10\nshow\nstick 0 -1 50\nshow\nstick 1 0 40\nshow\nstick -1 0 20\nframes 180\nshow\n");
+		string o = run(items + equip("itm_lantern") + "hold Fire2 5\nframes 10\nshow\nstick 0 -1 50\nshow\nstick 1 0 40\nshow\nstick -1 0 20\nframes 180\nshow\n");
 		string[] shows = o.Replace("\r", "").Split("state:");
 		Assert.Contains("halo 0.00,", shows[shows.Length - 4]);
 		Assert.Contains("halo 0.50,", shows[shows.Length - 3]);
@@ -108,7 +82,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void the_pot_is_picked_up_carried_dropped_and_thrown_along_launch_force()
 	{
-		string o = play(arrive + "stick 0 1 52\nhold Fire1 5\nframes 40\nshow\nstick 0 1 30\nshow\nhold Fire1 5\nframes 70\nshow\n"
+		string o = run(arrive + "stick 0 1 52\nhold Fire1 5\nframes 40\nshow\nstick 0 1 30\nshow\nhold Fire1 5\nframes 70\nshow\n"
 			+ "hold Fire1 5\nframes 40\nstick 0 1 2 Fire1\nframes 20\nshow\nframes 60\nshow\n");
 		string[] shows = o.Replace("\r", "").Split("state:");
 		Assert.Matches("pot standing at -?0.0,2.0,0.0,", shows[shows.Length - 5]);
@@ -123,7 +97,7 @@ public class puzzles_tests : game_run
 	public void the_night_lever_hit_by_the_thrown_pot_switches_the_room_to_night_and_back()
 	{
 		string throw_pot = "stick 0 1 52\nhold Fire1 5\nframes 40\nstick 0 1 2 Fire1\nframes 200\nshow\n";
-		string o = play(arrive + throw_pot + throw_pot);
+		string o = run(arrive + throw_pot + throw_pot);
 		string[] shows = o.Replace("\r", "").Split("state:");
 		Assert.Equal(2, count(o, "respawning"));
 		Assert.Contains("night on,", shows[shows.Length - 2]);
@@ -141,7 +115,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void the_block_is_pushed_one_step_with_its_sounds_onto_the_switch_that_holds_its_key()
 	{
-		string o = play(arrive + push);
+		string o = run(arrive + push);
 		Assert.Equal(1, count(o, "push 1"));
 		string s = last_show(o);
 		Assert.Contains("block standing at 3.5,0.0,-3.5 snd_push/snd_push_stop, switch_block active", s);
@@ -152,7 +126,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void a_switch_holds_its_key_while_stood_on_and_the_keys_open_in_their_order()
 	{
-		string o = play(arrive + push + "stick 0 1 30\nframes 5\nshow\nstick 0 1 30\nframes 5\nshow\n");
+		string o = run(arrive + push + "stick 0 1 30\nframes 5\nshow\nstick 0 1 30\nframes 5\nshow\n");
 		string[] shows = o.Replace("\r", "").Split("state:");
 		Assert.Contains("key flags: room_6 room_7 ", shows[shows.Length - 2]);
 		Assert.Contains("switch_step active, gate closed, rock idle, pillar appear, lamp_post active, order_gate open", shows[shows.Length - 2]);
@@ -163,7 +137,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void a_switch_of_a_group_is_not_held_by_the_player()
 	{
-		string s = last_show(play(arrive + "stick 0 1 30\nstick 1 0 53\nstick 0 -1 30\nframes 5\nshow\n"));
+		string s = last_show(run(arrive + "stick 0 1 30\nstick 1 0 53\nstick 0 -1 30\nframes 5\nshow\n"));
 		Assert.Contains("key flags: item_empty", s);
 		Assert.Contains("switch_block idle", s);
 	}
@@ -171,7 +145,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void keys_set_out_of_their_order_leave_the_gate_closed()
 	{
-		string s = last_show(play(arrive + "stick 0 1 30\nstick 1 0 38\nstick -1 0 38\nstick 0 -1 30\n" + push + "stick 0 1 30\nframes 5\nshow\n"));
+		string s = last_show(run(arrive + "stick 0 1 30\nstick 1 0 38\nstick -1 0 38\nstick 0 -1 30\n" + push + "stick 0 1 30\nframes 5\nshow\n"));
 		Assert.Contains("key flags: room_6 room_7 ", s);
 		Assert.Contains("switch_step active, gate closed, rock idle, pillar appear, lamp_post active, order_gate closed", s);
 	}
@@ -179,7 +153,7 @@ public class puzzles_tests : game_run
 	[Fact]
 	public void the_sword_cuts_the_brush_which_releases_its_coin()
 	{
-		string s = last_show(play(items + "hold Fire1 5\nframes 60\nshow\n"));
+		string s = last_show(run(items + "hold Fire1 5\nframes 60\nshow\n"));
 		Assert.Contains("coins 11,", s);
 		Assert.Contains("brush off", s);
 		Assert.Contains("efx brush_cut", s);
