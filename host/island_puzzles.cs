@@ -38,7 +38,7 @@ public static partial class scenes
         add_item("itm_lantern", ItemType.Itm_Lantern, _keys.item_lantern, true);
         add_item("arrows", ItemType.Arrows, _keys.none, false);
         add_item("bombs", ItemType.Bombs, _keys.none, false);
-        // two metres apart: at a run each is credited (0.35 s after it is reached) before the next is reached
+        // two metres apart, along the walk west
         ItemType[] row = { ItemType.Itm_Bow, ItemType.Arrows, ItemType.Itm_Bomb, ItemType.Bombs, ItemType.Itm_Shovel, ItemType.Itm_Lantern, ItemType.Itm_Sword };
         for (int i = 0; i < row.Length; i++)
         {
