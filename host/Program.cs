@@ -60,7 +60,7 @@ public static class Program
                     frames(int.Parse(c[1]));
                     return;
                 case "tap":
-                    tap(c[1], o);
+                    tap(c[1], c.Length > 2 ? int.Parse(c[2]) : 1, o);
                     return;
                 case "key":
                     KeyCode k = Enum.Parse<KeyCode>(c[1], true);
@@ -91,14 +91,14 @@ public static class Program
         catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
         {
         }
-        o.WriteLine("? commands: frames N | tap NAME | key K | hold Fire1|Fire2|Fire3 N | stick X Y N | card N found|lost | show");
+        o.WriteLine("? commands: frames N | tap NAME [N] | key K | hold Fire1|Fire2|Fire3 N | stick X Y N | card N found|lost | show");
     }
 
-    // The mouse goes down at the centre of the first active UI object of that name for one frame
-    // and up the next, as a finger's tap.
-    static void tap(string name, TextWriter o)
+    // The mouse goes down at the centre of the nth (from 1) active UI object of that name for one
+    // frame and up the next, as a finger's tap.
+    static void tap(string name, int n, TextWriter o)
     {
-        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform);
+        GameObject g = Engine.all_objects.Where(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform).Skip(n - 1).FirstOrDefault();
         if (g == null)
         {
             o.WriteLine("no " + name + " on screen");
@@ -165,5 +165,35 @@ public static class Program
             + (r != null ? ", room " + r.name : ""));
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
+        if (r != null) fight(o, gd._explorer, r);
+    }
+
+    static string xyz(Vector3 p)
+    {
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", p.x, p.y, p.z);
+    }
+
+    // The fight: the player's state, place, animation, terrain and camera; the room's enemies,
+    // turrets, levers and brushes with their states; the bullets in flight.
+    static void fight(TextWriter o, explorer ex, room r)
+    {
+        player pl = ex.get_player();
+        Transform man = pl.transform.FindChild("_man_");
+        int anim = man != null ? man.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).fullPathHash : 0;
+        string[] anims = { "Idle", "Shield", "Sword1", "Sword2", "Die", "Falling", "Collect", "Push", "Bow", "Shovel", "Launch" };
+        zone cz = pl.get_camera_zone();
+        o.WriteLine("fight: " + (player_state)pl.get_state() + " at " + xyz(pl.transform.position)
+            + ", anim " + (anims.FirstOrDefault(a => Animator.StringToHash("Base Layer." + a) == anim) ?? "other")
+            + ((bool)field(pl, "slow_terrain") ? ", slow" : "") + ((bool)field(pl, "ice_terrain") ? ", ice" : "")
+            + ", camera " + (cz != null ? cz.name : "setup " + ex.get_camera().current_setup)
+            + ", bullets " + r.GetComponentsInChildren<bullet>().Length);
+        foreach (super_class s in r.get_objects())
+        {
+            if (!(s is chasing_enemy || s is dungeon_object || s is lever || s is brush)) continue;
+            string st = s is brush ? "standing" : ((super_class.state)((state_machine)field(s, "_state_machine")).get_state()).ToString();
+            Transform inst = (Transform)field(s, "_instance");
+            if (s is chasing_enemy && inst != null) st += ", life " + field(s, "life") + " at " + xyz(inst.position);
+            o.WriteLine("  " + s.name + ": " + (s.gameObject.activeSelf ? st : "gone"));
+        }
     }
 }

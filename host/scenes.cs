@@ -595,7 +595,10 @@ public static partial class scenes
         pl.dummy = go("dummy", po.transform).transform;
         pl.attached_shield = go("shield", po.transform).transform;
         GameObject sword = go("sword", po.transform);
-        sword.AddComponent<SphereCollider>().isTrigger = true;
+        // the sword's reach: in front of the player, low enough for bullets to fly over it
+        SphereCollider reach = sword.AddComponent<SphereCollider>();
+        reach.isTrigger = true;
+        reach.center = new Vector3(0, 0.3f, 0.7f);
         pl.attached_sword = sword.transform;
         pl.attached_sword_rest = go("sword_rest", po.transform).transform;
         pl.prefab_shovel_particle = prefab(go("shovel_particle"));

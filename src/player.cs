@@ -108,7 +108,8 @@ public class player : MonoBehaviour {
     }
     public void show_shield()
     {
-        
+        if (attached_shield != null)
+            attached_shield.gameObject.SetActive(true);
     }
     public void hide_sword()
     {
