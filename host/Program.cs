@@ -170,7 +170,8 @@ public static class Program
 
     static string xyz(Vector3 p)
     {
-        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", p.x, p.y, p.z);
+        Func<float, float> r = v => (float)Math.Round(v, 1) + 0f;
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", r(p.x), r(p.y), r(p.z));
     }
 
     // The fight: the player's state, place, animation, terrain and camera; the room's enemies,

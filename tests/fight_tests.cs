@@ -1,0 +1,112 @@
+using Xunit;
+
+// The fighting and dying half of exploring, in isola_fight (host/island_fight.cs), reached from the
+// start through door_fight; the player arrives at (0,0,-3.5) facing north, the sword at its feet.
+public class fight_tests : game_run
+{
+	const string to_fight = boot + to_slots + "tap load_0\nframes 120\nstick -0.3 1 145\nframes 100\n";
+
+	// The show of each "show" in the output, in order, up to the next line of the game's log.
+	static string[] shows(string o)
+	{
+		string[] s = o.Replace("\r", "").Split("state: ")[1..];
+		for (int i = 0; i < s.Length; i++)
+		{
+			int end = s[i].IndexOf('\n', s[i].IndexOf("fight: "));
+			while (end >= 0 && end + 1 < s[i].Length && s[i][end + 1] == ' ') end = s[i].IndexOf('\n', end + 1);
+			s[i] = end < 0 ? s[i] : s[i].Substring(0, end);
+		}
+		return s;
+	}
+
+	[Fact]
+	public void fire1_swings_the_sword_which_in_its_hit_window_operates_the_lever_and_cuts_the_brush()
+	{
+		string[] s = shows(run(to_fight + "show\nstick -0.6 -0.8 1\nhold Fire1 1\nframes 4\nshow\nframes 20\nshow\n"));
+		Assert.Contains("item_sword", s[0]);
+		// Before the hit window the swing has touched nothing.
+		Assert.Contains("anim Sword1", s[1]);
+		Assert.Contains("lever: idle", s[1]);
+		Assert.Contains("brush: standing", s[1]);
+		Assert.Contains("extra_2", s[2]);
+		Assert.Contains("lever: active", s[2]);
+		Assert.Contains("brush: gone", s[2]);
+	}
+
+	[Fact]
+	public void the_enemy_attacks_dies_to_the_sword_respawns_and_dying_again_releases_its_coin_and_key()
+	{
+		string o = run(to_fight + "stick 0.49 0.87 86\nframes 30\nshow\nhold Fire1 1\nframes 40\nshow\n"
+			+ "stick -0.49 -0.87 30\nframes 150\nshow\nstick 0.49 0.87 20\nframes 30\nhold Fire1 1\nframes 80\nshow\n");
+		string[] s = shows(o);
+		Assert.Contains("lives 2/3", s[0]);
+		Assert.Contains("enemy: killed", s[1]);
+		Assert.Contains("enemy: idle, life 1", s[2]);
+		Assert.DoesNotContain("extra_1", s[2]);
+		Assert.Contains("enemy: gone", s[3]);
+		Assert.Contains("coins 11", s[3]);
+		Assert.Contains("extra_1", s[3]);
+	}
+
+	[Fact]
+	public void the_turret_wakes_turns_to_the_player_and_its_bullets_hurt()
+	{
+		string[] s = shows(run(to_fight + "show\nstick 1 0 30\nframes 130\nshow\n"));
+		Assert.Contains("turret: idle", s[0]);
+		Assert.Contains("turret: active", s[1]);
+		Assert.Contains("lives 2/3", s[1]);
+	}
+
+	[Fact]
+	public void hits_take_lives_down_to_0_and_death_respawns_at_the_rooms_respawn_door_with_full_lives()
+	{
+		string o = run(to_fight + "stick -0.707 0.707 45\nshow\nframes 150\nshow\ntap btn_inventory\nframes 130\nshow\n");
+		string[] s = shows(o);
+		Assert.Contains("lives 2/3", s[0]);
+		Assert.Contains("lives 0/3", s[1]);
+		Assert.Contains("fight: dead", s[1]);
+		Assert.Contains("anim Die", s[1]);
+		// The hud heard of the death: its buttons are gone.
+		Assert.Contains("no btn_inventory on screen", o);
+		Assert.Contains("lives 3/3", s[2]);
+		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[2]);
+		Assert.Contains("door_respawn \"enter\"", o);
+	}
+
+	[Fact]
+	public void a_fall_zone_kills_and_the_player_respawns()
+	{
+		string o = run(to_fight + "stick -1 0 120\nshow\nframes 240\nshow\n");
+		string[] s = shows(o);
+		Assert.Contains("fight: fall", s[0]);
+		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[1]);
+	}
+
+	[Fact]
+	public void a_long_drop_kills_in_the_air_and_the_player_respawns_with_full_lives()
+	{
+		string[] s = shows(run(to_fight + "stick 0 1 150\nframes 10\nshow\nframes 170\nshow\n"));
+		Assert.Contains("fight: falling", s[0]);
+		Assert.Contains("lives 0/3", s[0]);
+		Assert.Contains("lives 3/3", s[1]);
+		Assert.Contains("fight: play at (-3.5, 0.0, 4.0)", s[1]);
+	}
+
+	[Fact]
+	public void a_slow_zone_halves_the_pace()
+	{
+		string[] s = shows(run(to_fight + "stick -1 0 30\nshow\nstick -1 0 30\nshow\n"));
+		Assert.Contains("fight: play at (-1.8, 0.0, -3.5), anim Idle, slow", s[0]);
+		Assert.Contains("fight: play at (-2.8, 0.0, -3.5), anim Idle, slow", s[1]);
+	}
+
+	[Fact]
+	public void a_camera_zone_takes_the_camera_and_ice_keeps_the_player_sliding()
+	{
+		string[] s = shows(run(to_fight + "show\nstick 0 1 20\nshow\nstick 0 1 50\nshow\nframes 60\nshow\n"));
+		Assert.Contains("camera setup 0", s[0]);
+		Assert.Contains("camera zone_camera", s[1]);
+		Assert.Contains("fight: play at (0.0, 0.0, 1.3), anim Idle, ice, camera setup 0", s[2]);
+		Assert.Contains("fight: play at (0.0, 0.0, 2.5), anim Idle, ice", s[3]);
+	}
+}
