@@ -74,39 +74,28 @@ public class fight_tests : game_run
 	}
 
 	[Fact]
-	public void a_fall_zone_kills_and_the_player_respawns()
+	public void walking_west_a_slow_zone_halves_the_pace_then_a_fall_zone_kills_and_the_player_respawns()
 	{
-		string o = run(to_fight + "stick -1 0 120\nshow\nframes 240\nshow\n");
-		string[] s = shows(o);
-		Assert.Contains("fight: fall", s[0]);
-		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[1]);
-	}
-
-	[Fact]
-	public void a_long_drop_kills_in_the_air_and_the_player_respawns_with_full_lives()
-	{
-		string[] s = shows(run(to_fight + "stick 0 1 150\nframes 10\nshow\nframes 170\nshow\n"));
-		Assert.Contains("fight: falling", s[0]);
-		Assert.Contains("lives 0/3", s[0]);
-		Assert.Contains("lives 3/3", s[1]);
-		Assert.Contains("fight: play at (-3.5, 0.0, 4.0)", s[1]);
-	}
-
-	[Fact]
-	public void a_slow_zone_halves_the_pace()
-	{
-		string[] s = shows(run(to_fight + "stick -1 0 30\nshow\nstick -1 0 30\nshow\n"));
+		string[] s = shows(run(to_fight + "stick -1 0 30\nshow\nstick -1 0 30\nshow\nstick -1 0 50\nshow\nframes 240\nshow\n"));
 		Assert.Contains("fight: play at (-1.8, 0.0, -3.5), anim Idle, slow", s[0]);
 		Assert.Contains("fight: play at (-2.8, 0.0, -3.5), anim Idle, slow", s[1]);
+		Assert.Contains("fight: fall", s[2]);
+		Assert.Contains("anim Die", s[2]);
+		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[3]);
 	}
 
 	[Fact]
-	public void a_camera_zone_takes_the_camera_and_ice_keeps_the_player_sliding()
+	public void walking_north_a_camera_zone_takes_the_camera_ice_keeps_the_player_sliding_and_the_edge_is_a_deadly_drop()
 	{
-		string[] s = shows(run(to_fight + "show\nstick 0 1 20\nshow\nstick 0 1 50\nshow\nframes 60\nshow\n"));
+		string[] s = shows(run(to_fight + "show\nstick 0 1 20\nshow\nstick 0 1 50\nshow\nframes 60\nshow\nstick 0 1 50\nframes 30\nshow\nframes 150\nshow\n"));
 		Assert.Contains("camera setup 0", s[0]);
 		Assert.Contains("camera zone_camera", s[1]);
 		Assert.Contains("fight: play at (0.0, 0.0, 1.3), anim Idle, ice, camera setup 0", s[2]);
 		Assert.Contains("fight: play at (0.0, 0.0, 2.5), anim Idle, ice", s[3]);
+		// Dropping past player_diefade_fall_meters kills in the air.
+		Assert.Contains("fight: falling", s[4]);
+		Assert.Contains("lives 0/3", s[4]);
+		Assert.Contains("lives 3/3", s[5]);
+		Assert.Contains("fight: play at (-3.5, 0.0, 4.0)", s[5]);
 	}
 }
