@@ -2,7 +2,10 @@
 // The player walks in from door_back to (0,0,-3.5), facing north: the sword lies at the feet; a
 // lever to the south-west and a brush to the south-east; west a Slow zone, then a Fall zone; north-west
 // a Hit zone; north a Camera zone, an Ice zone and the room's north edge (a long drop); north-east an
-// enemy; east a turret. A death here respawns at door_respawn on the west wall.
+// enemy; east a turret. A death here respawns at door_respawn on the west wall. In the north-west
+// corner stair_pit (the action button climbs it) and on the west wall door_pit lead to room_pit,
+// which has no respawn door: a death there, off its edges, respawns at the door or stair it was
+// entered by.
 using UnityEngine;
 
 public static partial class scenes
@@ -33,14 +36,19 @@ public static partial class scenes
 
         fight_zone("zone_slow", r, ZoneType.Slow, new Vector3(-3, 0, -3.5f), new Vector3(2, 1, 2));
         fight_zone("zone_fall", r, ZoneType.Fall, new Vector3(-5.2f, 0, -3.5f), new Vector3(1.2f, 1, 2));
-        fight_zone("zone_hit", r, ZoneType.Hit, new Vector3(-2.5f, 0, -1), new Vector3(1.2f, 1, 1.2f));
+        fight_zone("zone_hit", r, ZoneType.Hit, new Vector3(-3.5f, 0, 1), new Vector3(1.2f, 1, 1.2f));
         zone cam = fight_zone("zone_camera", r, ZoneType.Camera, new Vector3(0, 0, -1), new Vector3(3, 1, 2));
         cam.camera_settings.offset_distance = 2;
         cam.camera_settings.offset_height = 12;
         fight_zone("zone_ice", r, ZoneType.Ice, new Vector3(0, 0, 2), new Vector3(3, 1, 2)).weight = 0.9f;
-        // the minimap's box lies under the floor, out of the way of bullets (a box around the room
+        room pit = make_room("room_pit", io.transform, 30);
+        fight_stair(r, new Vector3(-3, 0, 5.5f), 180);
+        fight_stair(pit, new Vector3(30, 0, -5.5f), 0);
+        make_door("door_pit", r.transform, new Vector3(-5.5f, 0, -1), 90);
+        make_door("door_pit", pit.transform, new Vector3(30, 0, 5.5f), 180);
+        // the minimap's box lies under the floor, out of the way of bullets (a box around the rooms
         // would stop them where they start)
-        map(io, new Vector3(0, -0.5f, 0), new Vector3(20, 1, 20));
+        map(io, new Vector3(15, -0.5f, 0), new Vector3(50, 1, 20));
         return prefab(io);
     }
 
@@ -52,6 +60,19 @@ public static partial class scenes
         T o = add<T>(g);
         o.prefab_idx = bank(ref bank_of, look);
         return o;
+    }
+
+    // One of the stairs named stair_pit, with the trigger in front of its foot.
+    static void fight_stair(room r, Vector3 position, float yaw)
+    {
+        GameObject g = go("stair_pit", r.transform);
+        g.transform.position = position;
+        g.transform.rotation = Quaternion.Euler(0, yaw, 0);
+        add<stair>(g);
+        BoxCollider b = g.AddComponent<BoxCollider>();
+        b.isTrigger = true;
+        b.center = new Vector3(0, 1, 0.5f);
+        b.size = new Vector3(2, 2, 1);
     }
 
     // A zone with no prefab: its own trigger, half a metre high so bullets fly over it.

@@ -60,7 +60,7 @@ public class fight_tests : game_run
 	[Fact]
 	public void hits_take_lives_down_to_0_and_death_respawns_at_the_rooms_respawn_door_with_full_lives()
 	{
-		string o = run(to_fight + "stick -0.707 0.707 45\nshow\nframes 150\nshow\ntap btn_inventory\nframes 130\nshow\n");
+		string o = run(to_fight + "stick -0.61 0.79 70\nshow\nframes 150\nshow\ntap btn_inventory\nframes 130\nshow\n");
 		string[] s = shows(o);
 		Assert.Contains("lives 2/3", s[0]);
 		Assert.Contains("lives 0/3", s[1]);
@@ -71,6 +71,29 @@ public class fight_tests : game_run
 		Assert.Contains("lives 3/3", s[2]);
 		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[2]);
 		Assert.Contains("door_respawn \"enter\"", o);
+	}
+
+	[Fact]
+	public void in_a_room_without_a_respawn_door_death_respawns_at_the_last_door()
+	{
+		string o = run(to_fight + "stick -0.9 0.43 110\nframes 150\nshow\nstick -1 0 100\nframes 180\nshow\n");
+		string[] s = shows(o);
+		Assert.Contains("room room_pit", s[0]);
+		Assert.Contains("fight: play at (30.0, 0.0, 3.5)", s[0]);
+		Assert.Equal(2, count(o, "room_pit>>door_pit \"enter\""));
+		Assert.Contains("lives 3/3", s[1]);
+		Assert.Contains("fight: play at (30.0, 0.0, 3.5)", s[1]);
+	}
+
+	[Fact]
+	public void without_a_respawn_door_or_a_last_door_death_respawns_at_the_last_stair()
+	{
+		string o = run(to_fight + "stick -0.34 0.94 130\nhold Fire1 1\nframes 150\nshow\nstick -1 0 100\nframes 180\nshow\n");
+		string[] s = shows(o);
+		Assert.Contains("fight: play at (30.0, 0.0, -4.5)", s[0]);
+		Assert.Equal(2, count(o, "room_pit>>stair_pit \"enter\""));
+		Assert.Contains("lives 3/3", s[1]);
+		Assert.Contains("fight: play at (30.0, 0.0, -4.5)", s[1]);
 	}
 
 	[Fact]
