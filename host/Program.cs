@@ -60,7 +60,7 @@ public static class Program
                     frames(int.Parse(c[1]));
                     return;
                 case "tap":
-                    tap(c[1], c.Length > 2 ? int.Parse(c[2]) : 1, o);
+                    tap(c[1], o);
                     return;
                 case "key":
                     KeyCode k = Enum.Parse<KeyCode>(c[1], true);
@@ -91,14 +91,14 @@ public static class Program
         catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
         {
         }
-        o.WriteLine("? commands: frames N | tap NAME [N] | key K | hold Fire1|Fire2|Fire3 N | stick X Y N | card N found|lost | show");
+        o.WriteLine("? commands: frames N | tap NAME | key K | hold Fire1|Fire2|Fire3 N | stick X Y N | card N found|lost | show");
     }
 
-    // The mouse goes down at the centre of the nth (from 1) active UI object of that name for one
-    // frame and up the next, as a finger's tap.
-    static void tap(string name, int n, TextWriter o)
+    // The mouse goes down at the centre of the first active UI object of that name for one frame
+    // and up the next, as a finger's tap.
+    static void tap(string name, TextWriter o)
     {
-        GameObject g = Engine.all_objects.Where(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform).Skip(n - 1).FirstOrDefault();
+        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform);
         if (g == null)
         {
             o.WriteLine("no " + name + " on screen");
