@@ -185,6 +185,7 @@ public static class Program
         zone cz = pl.get_camera_zone();
         o.WriteLine("fight: " + (player_state)pl.get_state() + " at " + xyz(pl.transform.position)
             + ", anim " + (anims.FirstOrDefault(a => Animator.StringToHash("Base Layer." + a) == anim) ?? "other")
+            + (pl.attached_shield != null && pl.attached_shield.gameObject.activeSelf ? ", shield out" : "")
             + ((bool)field(pl, "slow_terrain") ? ", slow" : "") + ((bool)field(pl, "ice_terrain") ? ", ice" : "")
             + ", camera " + (cz != null ? cz.name : "setup " + ex.get_camera().current_setup)
             + ", bullets " + r.GetComponentsInChildren<bullet>().Length);
