@@ -36,16 +36,18 @@ public class fight_tests : game_run
 	[Fact]
 	public void the_enemy_attacks_dies_to_the_sword_respawns_and_dying_again_releases_its_coin_and_key()
 	{
-		string o = run(to_fight + "stick 0.49 0.87 86\nframes 30\nshow\nhold Fire1 1\nframes 40\nshow\n"
+		string o = run(to_fight + "show\nstick 0.49 0.87 86\nshow\nframes 30\nshow\nhold Fire1 1\nframes 40\nshow\n"
 			+ "stick -0.49 -0.87 30\nframes 150\nshow\nstick 0.49 0.87 20\nframes 30\nhold Fire1 1\nframes 80\nshow\n");
 		string[] s = shows(o);
-		Assert.Contains("lives 2/3", s[0]);
-		Assert.Contains("enemy: killed", s[1]);
-		Assert.Contains("enemy: idle, life 1", s[2]);
-		Assert.DoesNotContain("extra_1", s[2]);
-		Assert.Contains("enemy: gone", s[3]);
-		Assert.Contains("coins 11", s[3]);
-		Assert.Contains("extra_1", s[3]);
+		Assert.Contains("enemy: idle, life 1 at (3.5, 0.0, 3.0)", s[0]);
+		Assert.Contains("enemy: walk", s[1]);
+		Assert.Contains("lives 2/3", s[2]);
+		Assert.Contains("enemy: killed", s[3]);
+		Assert.Contains("enemy: idle, life 1", s[4]);
+		Assert.DoesNotContain("extra_1", s[4]);
+		Assert.Contains("enemy: gone", s[5]);
+		Assert.Contains("coins 11", s[5]);
+		Assert.Contains("extra_1", s[5]);
 	}
 
 	[Fact]
