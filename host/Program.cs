@@ -98,7 +98,7 @@ public static class Program
     // and up the next, as a finger's tap.
     static void tap(string name, TextWriter o)
     {
-        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform);
+        GameObject g = Engine.all_objects.FirstOrDefault(x => x.name == name && x.activeInHierarchy && x.transform is RectTransform) ?? unnamed(name);
         if (g == null)
         {
             o.WriteLine("no " + name + " on screen");
@@ -116,6 +116,23 @@ public static class Program
         frames(1);
         Input.set_mouse(p, false);
         frames(1);
+    }
+
+    // The buttons the game makes without a name of their own: an inventory slot by its item's name
+    // (itm_shield), a button by the text on it (JUMP_C), a row's button by the row's text and the
+    // button's name (room_1/btn, Clt_1/btn_add).
+    static GameObject unnamed(string name)
+    {
+        GameObject game = GameObject.Find("game");
+        item it = game == null ? null : Array.Find(game.GetComponent<game>()._game._game_parameters.items, x => x.name == name);
+        if (it != null)
+            return Engine.all_objects.FirstOrDefault(x => x.activeInHierarchy && x.transform.parent != null && x.transform.parent.GetComponent<hud_item>() != null
+                && x.GetComponent<canvas_button>() != null && x.GetComponent<canvas_button>().data == (int)it.type);
+        string[] p = name.Split('/');
+        GameObject label = Engine.all_objects.FirstOrDefault(x => x.activeInHierarchy && x.GetComponent<Text>() != null && x.GetComponent<Text>().text == p[0]);
+        if (label == null || label.transform.parent == null) return null;
+        Transform b = p.Length > 1 ? label.transform.parent.FindChild(p[1]) : label.transform.parent;
+        return b != null && b.gameObject.activeInHierarchy && b.GetComponent<canvas_button>() != null ? b.gameObject : null;
     }
 
     // The AR camera finds or loses card n: image target n of the card scanning screen.
@@ -163,9 +180,60 @@ public static class Program
         o.WriteLine("player: lives " + p.lives + "/" + p.lives_max + ", coins " + p.collectibles_count[(int)ItemType.Coins]
             + (r != null ? ", keys " + g.get_dungeon_keys() : "") + ", item " + (ItemType)p.current_item
             + (r != null ? ", room " + r.name : ""));
+        if (g.state_ar.gameObject.activeInHierarchy)
+        {
+            // the card screen: the camera's focus, the characters on the cards, the prizes shown
+            bracelet b = g.state_ar.GetComponent<bracelet>();
+            o.WriteLine("focus: " + Vuforia.CameraDevice.Instance.focus_mode);
+            for (int i = 0; i < b.image_targets.Length; i++)
+                foreach (actor a in b.image_targets[i].GetComponentsInChildren<actor>())
+                    o.WriteLine("  card " + i + ": " + a.name + " plays " + a.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip.name
+                        + (a.GetComponent<ar_jack>().attached_sword != null ? ", sword in hand" : ""));
+            int clashes = Engine.all_objects.Count(x => x.name == g.ptc_sparkles.name + "(Clone)");
+            if (clashes > 0) o.WriteLine("  sword clashes: " + clashes);
+            foreach (prize_hud ph in b.prizes.GetComponentsInChildren<prize_hud>())
+                o.WriteLine("  prize: " + ph.name + ((bool)field(ph, "given") ? ", already given" : ""));
+        }
+        if (r != null)
+        {
+            Vector3 pp = gd._explorer.get_player().transform.position;
+            o.WriteLine("position: " + string.Join(" ", new[] { pp.x, pp.y, pp.z }.Select(v => (Math.Round(v, 1) + 0).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)))
+                + ", camera setup " + gd._explorer._camera.current_setup + ", floor " + r.floor + ", island " + gd.get_string(gd._explorer.get_island().title));
+            Image[] hearts = g._hud.lifebar.GetComponentsInChildren<Image>().Where(i => i.name.StartsWith("h")).ToArray();
+            o.WriteLine("lifebar: " + hearts.Count(i => i.color.r > 0) + " of " + hearts.Length + " hearts full");
+        }
         o.WriteLine("key flags: " + string.Join(" ", Enumerable.Range(1, (int)_keys.max - 1)
             .Where(k => Enum.IsDefined(typeof(_keys), k) && gd.key_is_on(k)).Select(k => ((_keys)k).ToString())));
+        if (r != null) show_hud(g, o);
         if (r != null) fight(o, gd._explorer, r);
+    }
+
+    // Exploring: the inventory's slots, the map's rooms and door markers, the tutorial hints and the
+    // hints over objects, and the debug panels shown.
+    static void show_hud(game g, TextWriter o)
+    {
+        hud h = g._hud;
+        explorer ex = game_data.Instance()._explorer;
+        item[] items = g._game._game_parameters.items;
+        Func<Transform, string> slots = col => string.Join(" ", col.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.GetComponent<hud_item>() != null).Select(t =>
+        {
+            hud_item hi = t.GetComponent<hud_item>();
+            item it = Array.Find(items, x => (int)x.type == hi.image.GetComponent<canvas_button>().data);
+            return (it != null ? it.name : "?") + (hi.check.gameObject.activeSelf ? "*" : "") + (hi.info.gameObject.activeSelf ? " x" + hi.value.text : "");
+        }));
+        if (h.inventory.gameObject.activeInHierarchy)
+            o.WriteLine("inventory: weapons " + slots(h.inventory_weapons) + "; items " + slots(h.inventory_items) + "; collectibles "
+                + string.Join(" ", h.inventory_collectibles.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => "x" + t.GetComponent<hud_collectible>().value.text)));
+        if (h.inventory_map.gameObject.activeInHierarchy)
+            o.WriteLine("map: " + string.Join(", ", h.mesh_map.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t =>
+                t.name.Substring(t.name.IndexOf(' ') + 1) + " " + (t.GetComponent<MeshRenderer>().materials.Length > 0 && t.GetComponent<MeshRenderer>().materials[0] != null ? t.GetComponent<MeshRenderer>().materials[0].name : "-")))
+                + "; doors " + string.Join(" ", ex.get_hud_map_overlays().Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.GetComponent<map_element>())
+                    .Select(m => (m.idx == 1 ? "done" : m.idx == 2 ? "undone" : "point") + (m.hide ? "" : "(here)"))));
+        if (h.tutorial.gameObject.activeInHierarchy)
+            o.WriteLine("tutorial: " + string.Join(" ", h.tutorial.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+        o.WriteLine("hints: " + string.Join(", ", ex.get_hud_hint().Cast<Transform>().Where(t => t.gameObject.activeInHierarchy && t.GetComponent<hint>() != null).Select(t =>
+            t.GetComponent<hint>().hint_txt.text + " over " + t.GetComponent<link_to_node>().get_attached_node().parent.name)));
+        if (h.dbg_keys.gameObject.activeSelf) o.WriteLine("debug: " + string.Join(" ", new[] { h.dbg_keys, h.dbg_collectibles, h.dbg_jumps, h.dbg_save }.Where(t => t.gameObject.activeSelf).Select(t => t.name)));
     }
 
     static string xyz(Vector3 p)
@@ -174,7 +242,7 @@ public static class Program
         return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", r(p.x), r(p.y), r(p.z));
     }
 
-    // The fight: the player's state, place, animation, terrain and camera; the room's enemies,
+    // The fight: the player's state, animation, shield, terrain and camera zone; the room's enemies,
     // turrets, levers and brushes with their states; the bullets in flight.
     static void fight(TextWriter o, explorer ex, room r)
     {
@@ -183,11 +251,10 @@ public static class Program
         int anim = man != null ? man.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).fullPathHash : 0;
         string[] anims = { "Idle", "Shield", "Sword1", "Sword2", "Die", "Falling", "Collect", "Push", "Bow", "Shovel", "Launch" };
         zone cz = pl.get_camera_zone();
-        o.WriteLine("fight: " + (player_state)pl.get_state() + " at " + xyz(pl.transform.position)
-            + ", anim " + (anims.FirstOrDefault(a => Animator.StringToHash("Base Layer." + a) == anim) ?? "other")
+        o.WriteLine("fight: " + (player_state)pl.get_state() + ", anim " + (anims.FirstOrDefault(a => Animator.StringToHash("Base Layer." + a) == anim) ?? "other")
             + (pl.attached_shield != null && pl.attached_shield.gameObject.activeSelf ? ", shield out" : "")
             + ((bool)field(pl, "slow_terrain") ? ", slow" : "") + ((bool)field(pl, "ice_terrain") ? ", ice" : "")
-            + ", camera " + (cz != null ? cz.name : "setup " + ex.get_camera().current_setup)
+            + (cz != null ? ", camera " + cz.name : "")
             + ", bullets " + r.GetComponentsInChildren<bullet>().Length);
         foreach (super_class s in r.get_objects())
         {

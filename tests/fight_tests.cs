@@ -60,6 +60,18 @@ public class fight_tests : game_run
 	}
 
 	[Fact]
+	public void the_shield_held_up_sends_the_turrets_bullets_back()
+	{
+		string o = run(to_fight + "tap btn_inventory\nframes 30\ntap itm_shield\nframes 30\nstick 1 0 30\nhold Fire2 190\nshow\nframes 100\nshow\n");
+		string[] s = shows(o);
+		Assert.Contains("reverted", o);
+		Assert.Contains("lives 3/3, coins 10, keys 0, item Itm_Shield", s[0]);
+		Assert.Contains("anim Shield, shield out", s[0]);
+		// Let down, the shield no longer stops them.
+		Assert.Contains("lives 2/3", s[1]);
+	}
+
+	[Fact]
 	public void hits_take_lives_down_to_0_and_death_respawns_at_the_rooms_respawn_door_with_full_lives()
 	{
 		string o = run(to_fight + "stick -0.61 0.79 70\nshow\nframes 150\nshow\ntap btn_inventory\nframes 130\nshow\n");
@@ -71,7 +83,7 @@ public class fight_tests : game_run
 		// The hud heard of the death: its buttons are gone.
 		Assert.Contains("no btn_inventory on screen", o);
 		Assert.Contains("lives 3/3", s[2]);
-		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[2]);
+		Assert.Contains("position: -3.5 0.0 4.0", s[2]);
 		Assert.Contains("door_respawn \"enter\"", o);
 	}
 
@@ -81,10 +93,12 @@ public class fight_tests : game_run
 		string o = run(to_fight + "stick -0.9 0.43 110\nframes 150\nshow\nstick -1 0 100\nframes 180\nshow\n");
 		string[] s = shows(o);
 		Assert.Contains("room room_pit", s[0]);
-		Assert.Contains("fight: play at (30.0, 0.0, 3.5)", s[0]);
+		Assert.Contains("position: 30.0 0.0 3.5", s[0]);
+		Assert.Contains("fight: play", s[0]);
 		Assert.Equal(2, count(o, "room_pit>>door_pit \"enter\""));
 		Assert.Contains("lives 3/3", s[1]);
-		Assert.Contains("fight: play at (30.0, 0.0, 3.5)", s[1]);
+		Assert.Contains("position: 30.0 0.0 3.5", s[1]);
+		Assert.Contains("fight: play", s[1]);
 	}
 
 	[Fact]
@@ -92,35 +106,42 @@ public class fight_tests : game_run
 	{
 		string o = run(to_fight + "stick -0.34 0.94 130\nhold Fire1 1\nframes 150\nshow\nstick -1 0 100\nframes 180\nshow\n");
 		string[] s = shows(o);
-		Assert.Contains("fight: play at (30.0, 0.0, -4.5)", s[0]);
+		Assert.Contains("position: 30.0 0.0 -4.5", s[0]);
+		Assert.Contains("fight: play", s[0]);
 		Assert.Equal(2, count(o, "room_pit>>stair_pit \"enter\""));
 		Assert.Contains("lives 3/3", s[1]);
-		Assert.Contains("fight: play at (30.0, 0.0, -4.5)", s[1]);
+		Assert.Contains("position: 30.0 0.0 -4.5", s[1]);
+		Assert.Contains("fight: play", s[1]);
 	}
 
 	[Fact]
 	public void walking_west_a_slow_zone_halves_the_pace_then_a_fall_zone_kills_and_the_player_respawns()
 	{
 		string[] s = shows(run(to_fight + "stick -1 0 30\nshow\nstick -1 0 30\nshow\nstick -1 0 50\nshow\nframes 240\nshow\n"));
-		Assert.Contains("fight: play at (-1.8, 0.0, -3.5), anim Idle, slow", s[0]);
-		Assert.Contains("fight: play at (-2.8, 0.0, -3.5), anim Idle, slow", s[1]);
+		Assert.Contains("position: -1.8 0.0 -3.5", s[0]);
+		Assert.Contains("fight: play, anim Idle, slow", s[0]);
+		Assert.Contains("position: -2.8 0.0 -3.5", s[1]);
+		Assert.Contains("fight: play, anim Idle, slow", s[1]);
 		Assert.Contains("fight: fall", s[2]);
 		Assert.Contains("anim Die", s[2]);
-		Assert.Contains(" at (-3.5, 0.0, 4.0)", s[3]);
+		Assert.Contains("position: -3.5 0.0 4.0", s[3]);
 	}
 
 	[Fact]
 	public void walking_north_a_camera_zone_takes_the_camera_ice_keeps_the_player_sliding_and_the_edge_is_a_deadly_drop()
 	{
 		string[] s = shows(run(to_fight + "show\nstick 0 1 20\nshow\nstick 0 1 50\nshow\nframes 60\nshow\nstick 0 1 50\nframes 30\nshow\nframes 150\nshow\n"));
-		Assert.Contains("camera setup 0", s[0]);
-		Assert.Contains("camera zone_camera", s[1]);
-		Assert.Contains("fight: play at (0.0, 0.0, 1.3), anim Idle, ice, camera setup 0", s[2]);
-		Assert.Contains("fight: play at (0.0, 0.0, 2.5), anim Idle, ice", s[3]);
+		Assert.DoesNotContain("zone_camera", s[0]);
+		Assert.Contains("fight: play, anim Idle, camera zone_camera", s[1]);
+		Assert.Contains("position: 0.0 0.0 1.3", s[2]);
+		Assert.Contains("fight: play, anim Idle, ice, bullets", s[2]);
+		Assert.Contains("position: 0.0 0.0 2.5", s[3]);
+		Assert.Contains("fight: play, anim Idle, ice", s[3]);
 		// Dropping past player_diefade_fall_meters kills in the air.
 		Assert.Contains("fight: falling", s[4]);
 		Assert.Contains("lives 0/3", s[4]);
 		Assert.Contains("lives 3/3", s[5]);
-		Assert.Contains("fight: play at (-3.5, 0.0, 4.0)", s[5]);
+		Assert.Contains("position: -3.5 0.0 4.0", s[5]);
+		Assert.Contains("fight: play", s[5]);
 	}
 }
