@@ -34,6 +34,14 @@ public class fight_tests : game_run
 	}
 
 	[Fact]
+	public void without_the_sword_fire1_swings_nothing()
+	{
+		string s = last_show(run(boot + to_slots + "tap load_0\nframes 120\nhold Fire1 1\nframes 5\nshow\n"));
+		Assert.DoesNotContain("item_sword", s);
+		Assert.Contains("fight: play, anim Idle", s);
+	}
+
+	[Fact]
 	public void the_enemy_attacks_dies_to_the_sword_respawns_and_dying_again_releases_its_coin_and_key()
 	{
 		string o = run(to_fight + "show\nstick 0.49 0.87 86\nshow\nframes 30\nshow\nhold Fire1 1\nframes 40\nshow\n"
