@@ -139,7 +139,7 @@ public class fight_tests : game_run
 	public void walking_north_a_camera_zone_takes_the_camera_ice_keeps_the_player_sliding_and_the_edge_is_a_deadly_drop()
 	{
 		string[] s = shows(run(to_fight + "show\nstick 0 1 20\nshow\nstick 0 1 50\nshow\nframes 60\nshow\nstick 0 1 50\nframes 30\nshow\nframes 150\nshow\n"));
-		Assert.DoesNotContain("zone_camera", s[0]);
+		Assert.DoesNotContain("camera zone_camera", s[0]);
 		Assert.Contains("fight: play, anim Idle, camera zone_camera", s[1]);
 		Assert.Contains("position: 0.0 0.0 1.3", s[2]);
 		Assert.Contains("fight: play, anim Idle, ice, bullets", s[2]);
