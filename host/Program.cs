@@ -238,6 +238,7 @@ public static class Program
             if (objs.Length > 0) o.WriteLine("objects: " + string.Join(", ", objs));
         }
         if (r != null) show_hud(g, o);
+        if (r != null) fight(o, gd._explorer, r);
     }
 
     // Exploring: the inventory's slots, the map's rooms and door markers, the tutorial hints and the
@@ -266,5 +267,35 @@ public static class Program
         o.WriteLine("hints: " + string.Join(", ", ex.get_hud_hint().Cast<Transform>().Where(t => t.gameObject.activeInHierarchy && t.GetComponent<hint>() != null).Select(t =>
             t.GetComponent<hint>().hint_txt.text + " over " + t.GetComponent<link_to_node>().get_attached_node().parent.name)));
         if (h.dbg_keys.gameObject.activeSelf) o.WriteLine("debug: " + string.Join(" ", new[] { h.dbg_keys, h.dbg_collectibles, h.dbg_jumps, h.dbg_save }.Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+    }
+
+    static string xyz(Vector3 p)
+    {
+        Func<float, float> r = v => (float)Math.Round(v, 1) + 0f;
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", r(p.x), r(p.y), r(p.z));
+    }
+
+    // The fight: the player's state, animation, shield, terrain and camera zone; the room's enemies,
+    // turrets, levers and brushes with their states; the bullets in flight.
+    static void fight(TextWriter o, explorer ex, room r)
+    {
+        player pl = ex.get_player();
+        Transform man = pl.transform.FindChild("_man_");
+        int anim = man != null ? man.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).fullPathHash : 0;
+        string[] anims = { "Idle", "Shield", "Sword1", "Sword2", "Die", "Falling", "Collect", "Push", "Bow", "Shovel", "Launch" };
+        zone cz = pl.get_camera_zone();
+        o.WriteLine("fight: " + (player_state)pl.get_state() + ", anim " + (anims.FirstOrDefault(a => Animator.StringToHash("Base Layer." + a) == anim) ?? "other")
+            + (pl.attached_shield != null && pl.attached_shield.gameObject.activeSelf ? ", shield out" : "")
+            + ((bool)field(pl, "slow_terrain") ? ", slow" : "") + ((bool)field(pl, "ice_terrain") ? ", ice" : "")
+            + (cz != null ? ", camera " + cz.name : "")
+            + ", bullets " + r.GetComponentsInChildren<bullet>().Length);
+        foreach (super_class s in r.get_objects())
+        {
+            if (!(s is chasing_enemy || s is dungeon_object || s is lever || s is brush)) continue;
+            string st = s is brush ? "standing" : ((super_class.state)((state_machine)field(s, "_state_machine")).get_state()).ToString();
+            Transform inst = (Transform)field(s, "_instance");
+            if (s is chasing_enemy && inst != null) st += ", life " + field(s, "life") + " at " + xyz(inst.position);
+            o.WriteLine("  " + s.name + ": " + (s.gameObject.activeSelf ? st : "gone"));
+        }
     }
 }
