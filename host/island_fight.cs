@@ -24,15 +24,15 @@ public static partial class scenes
         sword.key = _keys.item_sword;
         sword.transform.position = new Vector3(0, 0, -3.5f);
 
-        lever l = fight_object<lever>("lever", r, new Vector3(-0.9f, 0, -4.2f), ref parms.levers, fight_lever());
+        lever l = place<lever>(r, "lever", new Vector3(-0.9f, 0, -4.2f), 0, bank(ref parms.levers, fight_lever()));
         l.operates_on_key = _keys.extra_2;
-        fight_object<brush>("brush", r, new Vector3(0.9f, 0, -4.2f), ref parms.brushes, fight_brush());
+        place<brush>(r, "brush", new Vector3(0.9f, 0, -4.2f), 0, bank(ref parms.brushes, fight_brush()));
 
-        chasing_enemy e = fight_object<chasing_enemy>("enemy", r, new Vector3(3.5f, 0, 3), ref parms.enemies, fight_enemy());
+        chasing_enemy e = place<chasing_enemy>(r, "enemy", new Vector3(3.5f, 0, 3), 0, bank(ref parms.enemies, fight_enemy()));
         e.lives = 2;
         e.contains = ItemType.CoinA;
         e.activate_key = _keys.extra_1;
-        fight_object<dungeon_object>("turret", r, new Vector3(5, 1, -3.5f), ref parms.objects, fight_turret());
+        place<dungeon_object>(r, "turret", new Vector3(5, 1, -3.5f), 0, bank(ref parms.objects, fight_turret()));
 
         fight_zone("zone_slow", r, ZoneType.Slow, new Vector3(-3, 0, -3.5f), new Vector3(2, 1, 2));
         fight_zone("zone_fall", r, ZoneType.Fall, new Vector3(-5.2f, 0, -3.5f), new Vector3(1.2f, 1, 2));
@@ -42,37 +42,15 @@ public static partial class scenes
         cam.camera_settings.offset_height = 12;
         fight_zone("zone_ice", r, ZoneType.Ice, new Vector3(0, 0, 2), new Vector3(3, 1, 2)).weight = 0.9f;
         room pit = make_room("room_pit", io.transform, 30);
-        fight_stair(r, new Vector3(-3, 0, 5.5f), 180);
-        fight_stair(pit, new Vector3(30, 0, -5.5f), 0);
+        int steps = bank(ref parms.stairs, stair_trigger());
+        make_stair("stair_pit", r.transform, new Vector3(-3, 0, 5.5f), 180, steps);
+        make_stair("stair_pit", pit.transform, new Vector3(30, 0, -5.5f), 0, steps);
         make_door("door_pit", r.transform, new Vector3(-5.5f, 0, -1), 90);
         make_door("door_pit", pit.transform, new Vector3(30, 0, 5.5f), 180);
         // the minimap's box lies under the floor, out of the way of bullets (a box around the rooms
         // would stop them where they start)
         map(io, new Vector3(15, -0.5f, 0), new Vector3(50, 1, 20));
         return prefab(io);
-    }
-
-    // An object of the room whose look comes from a prefab appended to one of the banks.
-    static T fight_object<T>(string name, room r, Vector3 position, ref Transform[] bank_of, Transform look) where T : super_class
-    {
-        GameObject g = go(name, r.transform);
-        g.transform.position = position;
-        T o = add<T>(g);
-        o.prefab_idx = bank(ref bank_of, look);
-        return o;
-    }
-
-    // One of the stairs named stair_pit, with the trigger in front of its foot.
-    static void fight_stair(room r, Vector3 position, float yaw)
-    {
-        GameObject g = go("stair_pit", r.transform);
-        g.transform.position = position;
-        g.transform.rotation = Quaternion.Euler(0, yaw, 0);
-        add<stair>(g);
-        BoxCollider b = g.AddComponent<BoxCollider>();
-        b.isTrigger = true;
-        b.center = new Vector3(0, 1, 0.5f);
-        b.size = new Vector3(2, 2, 1);
     }
 
     // A zone with no prefab: its own trigger, half a metre high so bullets fly over it.

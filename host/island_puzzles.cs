@@ -55,22 +55,22 @@ public static partial class scenes
         // braziers (one goes out after 3 s), a brush
         box(go("kerb", r.transform), new Vector3(-15.5f, 0.25f, -3.5f), new Vector3(1, 0.5f, 3), false);
         box(go("target", r.transform), new Vector3(-19, 1, -3.5f), new Vector3(1, 2, 1), false);
-        zone z = piece<zone>("shovel_zone", r, ref parms.zones, new Vector3(-14.6f, 0, -1.5f), thing("zone_shovel", new Vector3(0, 0.5f, 0), new Vector3(2, 1, 2), true));
+        zone z = place<zone>(r, "shovel_zone", new Vector3(-14.6f, 0, -1.5f), 0, bank(ref parms.zones, thing("zone_shovel", new Vector3(0, 0.5f, 0), new Vector3(2, 1, 2), true)));
         z.type = ZoneType.Shovel;
         z.contains = ItemType.CoinA;
         z.release_key = _keys.room_5;
-        dungeon_object wall = piece<dungeon_object>("wall_bomb", r, ref parms.objects, new Vector3(-15.5f, 0, 0), block_prefab("wall", true));
+        dungeon_object wall = place<dungeon_object>(r, "wall_bomb", new Vector3(-15.5f, 0, 0), 0, bank(ref parms.objects, block_prefab("wall", true)));
         wall.activate_key = _keys.room_3;
-        piece<lever>("lever_bomb", r, ref parms.levers, new Vector3(-14.6f, 0, 0.6f), thing("lever", new Vector3(0, 0.5f, 0), new Vector3(0.4f, 1, 0.4f), false)).operates_on_key = _keys.room_2;
+        place<lever>(r, "lever_bomb", new Vector3(-14.6f, 0, 0.6f), 0, bank(ref parms.levers, thing("lever", new Vector3(0, 0.5f, 0), new Vector3(0.4f, 1, 0.4f), false))).operates_on_key = _keys.room_2;
         Transform brazier_prefab = thing("brazier", new Vector3(0, 0.5f, 0), new Vector3(0.6f, 1, 0.6f), false);
         add<object_info>(brazier_prefab.gameObject);
-        piece<brazier>("brazier_a", r, ref parms.braziers, new Vector3(-14.6f, 0, -5.6f), brazier_prefab).activate_key = _keys.room_9;
-        brazier timed = piece<brazier>("brazier_b", r, ref parms.braziers, new Vector3(-12.8f, 0, -4.9f), brazier_prefab);
+        place<brazier>(r, "brazier_a", new Vector3(-14.6f, 0, -5.6f), 0, bank(ref parms.braziers, brazier_prefab)).activate_key = _keys.room_9;
+        brazier timed = place<brazier>(r, "brazier_b", new Vector3(-12.8f, 0, -4.9f), 0, bank(ref parms.braziers, brazier_prefab));
         timed.activate_key = _keys.room_10;
         timed.time = 3;
         GameObject brush_prefab = go("brush");
         add<brush_info>(brush_prefab).prefab_destroy_efx = prefab(go("brush_cut"));
-        piece<brush>("brush", r, ref parms.brushes, new Vector3(-14.6f, 0, -3.5f), prefab(brush_prefab)).contains = ItemType.CoinA;
+        place<brush>(r, "brush", new Vector3(-14.6f, 0, -3.5f), 0, bank(ref parms.brushes, prefab(brush_prefab))).contains = ItemType.CoinA;
 
         // north: the pot, and the lever of the night key it is thrown at
         Transform pot_prefab = go("pot").transform;
@@ -80,8 +80,8 @@ public static partial class scenes
         cap.height = 0.6f;
         cap.center = new Vector3(0, 0.3f, 0);
         add<carryable_info>(pot_prefab.gameObject).launchable = true;
-        piece<carryable>("pot", r, ref parms.carryables, new Vector3(0, 0, 1), prefab(pot_prefab.gameObject)).contains = ItemType.CoinA;
-        piece<lever>("lever_night", r, ref parms.levers, new Vector3(0, 0, 6), thing("lever_tall", new Vector3(0, 1.5f, 0), new Vector3(0.6f, 3, 0.6f), false)).operates_on_key = _keys.night;
+        place<carryable>(r, "pot", new Vector3(0, 0, 1), 0, bank(ref parms.carryables, prefab(pot_prefab.gameObject))).contains = ItemType.CoinA;
+        place<lever>(r, "lever_night", new Vector3(0, 0, 6), 0, bank(ref parms.levers, thing("lever_tall", new Vector3(0, 1.5f, 0), new Vector3(0.6f, 3, 0.6f), false))).operates_on_key = _keys.night;
 
         // east: the block and the switch of its group it is pushed onto, the player's switch, the key-driven objects
         Transform block_p = thing("block", new Vector3(0, 0.5f, 0), new Vector3(1, 1, 1), false);
@@ -90,20 +90,20 @@ public static partial class scenes
         mi.group = _group.Group_A;
         mi.push_sound = clip("snd_push");
         mi.stop_sound = clip("snd_push_stop");
-        moveable_block mb = piece<moveable_block>("block", r, ref parms.moveables, new Vector3(2.5f, 0, -3.5f), block_p);
+        moveable_block mb = place<moveable_block>(r, "block", new Vector3(2.5f, 0, -3.5f), 0, bank(ref parms.moveables, block_p));
         box(mb.gameObject, new Vector3(0.75f, 0.5f, 0), new Vector3(2.5f, 1, 1), true);
         Transform switch_prefab = thing("switch", new Vector3(0, 0.05f, 0), new Vector3(1, 0.1f, 1), true);
         add<switch_info>(switch_prefab.gameObject);
         Transform switch_a = thing("switch_a", new Vector3(0, 0.05f, 0), new Vector3(1, 0.1f, 1), true);
         add<switch_info>(switch_a.gameObject).group = _group.Group_A;
-        piece<ground_switch>("switch_block", r, ref parms.switches, new Vector3(3.5f, 0, -3.5f), switch_a).operates_on_key = _keys.room_7;
-        piece<ground_switch>("switch_step", r, ref parms.switches, new Vector3(2.5f, 0, -1.5f), switch_prefab).operates_on_key = _keys.room_6;
+        place<ground_switch>(r, "switch_block", new Vector3(3.5f, 0, -3.5f), 0, bank(ref parms.switches, switch_a)).operates_on_key = _keys.room_7;
+        place<ground_switch>(r, "switch_step", new Vector3(2.5f, 0, -1.5f), 0, bank(ref parms.switches, switch_prefab)).operates_on_key = _keys.room_6;
         keyed("gate", r, new Vector3(-18, 0, 3), super_class.ActivationType.Open, _keys.room_2);
         keyed("rock", r, new Vector3(-18, 0, -1.5f), super_class.ActivationType.None).Activation.disappear_on_key = _keys.room_5;
         keyed("pillar", r, new Vector3(5, 0, -1.5f), super_class.ActivationType.Appear, _keys.room_6);
         Transform lamp_p = thing("lamp_post", new Vector3(0, 1, 0), new Vector3(0.4f, 2, 0.4f), false);
         add<object_info>(lamp_p.gameObject).brazier_ignore_for_lighting = true;
-        brazier lamp = piece<brazier>("lamp_post", r, ref parms.braziers, new Vector3(6, 0, -5), lamp_p);
+        brazier lamp = place<brazier>(r, "lamp_post", new Vector3(6, 0, -5), 0, bank(ref parms.braziers, lamp_p));
         lamp.activate_key = _keys.room_8;
         lamp.Activation.behaviour = super_class.ActivationType.Activate;
         lamp.Activation.key_activators = new[] { new super_class.key_behaviour { key = _keys.room_7 } };
@@ -138,20 +138,10 @@ public static partial class scenes
         return t;
     }
 
-    // An object of the room whose look is the prefab appended to the bank.
-    static T piece<T>(string name, room r, ref Transform[] bank_of, Vector3 position, Transform look) where T : super_class
-    {
-        GameObject g = go(name, r.transform);
-        g.transform.position = position;
-        T o = add<T>(g);
-        o.prefab_idx = bank(ref bank_of, look);
-        return o;
-    }
-
     // A standing object driven by its keys (all On).
     static dungeon_object keyed(string name, room r, Vector3 position, super_class.ActivationType behaviour, params _keys[] keys)
     {
-        dungeon_object o = piece<dungeon_object>(name, r, ref parms.objects, position, block_prefab(name, false));
+        dungeon_object o = place<dungeon_object>(r, name, position, 0, bank(ref parms.objects, block_prefab(name, false)));
         o.Activation.behaviour = behaviour;
         o.Activation.key_activators = System.Array.ConvertAll(keys, k => new super_class.key_behaviour { key = k });
         return o;

@@ -75,17 +75,6 @@ public static partial class scenes
         return prefab(io);
     }
 
-    // A thing of a room: a direct child at that place, turned by yaw, built from prefab bank entry idx.
-    static T place<T>(room r, string name, Vector3 position, float yaw, int idx) where T : super_class
-    {
-        GameObject g = go(name, r.transform);
-        g.transform.position = position;
-        g.transform.rotation = Quaternion.Euler(0, yaw, 0);
-        T t = add<T>(g);
-        t.prefab_idx = idx;
-        return t;
-    }
-
     // A pickup lying in the room: a container whose prefab is the item.
     static container pickup(room r, string name, ItemType type, _keys key, int quantity, Vector3 position)
     {

@@ -160,6 +160,17 @@ public static partial class scenes
         return r;
     }
 
+    // A thing of a room: a direct child at that place, turned by yaw, built from prefab bank entry idx.
+    static T place<T>(room r, string name, Vector3 position, float yaw, int idx) where T : super_class
+    {
+        GameObject g = go(name, r.transform);
+        g.transform.position = position;
+        g.transform.rotation = Quaternion.Euler(0, yaw, 0);
+        T t = add<T>(g);
+        t.prefab_idx = idx;
+        return t;
+    }
+
     static door make_door(string name, Transform room, Vector3 position, float yaw)
     {
         GameObject d = go(name, room);
