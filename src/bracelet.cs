@@ -381,12 +381,14 @@ public class bracelet : MonoBehaviour
                                 p.transform.position = new Vector3(0, 0, 0);
                                 RectTransform hpt = p.gameObject.GetComponent<RectTransform>();
                                 hpt.anchoredPosition3D = new Vector3(0, 0, 0);
-                                p.gameObject.GetComponent<prize_hud>().set_given((_gamedata.plr_data.cards_given_mask & cards_active_mask) != 0);
+                                // A pair is marked by its partner's bit (4-7) alone, which no single card
+                                // sets, so the heart of its first card and the pair's coins go apart.
+                                p.gameObject.GetComponent<prize_hud>().set_given((_gamedata.plr_data.cards_given_mask & cards_active_mask & 0xF0) != 0);
 
-                                if ((_gamedata.plr_data.cards_given_mask & cards_active_mask) == 0)
+                                if ((_gamedata.plr_data.cards_given_mask & cards_active_mask & 0xF0) == 0)
                                     _gamedata._game.collectible_collect(26, 50); // super
 
-                                _gamedata.plr_data.cards_given_mask |= cards_active_mask;
+                                _gamedata.plr_data.cards_given_mask |= cards_active_mask & 0xF0;
                                 _gamedata.plr_data.save(_gamedata.get_save_wrapper());
                             }
                             else if (cards_active_mask != 0 && (cards_active_mask & (0x10 | 0x20 | 0x40 | 0x80)) == 0)

@@ -54,6 +54,17 @@ public class ar_tests : game_run
 	}
 
 	[Fact]
+	public void a_card_heart_and_its_pair_coins_are_won_apart_in_either_order()
+	{
+		string o = run(cards + "card 0 found\nframes 40\ncard 4 found\nframes 40\nshow\ncard 0 lost\ncard 4 lost\nframes 10\n"
+			+ "card 1 found\ncard 5 found\nframes 40\ncard 5 lost\nframes 40\nshow\n");
+		Assert.Contains("lives 3/4, coins 60,", nth_show(o, 1));
+		Assert.Contains("  prize: prize_heart(Clone)\n  prize: prize_coins(Clone)\n", nth_show(o, 1));
+		Assert.Contains("lives 3/5, coins 110,", last_show(o));
+		Assert.Contains("  prize: prize_heart(Clone)\n  prize: prize_coins(Clone)\n  prize: prize_coins(Clone)\n  prize: prize_heart(Clone)\n", last_show(o));
+	}
+
+	[Fact]
 	public void other_sets_of_the_first_four_cards_show_the_weapon_prize_only()
 	{
 		string s = last_show(run(cards + "card 0 found\ncard 3 found\nframes 40\nshow\n"));
