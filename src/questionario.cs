@@ -82,10 +82,10 @@ public class questionario : MonoBehaviour {
 	void set_question() {
 		string[] sLetters = new string[7] {"a", "b", "c", "d", "e", "f", "g"};
 
-		// Only seven question letters exist; current_question must stay below 7 or the array index
-		// throws.
-		string key = "str_question_" + sLetters[current_question];
-		question.text = _gamedata.get_string(key);
+		// Only seven question letters exist; past the seventh there is no question, which ends the
+		// questionnaire as a missing text does.
+		string key = (current_question < sLetters.Length) ? "str_question_" + sLetters[current_question] : null;
+		question.text = (key != null) ? _gamedata.get_string(key) : "";
 		// An empty, "----" or "no text" string means no more questions and ends the questionnaire.
 		if (question.text != null && question.text.Length > 0 && !question.text.Equals("----") && !question.text.Equals("no text")) {
 
