@@ -37,8 +37,8 @@ public class keytest : MonoBehaviour {
 		btn_add = this.transform.FindChild("btn_add").gameObject.GetComponent<Image>();
 		btn.gameObject.GetComponent<canvas_button>().receiver = this.transform;
 		btn_add.gameObject.GetComponent<canvas_button>().receiver = this.transform;
-		// The add button stays hidden until associate_item is called.
-		btn_add.gameObject.SetActive(false);
+		// The add button stays hidden until associate_item is called, which may have run already.
+		btn_add.gameObject.SetActive(_item != null);
 		
  		txt.text = operates_on_key.ToString();
 		
