@@ -267,9 +267,8 @@ public class hud : MonoBehaviour {
 		    }
 
             for(int i=0;i<itms.Length;i++) {
-                // This count can differ from the entries the fill loop actually shows: it skips
-                // neither npc collectibles nor entries whose key_is_on is false.
-                if(_gamedata._explorer.get_key(itms[i].key) && _gamedata.plr_data.collectibles_count[(int)itms[i].type] > 0 && itms[i].hud_inventory && itms[i].itm_collectible) {
+                // Counts the entries the fill loop shows, npc collectibles left out as it does.
+                if(_gamedata._explorer.get_key(itms[i].key) && _gamedata.plr_data.collectibles_count[(int)itms[i].type] > 0 && itms[i].hud_inventory && itms[i].itm_collectible && !itms[i].npc_collectible) {
                     nitems++;
                 }
             }
@@ -277,9 +276,6 @@ public class hud : MonoBehaviour {
             for(int i=0;i<itms.Length;i++) {
                 if(itms[i].hud_inventory && itms[i].itm_collectible) {
                     if(_gamedata._explorer.get_key(itms[i].key)) {
-                        // The slot is fetched before the skip checks, so a skipped entry leaves
-                        // the slot free for the next one.
-                        hud_item hi = items[itm].gameObject.GetComponent<hud_item>();
                         if(itms[i].npc_collectible) {
                             continue;
                         }
@@ -289,6 +285,8 @@ public class hud : MonoBehaviour {
                         if(_gamedata.plr_data.collectibles_count[(int)itms[i].type] <= 0) {
                             continue;
                         }
+                        // The slot is fetched after the skip checks: a skipped entry takes none.
+                        hud_item hi = items[itm].gameObject.GetComponent<hud_item>();
                         if(itms[i].icon!=null) {
                             hi.image.gameObject.GetComponent<Image>().sprite = itms[i].icon;
                         }
@@ -374,13 +372,13 @@ public class hud : MonoBehaviour {
             int itm = 0;
             for(int i=0;i<itms.Length;i++) {
                 if(itms[i].hud_inventory) {
-                	hud_item hi = weapons[itm].gameObject.GetComponent<hud_item>();
                     if(itms[i].npc_collectible || itms[i].itm_collectible) {
                         continue;
                     }
                     if(!_gamedata.key_is_on((int)itms[i].key)) {
                         continue;
                     }
+                	hud_item hi = weapons[itm].gameObject.GetComponent<hud_item>();
                     if(itms[i].icon!=null) {
                         hi.image.gameObject.GetComponent<Image>().sprite = itms[i].icon;
                     }
