@@ -226,7 +226,7 @@ public class actor_shop : MonoBehaviour {
 						target_offset = initial_offset;
 					}
 					float final_offset = 0.0f;
-					for( int i = 0; i < items.Length; i++ )
+					for( int i = 0; items != null && i < items.Length; i++ )
 					{
 						final_offset += items[ i ].get_extension();
 					}

@@ -56,6 +56,7 @@ public class shop: MonoBehaviour {
 	Vector2 swipe;
 	Vector2 prev_pos;
 	bool pressed = false;
+	int drag_key = 1;
 	bool swiped = false;
 	Transform canvas;
 	Transform ar_canvas;
@@ -470,8 +471,8 @@ public class shop: MonoBehaviour {
 	
 	/// <summary>
 	/// Lays out one carousel slot per entry of the page list, with model, shadow and "owned" gray
-	/// marker, and fills descriptors by the same index. Page 4 leaves target null, so the counts
-	/// and arrays keep their old contents.
+	/// marker, and fills descriptors by the same index. Page 4 leaves target null: it has no items,
+	/// and the arrays keep their old contents.
 	/// </summary>
 	void set_page_items() {
 		Transform[] target = null;
@@ -499,6 +500,7 @@ public class shop: MonoBehaviour {
 		}
 
 
+		items_count = 0;
 		if(target != null) {
 			for(int i=0; i<target.Length; i++) {
 				Transform item = null;
@@ -749,7 +751,8 @@ public class shop: MonoBehaviour {
 		int key = 1;
 		
 		// key 1 means a drag rotates the preview man, key 2 means a drag scrolls the carousel, and
-		// key 0 means a gray marker was clicked and the drag is cancelled.
+		// key 0 means a gray marker was clicked and the drag is cancelled. drag_key keeps the key
+		// of the press for the whole drag, wherever the pointer goes.
 		if(collider.Raycast(ray, out hit, 10)) {
 			point = hit.point;
 			key = 2;
@@ -773,6 +776,7 @@ public class shop: MonoBehaviour {
 				}
 				
 				pressed = true;
+				drag_key = key;
 				prev_pos = pos2;
 				
 				swipe = new Vector2(0,0);
@@ -812,7 +816,7 @@ public class shop: MonoBehaviour {
 				swipe.y += prev_pos.y - pos2.y;
 				prev_pos = pos2;
 				
-				switch(key) {
+				switch(drag_key) {
 					case 1:
 						target_angle = point.x - drag_start.x + drag_angle_start;
 						man_angle = target_angle*360;	
@@ -851,11 +855,13 @@ public class shop: MonoBehaviour {
 			if(pressed) {
 				if(!swiped) {
 
-					switch(key) {
+					switch(drag_key) {
 						case 1:
 						break;
 														
 						case 2:
+							// Page 4 has no items to snap to.
+							if(items_count <= 0) break;
 
 							int previous_index = index[current_page];
 

@@ -203,8 +203,7 @@ public class shop_item : MonoBehaviour
 			discount.transform.FindChild( "txt" ).gameObject.GetComponent<Text>().text = descriptor.discount_amount;
 			discount.transform.FindChild( "timer" ).transform.FindChild( "txt" ).gameObject.GetComponent<Text>().text = "00:00:00";
 
-			// Shown here but hidden again in the first Update, so the discount badge appears for
-			// at most one frame.
+			// Shown here for as long as the descriptor stays discounted; Update hides it after that.
 			if( !discount.gameObject.activeSelf )
 				discount.gameObject.SetActive( true );
 		}
@@ -564,7 +563,7 @@ public class shop_item : MonoBehaviour
 			}
 		}
 
-		if( discount.gameObject.activeSelf )
+		if( discount.gameObject.activeSelf && !descriptor.discounted )
 			discount.gameObject.SetActive( false );
 		//Update item extension
 		Vector2 _tmpSize = _rtt.sizeDelta; 

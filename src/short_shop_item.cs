@@ -51,9 +51,8 @@ public class short_shop_item : MonoBehaviour
 
 	public float get_extension()
 	{
-		// Reports base size plus up to twice the size, while Update grows the height toward
-		// item_large_size.
-		return item_size + extend_time * item_size * 2;
+		// The height Update gives the row: from the base size up to item_large_size.
+		return item_size + extend_time * ( item_large_size - item_size );
 	}
 
 	public void init()
@@ -154,6 +153,8 @@ public class short_shop_item : MonoBehaviour
 				
 				if( extend_time >= 1 )
 				{
+					// Kept at 1: the height stops at item_large_size, and a refold drops below 1 at once.
+					extend_time = 1;
 					buttons.gameObject.SetActive( true );
 				}
 			}
