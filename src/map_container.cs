@@ -121,25 +121,25 @@ public class map_container : MonoBehaviour {
 				local_new_point2.y=0;
 				local_new_point2 = Vector3.Scale(rescale,local_new_point2);
 				
-				// The angle is in radians but 15 and 90 are subtracted or added as if in degrees,
-				// so the offsets do not run exactly along or across the edge.
-				float   cur_angle = Mathf.Atan2(local_new_point2.z-local_new_point.z,local_new_point2.x-local_new_point.x)-15;
+				// The edge's angle in degrees, as the offsets of 15 and 90 are, turned to radians
+				// where the sine and cosine take it.
+				float   cur_angle = Mathf.Atan2(local_new_point2.z-local_new_point.z,local_new_point2.x-local_new_point.x)*Mathf.Rad2Deg-15;
 				// The strip width is a hundredth of the box's largest side scaled back, scaled
 				// once more by the length of the rescale vector.
 				float l = m*rescale.magnitude/100;
-				local_new_point.x-=Mathf.Cos(cur_angle-15)*(l);
-				local_new_point.z-=Mathf.Sin(cur_angle-15)*(l);
-				local_new_point2.x-=Mathf.Cos(cur_angle+15)*(l);
-				local_new_point2.z-=Mathf.Sin(cur_angle+15)*(l);
+				local_new_point.x-=Mathf.Cos((cur_angle-15)*Mathf.Deg2Rad)*(l);
+				local_new_point.z-=Mathf.Sin((cur_angle-15)*Mathf.Deg2Rad)*(l);
+				local_new_point2.x-=Mathf.Cos((cur_angle+15)*Mathf.Deg2Rad)*(l);
+				local_new_point2.z-=Mathf.Sin((cur_angle+15)*Mathf.Deg2Rad)*(l);
 				
 				
 				new_point_r = local_new_point2;
-				new_point_r.x+=Mathf.Cos(cur_angle+90)*(l);
-				new_point_r.z+=Mathf.Sin(cur_angle+90)*(l);
+				new_point_r.x+=Mathf.Cos((cur_angle+90)*Mathf.Deg2Rad)*(l);
+				new_point_r.z+=Mathf.Sin((cur_angle+90)*Mathf.Deg2Rad)*(l);
 				
 				new_point_l = local_new_point;
-				new_point_l.x+=Mathf.Cos(cur_angle-90)*(l);
-				new_point_l.z+=Mathf.Sin(cur_angle-90)*(l);
+				new_point_l.x+=Mathf.Cos((cur_angle-90)*Mathf.Deg2Rad)*(l);
+				new_point_l.z+=Mathf.Sin((cur_angle-90)*Mathf.Deg2Rad)*(l);
 				
 				int tv;
 					
