@@ -86,7 +86,7 @@ public class canvas_button : MonoBehaviour {
 				if (!selected)
 				{
 					
-					if (signal_button_over)
+					if (signal_button_over && input_class != null)
 					{
 						bool inside = false;
 						Vector2 localMousePosition = input_class.get_click_pos();
