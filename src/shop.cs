@@ -878,8 +878,7 @@ public class shop: MonoBehaviour {
 							
 
 
-							// Keeps the index within the page's items; with items_count 0 the
-							// upper bound is -1.
+							// Keeps the index within the page's items.
 							index[current_page] = Mathf.Clamp(index[current_page], 0, items_count - 1);
 							
 							if(index[current_page] != previous_index) {
