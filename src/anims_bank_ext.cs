@@ -68,8 +68,8 @@ public class anims_bank_ext : MonoBehaviour {
 		
 		animation = gameObject.GetComponent<Animation>();
 		
-		audio_source = null;
-		if(gameObject.GetComponent<AudioSource>()==null){
+		audio_source = gameObject.GetComponent<AudioSource>();
+		if(audio_source==null){
 			audio_source = gameObject.AddComponent<AudioSource>();
 		}
 		
@@ -204,27 +204,26 @@ public class anims_bank_ext : MonoBehaviour {
 					anim_slot anims = null;
 					switch(st){
 						case AnimState.enter:
-						if(anim_infos[i].enter!=null){
+						if(anim_infos[i].enter!=null && anim_infos[i].enter.Length>0){
 							if(slot == -1){
-								// Random.value can reach 1, which would give an index equal to
-								// Length.
-								n = Mathf.FloorToInt(Random.value * anim_infos[i].enter.Length);
+								// Random.value can reach 1, so the index wraps back to 0.
+								n = Mathf.FloorToInt(Random.value * anim_infos[i].enter.Length) % anim_infos[i].enter.Length;
 							}
 							anims = anim_infos[i].enter[n];
 						}
 						break;
 						case AnimState.idle:
-						if(anim_infos[i].idle!=null){
+						if(anim_infos[i].idle!=null && anim_infos[i].idle.Length>0){
 							if(slot == -1){
-								n = Mathf.FloorToInt( Random.value * anim_infos[i].idle.Length);
+								n = Mathf.FloorToInt( Random.value * anim_infos[i].idle.Length) % anim_infos[i].idle.Length;
 							}
 							anims = anim_infos[i].idle[n];
 						}
 						break;
 						case AnimState.exit:
-						if(anim_infos[i].exit!=null){
+						if(anim_infos[i].exit!=null && anim_infos[i].exit.Length>0){
 							if(slot == -1){
-								n = Mathf.FloorToInt(Random.value * anim_infos[i].exit.Length);
+								n = Mathf.FloorToInt(Random.value * anim_infos[i].exit.Length) % anim_infos[i].exit.Length;
 							}
 							anims = anim_infos[i].exit[n];
 						}
@@ -243,6 +242,7 @@ public class anims_bank_ext : MonoBehaviour {
 					}
 					
 					current_anim_slot = anims;
+					current_anim_info = a;
 					
 					frame = 0;
 					
