@@ -137,10 +137,9 @@ public class anims_bank : MonoBehaviour {
 		anim_infos[(int)AnimType.Walk] = walk;
 		anim_infos[(int)AnimType.Opened] = opened;
 
-		audio_source = null;
-		// A new AudioSource is only added when none exists; an existing one is not picked up, so
-		// sounds stay silent in that case.
-		if(gameObject.GetComponent<AudioSource>()==null){
+		// An AudioSource already on the object is used; one is added only when none exists.
+		audio_source = gameObject.GetComponent<AudioSource>();
+		if(audio_source==null){
 			audio_source = gameObject.AddComponent<AudioSource>();
 		}
 		
@@ -276,7 +275,7 @@ public class anims_bank : MonoBehaviour {
 		hit_done = false;
 		hit_enabled = false;
 
-		if(anim_infos!=null){
+		if(anim_infos!=null && a!=AnimType.Null){
 			if(anim_infos[(int)a].clip!=null){
 
 				animation = gameObject.GetComponent<Animation>();
@@ -298,6 +297,7 @@ public class anims_bank : MonoBehaviour {
 		frame = 0;
 
 		// Events are re-armed on every Play so effects fire again on a replay.
+		if(anim_infos!=null && a!=AnimType.Null)
 		for(int i=0;i<anim_infos[(int)current_anim_info].events.Length;++i){
 			efx_event e = anim_infos[(int)current_anim_info].events[i];
 			e.internal_done = false;

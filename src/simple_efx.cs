@@ -15,10 +15,9 @@ public class simple_efx : MonoBehaviour
 
 	void Start()
 	{
-		audio_source = null;
-		// Sounds play only if this script adds the AudioSource itself; an AudioSource already on
-		// the object is not used.
-		if( gameObject.GetComponent<AudioSource>() == null )
+		// An AudioSource already on the object is used; one is added only when none exists.
+		audio_source = gameObject.GetComponent<AudioSource>();
+		if( audio_source == null )
 			audio_source = gameObject.AddComponent<AudioSource>();
 		
 		_gamedata = game_data.Instance();
