@@ -152,7 +152,7 @@ public class test_path : MonoBehaviour
 								path_pause_timer = path.get_point_info(current_path_point).pause;
 								break;
 							case _path_mode.Once :
-								if (current_path_point<path.get_n_points()-1)
+								if (current_path_point<path.get_n_points()-2)
 								{
 									++current_path_point;
 									current_segment_pos--;
@@ -162,7 +162,7 @@ public class test_path : MonoBehaviour
 									current_segment_pos = 1;
 								break;
 							case _path_mode.PingPong :
-								if (current_path_point<path.get_n_points()-1)
+								if (current_path_point<path.get_n_points()-2)
 								{
 									++current_path_point;
 									current_segment_pos--;
