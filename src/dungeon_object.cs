@@ -652,7 +652,7 @@ public class dungeon_object : super_class {
 		// Basic path Logic.
 		bool last_v = true;
 		if (path != null)
-			if (path.get_n_points() > 0)
+			if (path.get_n_points() > 1)
 			{
 				// Segment calculation
 				Vector3 bet_pos;
@@ -668,14 +668,14 @@ public class dungeon_object : super_class {
 				// If pause point, don't move.
 				if (path_pause_timer > 0f)
 				{
-					path_pause_timer -= Time.deltaTime;
+					path_pause_timer -= dt;
 				}
 				else
 				// Path type for path method (IT COULD BE BIG, SO SPLIT IN A FUNCTION)
 				{
 					// Fraction of a segment per frame is speed divided by segment length. For
 					// example, a 4-unit segment at speed 2 advances 0.5 per second.
-					float tim_sq_delta 	= (1f/((seg_dir.magnitude)/Mathf.Abs(speed)))*Time.deltaTime;
+					float tim_sq_delta 	= (1f/((seg_dir.magnitude)/Mathf.Abs(speed)))*dt;
 					// Positive speed moves forward while current_path_verse is false. Negative
 					// speed inverts this.
 					bool go_fwds		= (speed > 0f ? current_path_verse : current_path_verse ^ last_v);
