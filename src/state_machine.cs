@@ -78,10 +78,11 @@ public class state_machine
 
 	public void change_state_delayed( int next_state, float dltime, float time = 0 )
 	{
-		// A delay of zero or less switches at once; otherwise it replaces any pending delayed
-		// change.
+		// A delay of zero or less cancels any pending delayed change and switches at once;
+		// otherwise it replaces any pending delayed change.
 		if( dltime <= 0 )
 		{
+			delay = 0;
 			change_state( next_state, time );
 		}
 		else
