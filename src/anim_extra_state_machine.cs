@@ -104,7 +104,8 @@ public class anim_extra_state_machine : StateMachineBehaviour{
     	if(this_state != stateInfo.fullPathHash)
     		return;//error!
 
-    	float l = animator.GetCurrentAnimatorClipInfo(0)[0].clip.length;
+    	AnimatorClipInfo[] clips = animator.GetCurrentAnimatorClipInfo(layerIndex);
+    	float l = clips.Length > 0 ? clips[0].clip.length : 0;
 		// Adds only the change in normalizedTime since the last frame, so progress is accumulated
 		// rather than read directly.
 		_time += stateInfo.normalizedTime - time;
@@ -116,6 +117,7 @@ public class anim_extra_state_machine : StateMachineBehaviour{
 		// e.g. 1.3 becomes 0.3.
 		if(loop && _time>=1.0f ){
 
+			if(extra!=null)
 			for(int it=0;it<extra.events.Length;++it){
 				extra.events[it].internal_done = false;
 			}
@@ -124,7 +126,7 @@ public class anim_extra_state_machine : StateMachineBehaviour{
 
 		}
 
-		if(_time<1.0f){
+		if(extra!=null && _time<1.0f){
 
 			for(int it=0;it<extra.events.Length;++it){
 
@@ -236,6 +238,7 @@ public class anim_extra_state_machine : StateMachineBehaviour{
         	if(InvulnerableCommand!=null)
         		InvulnerableCommand(false);
 
+			if(extra!=null)
 			for(int it=0;it<extra.events.Length;++it){
 				extra_efx_event e = extra.events[it];
 				e.internal_done = false;
