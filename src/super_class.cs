@@ -910,8 +910,8 @@ public class super_class : MonoBehaviour
 	{
 		if (_gamedata == null)
 			_gamedata = game_data.Instance();
-		// Bit 1 holds _done and bit 2 holds _doneb. For example, 3 means both are set. A missing
-		// entry returns -1, which has every bit set, so both flags load as true.
+		// Bit 1 holds _done and bit 2 holds _doneb. For example, 3 means both are set. The -1 asks
+		// for the current slot; a missing entry reads 0, so both flags load as false.
 		int data_b = _gamedata.get_save_wrapper().GetInt("mem_" + name_id, -1);
 		_done = (data_b & 1) != 0 ? true : false;
 		_doneb = (data_b & 2) != 0 ? true : false;
