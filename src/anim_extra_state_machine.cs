@@ -257,10 +257,10 @@ public class anim_extra_state_machine : StateMachineBehaviour{
 		// Volume is clamped to at least 0.01.
 		if(v<=0.0f) v=0.01f;
 		if(clip != null && audio_source != null) {
-			audio_source.PlayOneShot(clip);
 			audio_source.volume = v;
 			audio_source.loop = loop;
 			audio_source.pitch = pitch;
+			audio_source.PlayOneShot(clip);
 		}
 	}
 }

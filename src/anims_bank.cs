@@ -248,15 +248,15 @@ public class anims_bank : MonoBehaviour {
 	public void play_sound(AudioClip clip, float v = 1f, bool loop = false, float pitch=1.0f) {
 		if(v<=0.0f) v=0.01f;
 		if(clip != null && audio_source != null) {
+			audio_source.volume = v;
+			audio_source.loop = loop;
+			audio_source.pitch = pitch;
 			if(loop){
 				audio_source.clip = clip;
 				audio_source.Play();
 			}else{
 				audio_source.PlayOneShot(clip);
 			}
-			audio_source.volume = v;
-			audio_source.loop = loop;
-			audio_source.pitch = pitch;
 		}
 	}
 

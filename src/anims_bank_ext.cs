@@ -175,10 +175,10 @@ public class anims_bank_ext : MonoBehaviour {
 	public void play_sound(AudioClip clip, float v = 1f, bool loop = false, float pitch=1.0f) {
 		if(v<=0.0f) v=0.01f;
 		if(clip != null && audio_source != null) {
-			audio_source.PlayOneShot(clip);
 			audio_source.volume = v;
 			audio_source.loop = loop;
 			audio_source.pitch = pitch;
+			audio_source.PlayOneShot(clip);
 		}
 	}
 	

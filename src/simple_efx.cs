@@ -85,11 +85,11 @@ public class simple_efx : MonoBehaviour
 		
 		if( clip != null && audio_source != null )
 		{
-			// Volume, loop and pitch are set after PlayOneShot starts.
-			audio_source.PlayOneShot( clip );
+			// Volume, loop and pitch are set before PlayOneShot starts.
 			audio_source.volume = v;
 			audio_source.loop = loop;
 			audio_source.pitch = pitch;
+			audio_source.PlayOneShot( clip );
 		}    
 	}
 }
