@@ -380,7 +380,7 @@ public class explorer : MonoBehaviour {
 		
 		respawning = true;
 		
-		if(last_door_entered != null || (_room.respawn_door_stair != null && _room.respawn_door_stair.gameObject.GetComponent<door>() != null)) 
+		if((_room.respawn_door_stair == null && last_door_entered != null) || (_room.respawn_door_stair != null && _room.respawn_door_stair.gameObject.GetComponent<door>() != null)) 
 			door_enter(_room.respawn_door_stair != null ? _room.respawn_door_stair.gameObject.GetComponent<door>() : last_door_entered);
 		else if(last_stair_entered != null || (_room.respawn_door_stair != null && _room.respawn_door_stair.gameObject.GetComponent<stair>() != null)) 
 			stair_enter(_room.respawn_door_stair != null ? _room.respawn_door_stair.gameObject.GetComponent<stair>() : last_stair_entered);
@@ -598,6 +598,12 @@ public class explorer : MonoBehaviour {
 				
 				r.on();
 				if(r.check(false)) freeze(1.5f, true);
+				else {
+					// Nothing changed there: the room goes off again, as unfreeze() would do.
+					r.off();
+					_island.gameObject.GetComponent<island>().deactivate_room(r.transform);
+					external_room = null;
+				}
 				
 				break;
 			}
@@ -639,9 +645,10 @@ public class explorer : MonoBehaviour {
 		if(k == _keys.night) {
 
 			_gamedata.set_key((int)k, get_key(_keys.night) ^ increment_night_ref_num);
+			_gamedata.plr_data.save_key(_gamedata.get_save_wrapper(), (int)k);
 			respawning = true;
 
-			if (last_door_entered != null || (_room.respawn_door_stair != null && _room.respawn_door_stair.gameObject.GetComponent<door> () != null))
+			if ((_room.respawn_door_stair == null && last_door_entered != null) || (_room.respawn_door_stair != null && _room.respawn_door_stair.gameObject.GetComponent<door> () != null))
 				door_enter (_room.respawn_door_stair != null ? _room.respawn_door_stair.gameObject.GetComponent<door> () : last_door_entered);
 			else if (last_stair_entered != null || (_room.respawn_door_stair != null && _room.respawn_door_stair.gameObject.GetComponent<stair> () != null))
 				stair_enter (_room.respawn_door_stair != null ? _room.respawn_door_stair.gameObject.GetComponent<stair> () : last_stair_entered);
@@ -897,11 +904,14 @@ public class explorer : MonoBehaviour {
 			RectTransform r = _hud_map.gameObject.GetComponent<RectTransform>();
 			float width = r.sizeDelta.x;
 			float height = r.sizeDelta.y;
+			width *= get_hud().gameObject.GetComponent<Canvas>().scaleFactor;
+			height *= get_hud().gameObject.GetComponent<Canvas>().scaleFactor;
 			
 			Vector3 pos_map = _camera.gameObject.GetComponent<Camera>().ScreenToViewportPoint ( new Vector3(-width / 2, height / 2, 0.3f));
 			float mn = pos_map.x;
 			
 			if(pos_map.y < mn) mn = pos_map.y;
+			mn = Mathf.Abs(mn);
 			mesh_map.transform.localScale = new Vector3(mn, mn, mn);
 			
 			List<GameObject> children = new List<GameObject>();

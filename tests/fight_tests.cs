@@ -110,6 +110,20 @@ public class fight_tests : game_run
 	}
 
 	[Fact]
+	public void in_a_room_whose_respawn_point_is_a_stair_death_respawns_there_whatever_door_was_entered()
+	{
+		live();
+		play(to_fight + "stick -0.9 0.43 110\nframes 150\n");
+		UnityEngine.GameObject.Find("room_pit").GetComponent<room>().respawn_door_stair = UnityEngine.GameObject.Find("room_pit/stair_pit").transform;
+		string o = play("stick -1 0 100\nframes 180\nshow\n");
+		string s = shows(o)[0];
+		Assert.Contains("room_pit>>stair_pit \"enter\"", o);
+		Assert.Contains("lives 3/3", s);
+		Assert.Contains("position: 30.0 0.0 -4.5", s);
+		Assert.Contains("fight: play", s);
+	}
+
+	[Fact]
 	public void without_a_respawn_door_or_a_last_door_death_respawns_at_the_last_stair()
 	{
 		string o = run(to_fight + "stick -0.34 0.94 130\nhold Fire1 1\nframes 150\nshow\nstick -1 0 100\nframes 180\nshow\n");

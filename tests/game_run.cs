@@ -28,6 +28,31 @@ public abstract class game_run : IDisposable
 		game_data_tests.reset(prefs);
 	}
 
+	// The game started fresh in this process and left running, so a test can set up the scene
+	// between commands.
+	protected void live()
+	{
+		fresh();
+		Program.start();
+	}
+
+	// Commands on the running game; what they and the game print.
+	protected static string play(string commands)
+	{
+		StringWriter o = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(o);
+		try
+		{
+			foreach (string c in commands.Split('\n')) Program.command(c, o);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return o.ToString();
+	}
+
 	protected static string last_show(string output) { return output.Substring(output.LastIndexOf("state:")).Replace("\r", ""); }
 
 	protected static int count(string s, string what) { return s.Split(what).Length - 1; }
