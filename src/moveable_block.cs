@@ -88,13 +88,12 @@ public class moveable_block : super_class {
 		}
 		
 		Vector3 pushpoint=_instance.transform.position+axis;
-		Vector3 lcltt=_instance.transform.worldToLocalMatrix.MultiplyVector(pushpoint);
 		bool inside=false;
 		
 		Component[] bx=gameObject.GetComponents(typeof(BoxCollider));
 		foreach(BoxCollider bb in bx) {
 			if(bb.isTrigger) {
-				if(bb.bounds.Contains(lcltt)) {
+				if(bb.bounds.Contains(pushpoint)) {
 					inside=true;
 					break;
 				}

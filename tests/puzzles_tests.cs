@@ -107,6 +107,16 @@ public class puzzles_tests : game_run
 		Assert.Contains("lever_night idle", shows[shows.Length - 1]);
 	}
 
+	[Fact]
+	public void the_slot_holds_the_night_as_soon_as_it_falls()
+	{
+		live();
+		play(arrive + "stick 0 1 52\nhold Fire1 5\nframes 40\nstick 0 1 2 Fire1\nframes 200\n");
+		game_data gd = game_data.Instance();
+		Assert.True(gd.key_is_on((int)_keys.night));
+		Assert.Equal('1', gd.get_save_wrapper().GetString("plr_keys")[(int)_keys.night]);
+	}
+
 	// Pushed one step east onto its switch, which holds the key the lamp post is lit by; then the
 	// player stands on the second switch: its key is set, the pillar appears and the gate of both
 	// keys, in this order, opens; walked off, the key and the pillar go.
@@ -121,6 +131,17 @@ public class puzzles_tests : game_run
 		Assert.Contains("block standing at 3.5,0.0,-3.5 snd_push/snd_push_stop, switch_block active", s);
 		Assert.Contains("key flags: room_7 room_8 ", s);
 		Assert.Contains("lamp_post active", s);
+	}
+
+	[Fact]
+	public void a_block_turned_a_quarter_on_its_spot_is_pushed_the_same()
+	{
+		live();
+		play(arrive);
+		UnityEngine.Object.FindObjectOfType<moveable_block>().get_real_transform().localRotation = UnityEngine.Quaternion.Euler(0, 90, 0);
+		string o = play(push);
+		Assert.Equal(1, count(o, "push 1"));
+		Assert.Contains("block standing at 3.5,0.0,-3.5 snd_push/snd_push_stop, switch_block active", last_show(o));
 	}
 
 	[Fact]
