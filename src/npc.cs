@@ -318,8 +318,8 @@ public class npc : super_class
         // Talk is not forced while the appear animation plays, so the entrance is not cut off.
         if (animator.GetCurrentAnimatorStateInfo(0).fullPathHash != ht_appear)
             animator.Play("Talk");
-        if (_npc_info.voices != null && _instance.gameObject.GetComponent<AudioSource>() != null)
-            _instance.gameObject.GetComponent<AudioSource>().PlayOneShot(_npc_info.voices[Mathf.FloorToInt(UnityEngine.Random.value * _npc_info.voices.Length)]);
+        if (_npc_info.voices != null && _npc_info.voices.Length > 0 && _instance.gameObject.GetComponent<AudioSource>() != null)
+            _instance.gameObject.GetComponent<AudioSource>().PlayOneShot(_npc_info.voices[Mathf.FloorToInt(UnityEngine.Random.value * _npc_info.voices.Length) % _npc_info.voices.Length]);
     }
 
     internal override void state_dialog_update()
@@ -437,7 +437,7 @@ public class npc : super_class
         // heading.
         float angle = _instance.transform.rotation.eulerAngles.y+((-1f + 2 * UnityEngine.Random.value) * 5f);
         Vector3 p = new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad)*6f, 0f, Mathf.Cos(angle * Mathf.Deg2Rad)*6f);
-        target_point = _instance.TransformPoint(p);
+        target_point = _instance.position + p;
   
         animator.Play(ht_idle);
     }
@@ -503,6 +503,10 @@ public class npc : super_class
         }
         else
         {
+            // Free wandering ends when its timer runs out.
+            timer -= _gamedata.life_time_delta;
+            if (timer <= 0f)
+                _state_machine.change_state((int)super_class.state.idle);
             ai();
         }
     }
@@ -575,7 +579,7 @@ public class npc : super_class
                     a += a > 0 ? 45f : -45f;
                     a += _instance.transform.rotation.eulerAngles.y;
                     Vector3 p = new Vector3(Mathf.Sin(a * Mathf.Deg2Rad) * 3f, 0f, Mathf.Cos(a * Mathf.Deg2Rad) * 3f);
-                    target_point = _instance.TransformPoint(p);
+                    target_point = _instance.position + p;
                 }
             }
         }

@@ -72,6 +72,17 @@ public class things_tests : game_run
 	}
 
 	[Fact]
+	public void an_npc_without_voice_clips_talks_all_the_same()
+	{
+		live();
+		play(to_things + to_left + "45\nstick 0 1 20\n");
+		foreach (npc_info i in UnityEngine.GameObject.Find("npc_talk").GetComponentsInChildren<npc_info>()) i.voices = new UnityEngine.AudioClip[0];
+		string o = play(fire1 + fire1 + "show\n");
+		Assert.Contains("npc_talk dialog", o);
+		Assert.Contains("dialog/text: <color=#000000ff>Welcome to the island of things.", o);
+	}
+
+	[Fact]
 	public void the_trader_asks_yes_or_no_and_trades_when_the_player_has_the_coins()
 	{
 		string o = run(to_things + take_coin + to_trader + fire1 + fire1 + fire1 + fire1 + "show\n" + fire1 + "frames 40\n"
