@@ -576,7 +576,7 @@ public class chasing_enemy : super_class
 			// Wander target: 6 units ahead, within 5 degrees either side of the current facing.
 			Vector3 px=new Vector3(Mathf.Sin(a*Mathf.Deg2Rad)*6f,0f,Mathf.Cos(a*Mathf.Deg2Rad)*6f);
 			
-			target_point=_instance.TransformPoint(px);
+			target_point=_instance.position+px;
 		}
 
 		if (warned)
@@ -690,7 +690,7 @@ public class chasing_enemy : super_class
 							if (current_path_point >= path.get_n_points())
 							{
 								current_path_verse ^= 1;
-								current_path_point--;
+								current_path_point = Mathf.Clamp(current_path_point - 2, 0, path.get_n_points() - 1);
 							}
 						}
 						else
@@ -700,7 +700,7 @@ public class chasing_enemy : super_class
 							if (current_path_point < 0)
 							{
 								current_path_verse ^= 1;
-								current_path_point++;
+								current_path_point = Mathf.Clamp(current_path_point + 2, 0, path.get_n_points() - 1);
 							}
 						}
 
@@ -1234,11 +1234,10 @@ public class chasing_enemy : super_class
 					
 					int gen_point=-1;
 					
-					if (freeslot!=-1)
+					// Without generation points no child is made, and gen_point stays -1.
+					if (freeslot!=-1 && generation_points!=null)
 					{
-						// The GameObject is created before a point is found. If generation_points
-						// is null or empty, the loop does not run, gen_point stays -1, and the new
-						// object is left without a chasing_enemy setup.
+						// The GameObject is created before a point is found.
 						GameObject newobj=new GameObject();
 						newobj.AddComponent<chasing_enemy>();
 						
@@ -2087,9 +2086,9 @@ public class chasing_enemy : super_class
 					CharacterController c=others[i].get_controller();
 					
 					
-					// get_controller may return null for enemies without a CharacterController.
-					// This line dereferences it without a check.
-					if (c.enabled==false) continue;
+					// get_controller returns null for enemies without a CharacterController; they
+					// are passed over like those whose controller is off.
+					if (c==null || c.enabled==false) continue;
 					
 					float g=Vector3.Distance(others[i]._instance.transform.position,this.transform.position);
 					
@@ -2611,7 +2610,7 @@ public class chasing_enemy : super_class
 					
 					Vector3 p=new Vector3(Mathf.Sin(random_angle_dif*Mathf.Deg2Rad)*3f,0f,Mathf.Cos(random_angle_dif*Mathf.Deg2Rad)*3f);
 					
-					target_point=_instance.TransformPoint(p);
+					target_point=_instance.position+p;
 					
 					if (Vector3.Distance(origin,_instance.transform.position+move)>=_range)
 					{
