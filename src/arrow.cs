@@ -42,7 +42,7 @@ public class arrow : MonoBehaviour {
 
             if(stump_time <= 0){
                 if(prefab_explode!=null){
-							Transform __t =  UnityEngine.Object.Instantiate(prefab_explode,new Vector3(0,0,0),new Quaternion(0,0,0,0)) as Transform;
+							Transform __t =  UnityEngine.Object.Instantiate(prefab_explode,new Vector3(0,0,0),Quaternion.identity) as Transform;
 
 							__t.SetParent(transform.parent);
 							__t.position = transform.position;
@@ -54,13 +54,13 @@ public class arrow : MonoBehaviour {
 
             Vector3 shift = new Vector3(0,0,1);
             // Local forward turned into world space, including scale, before being added to
-            // localPosition.
+            // the world position.
             shift = transform.localToWorldMatrix * shift;
             shift = shift*speed*_gamedata.life_time_delta;
 
-            Vector3 p = transform.localPosition;
+            Vector3 p = transform.position;
             p += shift;
-            transform.localPosition = p;    
+            transform.position = p;    
 
             _life -= _gamedata.life_time_delta;
             if(_life<=0){
@@ -84,7 +84,7 @@ public class arrow : MonoBehaviour {
                     RaycastHit hit = __hit[e];
                     if(!(hit.collider.transform == transform) 
                         && !(hit.collider.transform == launcher)
-                        && !(hit.collider.transform == launcher.transform)
+                        && !(launcher != null && hit.collider.transform == launcher.transform)
                         )
                     {
                         Debug.Log("arrow hit "+(hit.collider.gameObject.name));

@@ -66,7 +66,7 @@ public class bomb : MonoBehaviour
 
     public void destroy()
     {
-        Transform i = Instantiate(prefab_explode, new Vector3(0, 0, 0), new Quaternion(0, 0, 0, 0)) as Transform;
+        Transform i = Instantiate(prefab_explode, new Vector3(0, 0, 0), Quaternion.identity) as Transform;
         i.SetParent(transform.parent);
         i.position = transform.position;
         i.localScale = new Vector3(1.0f, 1.0f, 1.0f);

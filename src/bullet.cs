@@ -61,9 +61,9 @@ public class bullet : MonoBehaviour
         // translation.
         p = transform.localToWorldMatrix * new Vector4(0,0,1f,0) * speed * _gamedata.life_time_delta;
 
-        Vector3 t = transform.localPosition;
+        Vector3 t = transform.position;
         t += p;
-        transform.localPosition = t;
+        transform.position = t;
 
         _life -= _gamedata.life_time_delta;
 
@@ -80,7 +80,7 @@ public class bullet : MonoBehaviour
         foreach (RaycastHit hit in hitArray)
         {
             // Skip the bullet itself, its launcher and the launcher's parent.
-            if (hit.collider.transform != transform && hit.collider.transform != launcher && hit.collider.transform != launcher.transform.parent)
+            if (hit.collider.transform != transform && hit.collider.transform != launcher && (launcher == null || hit.collider.transform != launcher.transform.parent))
             {
                 bool destroy = false;
 
@@ -108,7 +108,7 @@ public class bullet : MonoBehaviour
                 { 
                     if (prefab_explode != null)
                     {
-                        Transform i = Instantiate(prefab_explode, new Vector3(0, 0, 0), new Quaternion(0, 0, 0, 0)) as Transform;
+                        Transform i = Instantiate(prefab_explode, new Vector3(0, 0, 0), Quaternion.identity) as Transform;
                         i.SetParent(transform.parent);
                         i.position = transform.position;
                         i.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -117,6 +117,8 @@ public class bullet : MonoBehaviour
 
                 if (destroy == false)
                     Destroy(gameObject);
+                // One explosion: the bullet is spent on its first hit.
+                break;
             }
         }
     }
