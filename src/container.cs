@@ -53,8 +53,9 @@ public class container : super_class {
 	// Update is called once per frame
 	void Update(){
 		if (controller != null){
-			// Collision with the player is ignored again every frame.
-			Physics.IgnoreCollision(controller, _explorer.get_player().GetComponent<CharacterController>(), true);
+			// Collision with the player, when one exists, is ignored again every frame.
+			if (_explorer.get_player() != null)
+				Physics.IgnoreCollision(controller, _explorer.get_player().GetComponent<CharacterController>(), true);
 			// Drops by life_time_delta per frame, so 0.02 moves it 0.02 units down; Move stops at
 			// colliders, so it settles.
 			Vector3 dir = new Vector3(0f, -1f * _gamedata.life_time_delta, 0f);

@@ -64,14 +64,14 @@ public class ground_switch : super_class {
 
 		post_initialize(soft);
 
+		time_out = 0f;
+		touched = false;
+
 		// Force initial close, for getting back the opened stuff.
 		if (swc_info.touch_once == false)
 			force_untouch();
 		if (_explorer.get_key(operates_on_key))
 			touch();
-
-		time_out = 0f;
-		touched = false;
 	}
 
 	// Force untouch.

@@ -142,7 +142,7 @@ public class island : MonoBehaviour {
 							// inside the same box is ignored.
 							if(d!=null && fills<2) 
 							{
-								Vector3 pos=dl.transform.localToWorldMatrix.MultiplyVector(d.transform.position);
+								Vector3 pos=d.transform.position;
 								Bounds b=dl.gameObject.GetComponent<BoxCollider>().bounds;
 								if(b.Contains(pos))
 									doors[fills++]=d;
