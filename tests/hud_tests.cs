@@ -15,24 +15,15 @@ public class hud_tests : game_run
 	// commands.
 	game_data live(string commands)
 	{
-		fresh();
-		Console.SetOut(TextWriter.Null);
-		Program.start();
-		foreach (string c in commands.Split('\n')) Program.command(c, TextWriter.Null);
+		live();
+		play(commands);
 		return game_data.Instance();
 	}
 
 	// Commands on the live game; the last show.
 	static string show(string commands)
 	{
-		return last_show(output(commands + "show\n"));
-	}
-
-	static string output(string commands)
-	{
-		StringWriter o = new StringWriter();
-		foreach (string c in commands.Split('\n')) Program.command(c, o);
-		return o.ToString();
+		return last_show(play(commands + "show\n"));
 	}
 
 	[Fact]
@@ -49,7 +40,7 @@ public class hud_tests : game_run
 	public void a_tap_equips_only_an_owned_weapon_and_saves_it()
 	{
 		game_data gd = live(start + inventory);
-		string o = output("tap itm_sword\ntap itm_shield\nframes 10\nshow\n");
+		string o = play("tap itm_sword\ntap itm_shield\nframes 10\nshow\n");
 		Assert.Contains("no itm_sword on screen", o);
 		Assert.Contains("item Itm_Shield, room room_a", last_show(o));
 		Assert.DoesNotContain("inventory:", last_show(o));
