@@ -386,7 +386,7 @@ public class bracelet : MonoBehaviour
                                 p.gameObject.GetComponent<prize_hud>().set_given((_gamedata.plr_data.cards_given_mask & cards_active_mask & 0xF0) != 0);
 
                                 if ((_gamedata.plr_data.cards_given_mask & cards_active_mask & 0xF0) == 0)
-                                    _gamedata._game.collectible_collect(26, 50); // super
+                                    _gamedata._game.collectible_collect((int)ItemType.Coins, 50); // super
 
                                 _gamedata.plr_data.cards_given_mask |= cards_active_mask & 0xF0;
                                 _gamedata.plr_data.save(_gamedata.get_save_wrapper());
@@ -483,12 +483,12 @@ public class bracelet : MonoBehaviour
                 Vuforia.CameraDevice.Instance.SetFocusMode(Vuforia.CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO);
                 break;
 
-            // Leaves the scan screen for game state 1 and turns this object off.
+            // Leaves the scan screen for the front state and turns this object off.
             case 255:
                 GetComponent<AudioSource>().PlayOneShot(sound_select);
                 aftext.gameObject.SetActive(false);
                 autofoc.gameObject.SetActive(false);
-                _gamedata._game.change_state(1);
+                _gamedata._game.change_state(state_machine.ID_FRONT);
                 gameObject.SetActive(false);
                 break;
         }
