@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Security.Cryptography;
 
 /// <summary>
-/// Animated coin icon plus the count of collectible 26.
+/// Animated coin icon plus the coin count.
 /// </summary>
 public class hud_coins : MonoBehaviour {
 	private float frame;	
@@ -28,6 +28,6 @@ public class hud_coins : MonoBehaviour {
 		// The V origin is 0.25 - (0.25 + 0.25*y) = -0.25*y, so y = 0 gives 0 and y = 1 gives
 		// -0.25.
 		img.uvRect = new Rect(mx,0.25f-my,0.25f,0.25f);
-        text.text = _gamedata.plr_data.collectibles_count[26].ToString();
+        text.text = _gamedata.plr_data.collectibles_count[(int)ItemType.Coins].ToString();
 	}
 }
