@@ -21,7 +21,7 @@ public class hud_games : MonoBehaviour {
         for(int i=0;i<3;i++) {
             // Each slot read also overwrites play_time_in_seconds, so after the loop it holds the
             // value from slot 2.
-            float pp = _gamedata.play_time_in_seconds = _gamedata.get_save_wrapper().GetFloat("SV",i);
+            float pp = _gamedata.play_time_in_seconds = _gamedata.get_save_wrapper().GetFloat(game_data.ST_TIME,i);
             if(pp > pt) {
                 pt = pp;
             }
