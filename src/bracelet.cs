@@ -107,7 +107,7 @@ public class bracelet : MonoBehaviour
         }
 
         // Each visible card sets its own bit; the 0x1F mask keeps the shift within an int.
-        cards_active_mask |= (1 << (int)(id & 0x1F));
+        cards_active_mask |= (1 << (id & 0x1F));
 
         _gamedata._game.log_event("using card", id.ToString(), 0);
 
@@ -154,7 +154,7 @@ public class bracelet : MonoBehaviour
         targets[id].transform.localRotation = Quaternion.Euler(0, 180f, 0f);
 
         // Marks the new character so its next animation is the talk one instead of a sword one.
-        just_created |= (1 << (int)(id & 0x1F));
+        just_created |= (1 << (id & 0x1F));
 
         play_anim();
     }
@@ -189,15 +189,15 @@ public class bracelet : MonoBehaviour
 
                 current_anim = Mathf.FloorToInt(UnityEngine.Random.value * 2.0f);
 
-                if ((cards_active_mask & (1 << (int)(t & 0x1F))) == 0)
+                if ((cards_active_mask & (1 << (t & 0x1F))) == 0)
                     continue;
 
                 // "TalkCard"
 
-                if ((just_created & (1 << (int)(t & 0x1F))) != 0)
+                if ((just_created & (1 << (t & 0x1F))) != 0)
                 {
                     targets[t].gameObject.GetComponent<Animator>().Play("TalkCard");
-                    just_created &= ~(1 << (int)(t & 0x1F));
+                    just_created &= ~(1 << (t & 0x1F));
                 }
                 else
                 {
@@ -232,7 +232,7 @@ public class bracelet : MonoBehaviour
             targets[id] = null;
         }
 
-        cards_active_mask &= ~(1 << (int)(id & 0x1F));
+        cards_active_mask &= ~(1 << (id & 0x1F));
 
         cards_check_time = 0.5f;
 
