@@ -294,7 +294,7 @@ public class hud : MonoBehaviour {
                         hi.image.gameObject.GetComponent<canvas_button>().data = (int)itms[i].type;
                         RectTransform rt = items[itm].gameObject.GetComponent<RectTransform>();
                         // Centering: with nitems = 3, slots land at x = 100, 0, -100.
-                        rt.anchoredPosition3D = new Vector3(-50 + ((float)nitems/2.0f*100) - itm*100,0,0);
+                        rt.anchoredPosition3D = new Vector3(-50 + (nitems/2.0f*100) - itm*100,0,0);
                         items[itm].gameObject.SetActive(true);
                         itm++;
                     }
@@ -328,7 +328,7 @@ public class hud : MonoBehaviour {
                         hi.info.gameObject.SetActive(true);
                         hi.value.text = _gamedata.plr_data.collectibles_count[(int)itms[i].type].ToString();
                         RectTransform rt = collectibles[itm].gameObject.GetComponent<RectTransform>();
-                        rt.anchoredPosition3D = new Vector3(0,-50 + ((float)nitems/2.0f*100) - itm*100,0);
+                        rt.anchoredPosition3D = new Vector3(0,-50 + (nitems/2.0f*100) - itm*100,0);
                         collectibles[itm].gameObject.SetActive(true);
                         itm++;
                     }
@@ -406,7 +406,7 @@ public class hud : MonoBehaviour {
                     hi.image.gameObject.GetComponent<canvas_button>().receiver = _explorer.transform;
                     hi.image.gameObject.GetComponent<canvas_button>().data = (int)itms[i].type;
                     RectTransform rt = weapons[itm].gameObject.GetComponent<RectTransform>();
-                    rt.anchoredPosition3D = new Vector3(0,-50 + ((float)nitems/2.0f*100) - itm*100,0);
+                    rt.anchoredPosition3D = new Vector3(0,-50 + (nitems/2.0f*100) - itm*100,0);
                     weapons[itm].gameObject.SetActive(true);
                     itm++;
                 }
