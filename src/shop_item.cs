@@ -147,7 +147,7 @@ public class shop_item : MonoBehaviour
 			short_desc.gameObject.SetActive( false );
 			completion_panel.gameObject.SetActive( true );
 
-			float p = ( float )descriptor.completion_percentage;
+			float p = descriptor.completion_percentage;
 			RectTransform _rtt = completion_panel.transform.FindChild( "timer" ).gameObject.GetComponent<RectTransform>();
 
 			_rtt.localScale = new Vector3( p, 1.0f, 1.0f);
