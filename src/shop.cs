@@ -124,27 +124,27 @@ public class shop: MonoBehaviour {
 		
 		// The big item card is created inactive and activated only after its descriptor and init
 		// are set, so it never shows for a frame in an unset state.
-		Transform prefab = Instantiate(prefab_shop_item, new Vector3(0,0,0), new Quaternion(0,0,0,1)) as Transform;
-		prefab.gameObject.SetActive(false);
-		prefab.transform.parent = canvas.transform;
+		Transform card = Instantiate(prefab_shop_item, new Vector3(0,0,0), new Quaternion(0,0,0,1)) as Transform;
+		card.gameObject.SetActive(false);
+		card.transform.parent = canvas.transform;
 
-		RectTransform prefab_rect = prefab.GetComponent<RectTransform>();
+		RectTransform card_rect = card.GetComponent<RectTransform>();
 
-		Vector2 prefab_anchored_position = prefab_rect.anchoredPosition;
+		Vector2 card_anchored_position = card_rect.anchoredPosition;
 
 		// Anchored to the top-right corner, so (-220, -130) puts the card centre 220 px left of
 		// and 130 px below that corner.
-		prefab_rect.anchorMin = new Vector2(1,1);
-		prefab_rect.anchorMax = new Vector2(1,1);
-		prefab_rect.pivot = new Vector2(.5f, .5f);
-		prefab_rect.transform.localScale = new Vector3(1,1,1);
+		card_rect.anchorMin = new Vector2(1,1);
+		card_rect.anchorMax = new Vector2(1,1);
+		card_rect.pivot = new Vector2(.5f, .5f);
+		card_rect.transform.localScale = new Vector3(1,1,1);
 
-		prefab_rect.anchoredPosition = new Vector2(-220f, -130f);
+		card_rect.anchoredPosition = new Vector2(-220f, -130f);
   
-        prefab.gameObject.GetComponent<canvas_button>().canvas = null;
-        prefab.gameObject.GetComponent<canvas_button>().camera = null;
+        card.gameObject.GetComponent<canvas_button>().canvas = null;
+        card.gameObject.GetComponent<canvas_button>().camera = null;
 
-		_shop_item = prefab.gameObject.GetComponent<shop_item>();
+		_shop_item = card.gameObject.GetComponent<shop_item>();
 		_shop_item.set_size(140);
         // Placeholder descriptor that only fills the card until update_shop_item_descriptor swaps
         // in the real one on the first Update.
