@@ -148,12 +148,12 @@ public class shop_item : MonoBehaviour
 			completion_panel.gameObject.SetActive( true );
 
 			float p = descriptor.completion_percentage;
-			RectTransform _rtt = completion_panel.transform.FindChild( "timer" ).gameObject.GetComponent<RectTransform>();
+			RectTransform bar_rtt = completion_panel.transform.FindChild( "timer" ).gameObject.GetComponent<RectTransform>();
 
-			_rtt.localScale = new Vector3( p, 1.0f, 1.0f);
+			bar_rtt.localScale = new Vector3( p, 1.0f, 1.0f);
 			// Shifts the scaled bar so its left edge stays put. With width 200 and p = 0.25 the x
 			// is 100 - 100 * 0.75 = 25.
-			_rtt.anchoredPosition3D = new Vector3( _rtt.sizeDelta.x / 2.0f - (_rtt.sizeDelta.x / 2.0f) * (1.0f - p), 0, 0);
+			bar_rtt.anchoredPosition3D = new Vector3( bar_rtt.sizeDelta.x / 2.0f - (bar_rtt.sizeDelta.x / 2.0f) * (1.0f - p), 0, 0);
 
 			completion_panel.transform.FindChild( "txt" ).gameObject.GetComponent<Text>().text = descriptor.completion_done.ToString() + " / " + descriptor.completion_tobedone.ToString();
 
