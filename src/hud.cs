@@ -110,7 +110,7 @@ public class hud : MonoBehaviour {
         // First pass only counts the values in 1..250 that have a named _keys member, so g_keys
         // can be sized exactly. An unnamed value's ToString gives back its number, and that is how
         // it is skipped.
-        int hcol = 0;        
+        int hkeys = 0;        
         for(int j=1;j<251;j++) {
             _keys k = (_keys)j;
             if(k.ToString()!=null && k.ToString().Length>0)
@@ -118,39 +118,39 @@ public class hud : MonoBehaviour {
                 if(k.ToString().Equals(j.ToString())) {
                     continue;
                 }
-                hcol++;
+                hkeys++;
             }
         }
 
-        if(hcol > 0) {
+        if(hkeys > 0) {
             int nx = 0;
             int cny = 0;
             float y = 0;
             float x = 0;
             // If no name matches, g_keys stays null, and update_keys_page and the weapons pass of
             // update_items would then fail on g_keys.Length.
-            g_keys = new keytest[hcol];
+            g_keys = new keytest[hkeys];
             for(int i=1;i<251;i++) {
                 _keys k = (_keys)i;
                 if(k.ToString()!=null && k.ToString().Length>0) {
                     if(k.ToString().Equals(i.ToString())) {
                         continue;
                     }
-                    Transform col = Instantiate(prefab_keytest, new Vector3(0,0,0), new Quaternion(0,0,0,0)) as Transform;
-                    col.transform.SetParent(dbg_keys.transform);
-                    RectTransform rt = col.GetComponent<RectTransform>();
+                    Transform row = Instantiate(prefab_keytest, new Vector3(0,0,0), new Quaternion(0,0,0,0)) as Transform;
+                    row.transform.SetParent(dbg_keys.transform);
+                    RectTransform rt = row.GetComponent<RectTransform>();
                     Vector2 pos = rt.anchoredPosition;
                     rt.transform.localScale = new Vector3(1,1,1);
-                    col.transform.FindChild("btn").gameObject.GetComponent<canvas_button>().canvas = gameObject.GetComponent<Canvas>();
-                    col.transform.FindChild("btn").gameObject.GetComponent<canvas_button>().camera = camera.gameObject.GetComponent<Camera>();
-                    col.transform.FindChild("btn_add").gameObject.GetComponent<canvas_button>().canvas = gameObject.GetComponent<Canvas>();
-                    col.transform.FindChild("btn_add").gameObject.GetComponent<canvas_button>().camera = camera.gameObject.GetComponent<Camera>();
+                    row.transform.FindChild("btn").gameObject.GetComponent<canvas_button>().canvas = gameObject.GetComponent<Canvas>();
+                    row.transform.FindChild("btn").gameObject.GetComponent<canvas_button>().camera = camera.gameObject.GetComponent<Camera>();
+                    row.transform.FindChild("btn_add").gameObject.GetComponent<canvas_button>().canvas = gameObject.GetComponent<Canvas>();
+                    row.transform.FindChild("btn_add").gameObject.GetComponent<canvas_button>().camera = camera.gameObject.GetComponent<Camera>();
                     pos.x = x;
                     pos.y = y;
                     // Rows stack downward 30 units apart: row n sits at y = -30*n.
                     y += -30;
                     rt.anchoredPosition3D = new Vector3(pos.x,pos.y,0);
-                    g_keys[nx] = col.gameObject.GetComponent<keytest>();
+                    g_keys[nx] = row.gameObject.GetComponent<keytest>();
                     g_keys[nx].operates_on_key = k;
                     nx++;
                     cny++;
