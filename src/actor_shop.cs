@@ -214,9 +214,9 @@ public class actor_shop : MonoBehaviour {
 				{
 					// Pointer movement is in screen pixels, so it is divided by the canvas scale
 					// to get canvas units.
-					float suv = gameObject.GetComponent< Canvas >().scaleFactor;
+					float scale_factor = gameObject.GetComponent< Canvas >().scaleFactor;
 
-					target_offset	= ( click_pos.y - drag_start.y ) / suv + drag_offset_start;
+					target_offset	= ( click_pos.y - drag_start.y ) / scale_factor + drag_offset_start;
 					
 					// The offset stays between the top (initial_offset) and the point where the
 					// last item reaches the clip bottom.
