@@ -737,7 +737,7 @@ public class shop: MonoBehaviour {
 			item.transform.localPosition = pos;
 		}
 		
-		// This value is overwritten before it is read and only feeds the threshold branches below.
+		// allow_swipe is set here and in the threshold branches below, but nothing reads it.
 		Vector2 allow_swipe = new Vector2(parms.player_swipe_h_threshold, parms.player_swipe_v_threshold);
 
 		Camera camera = this.camera;
