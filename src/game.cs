@@ -100,7 +100,7 @@ public class game : MonoBehaviour
         audio_source = this.gameObject.GetComponent<AudioSource>();
 
         _state_machine = new state_machine();
-		_state_machine.init(1, 12);
+		_state_machine.init(state_machine.ID_FRONT, 12);
         _state_machine.set_state(state_machine.ID_FRONT, game_state_front_enter, game_state_front_update, game_state_front_exit);
         _state_machine.set_state(state_machine.ID_THE_END, game_state_the_end_enter, game_state_the_end_update, game_state_the_end_exit);
         _state_machine.set_state(state_machine.ID_SLOTS, game_state_slots_enter, game_state_slots_update, game_state_slots_exit);
