@@ -24,8 +24,8 @@ public class ui_save_slot : MonoBehaviour {
 		del_btn.gameObject.SetActive(false);
 		ar_btn.gameObject.SetActive(false);
 
-		float time = _gamedata.get_save_wrapper().GetFloat("SV", id);
-		string h = _gamedata.get_save_wrapper().GetString("SN", id);
+		float time = _gamedata.get_save_wrapper().GetFloat(game_data.ST_TIME, id);
+		string h = _gamedata.get_save_wrapper().GetString(game_data.ST_SLOT_CURSONG, id);
 
 		// Play time of zero or less counts as an empty slot. TimeSpan drops fractions: 3725.9
 		// seconds shows as 01:02:05.
