@@ -25,13 +25,13 @@ public class ui_save_slot : MonoBehaviour {
 		ar_btn.gameObject.SetActive(false);
 
 		float time = _gamedata.get_save_wrapper().GetFloat(game_data.ST_TIME, id);
-		string h = _gamedata.get_save_wrapper().GetString(game_data.ST_SLOT_CURSONG, id);
+		string title = _gamedata.get_save_wrapper().GetString(game_data.ST_SLOT_CURSONG, id);
 
 		// Play time of zero or less counts as an empty slot. TimeSpan drops fractions: 3725.9
 		// seconds shows as 01:02:05.
 		if (time > 0) {
 			System.TimeSpan t = new System.TimeSpan(0, 0, Mathf.FloorToInt(time));
-			text.text = h + "\n" + _gamedata.get_string("str_playtime") + " " + t.ToString();
+			text.text = title + "\n" + _gamedata.get_string("str_playtime") + " " + t.ToString();
 			this.gameObject.GetComponent<RawImage>().texture = img[1];
 			del_btn.gameObject.SetActive(true);
 			ar_btn.gameObject.SetActive(true);
