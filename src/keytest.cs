@@ -62,7 +62,7 @@ public class keytest : MonoBehaviour {
 	
 	public void button_click(int [] fn)
 	{
-		bool zero =true;
+		bool toggle =true;
 		bool state = _gamedata.key_is_on((int)operates_on_key);
  		
 		switch(fn[0])
@@ -80,7 +80,7 @@ public class keytest : MonoBehaviour {
 			case 1:
 			
 				// XOR with true flips the current key state.
-				state ^= zero;
+				state ^= toggle;
   				Debug.Log("operating on key "+operates_on_key.ToString());
  				_gamedata._explorer.set_key(operates_on_key, state, true);
   				
