@@ -652,7 +652,6 @@ public class game : MonoBehaviour
 
     public void collectible_collect(int type, int value = 1, _keys key = _keys.none)
     {
-        int found = 0;
         bool save_basis = false;
         bool save_collect = false;
         // Only the first item with a matching type is handled; the break after the switch stops

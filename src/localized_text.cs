@@ -15,8 +15,7 @@ public class localized_text : MonoBehaviour {
 		
 		if(tt)
 		{
-			string str = _gamedata.get_string(tt.text);
-			tt.text = str;
+			tt.text = _gamedata.get_string(tt.text);
   		}
 	}
 	

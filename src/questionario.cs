@@ -124,7 +124,6 @@ public class questionario : MonoBehaviour {
 		string[] sLetters = new string[7] {"a", "b", "c", "d", "e", "f", "g"};
 	
 
-		int fnc = fn[0];
 		answers_sequence += sLetters[fn[1]];
 		current_question ++;
 		
