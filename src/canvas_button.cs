@@ -54,8 +54,8 @@ public class canvas_button : MonoBehaviour {
 		clicked = false;
 		selected = false;
 		pressed = true;
-		// Unlike call_function, reset sets only a short wait, so a freshly reset button can
-		// respond almost at once.
+		// Unlike call_function, reset sets only a short wait. Update counts it down, but
+		// nothing reads it, so it holds nothing back.
 		inactive_time = 0.025f;
 		rectTransform = GetComponent<RectTransform>();
 	}

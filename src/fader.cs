@@ -33,7 +33,7 @@ public class fader : MonoBehaviour {
 			quad.GetComponent<UnityEngine.UI.Image>().material.mainTexture = textures[ _gamedata.fade_idx ];
 
 		// Maps fade_white through a quarter sine, since 1.57 is about pi/2; 0.5 gives about 0.71,
-		// and 1.0 or more gives 1.
+		// and 1.0 gives about 1; past 1.0 it falls again.
 		fade_value = Mathf.Sin( _gamedata.fade_white * 1.57f );
 		fade_value = Mathf.Clamp( fade_value , 0.0f , 1.0f );
 

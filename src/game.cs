@@ -295,8 +295,8 @@ public class game : MonoBehaviour
         slots_buttons.gameObject.SetActive(false);
         confirm_buttons.gameObject.SetActive(false);
         pressed = false;
-        // questions_done is read from game_data here, while exit_questions writes PlayerPrefs
-        // "qst". The button is hidden only if those two agree.
+        // questions_done reads the PlayerPrefs "qst" mark that exit_questions writes, so the
+        // button stays hidden once the questions are answered.
         if (_gamedata.questions_done != 0)
         {
             btn_questions.gameObject.SetActive(false);
@@ -755,7 +755,7 @@ public class game : MonoBehaviour
                     case ItemType.Itm_Shovel:
                     case ItemType.Itm_Mandolino:
                         // Weapons only set the explorer key. Nothing is added to
-                        // collectibles_count and nothing is saved here.
+                        // collectibles_count; set_key saves the key's flag.
                         _gamedata._explorer.set_key(key, true, true);
                         break;
                 }
@@ -915,9 +915,9 @@ public class game : MonoBehaviour
                 break;
             case (int)button_type.load_data:
                 _gamedata.get_save_wrapper().set_current_slot(fn[(int)button.slot]);
-                // A missing time reads as -1. That, or a stored 0 (as left by erase), marks a
-                // fresh slot, and the starting keys and collectibles from game_params are granted
-                // below.
+                // -1 reads the current slot, where a missing time reads as 0. That, or a stored 0
+                // (as left by erase), marks a fresh slot, and the starting keys and collectibles
+                // from game_params are granted below.
                 _gamedata.play_time_in_seconds = _gamedata.get_save_wrapper().GetFloat(game_data.ST_TIME, -1);
                 Debug.Log("playing from slot " + fn[(int)button.slot]);
                 for (int i = 0; i < _game._game_parameters.islands.Length; i++)
