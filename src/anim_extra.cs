@@ -22,7 +22,8 @@ public class extra_efx_event_sound
 [System.Serializable]
 public class extra_efx_event {
 	/// <summary>
-	/// Times are in seconds of the clip, matched against clip length times normalized time.
+	/// anim_extra reads the times as seconds of the clip (clip length times normalized time);
+	/// anim_extra_state_machine reads them as percentages of the clip.
 	/// </summary>
 	[MinMaxRangeAttribute(0,100)]
 	public MinMaxRange				time_range;

@@ -12,7 +12,7 @@ public class efx_event{
 	/// <summary>
 	/// A (0,0) range leaves hit_enabled untouched by this event.
 	/// </summary>
-	public Vector2 hit_time_range; //zero -> all the time
+	public Vector2 hit_time_range;
 
 	internal bool internal_done;
 }

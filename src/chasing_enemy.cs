@@ -1095,7 +1095,7 @@ public class chasing_enemy : super_class
 			
 			
 			// The forward step along yaw ang+180. 0.017444445 is used as the degree-to-radian
-			// factor, slightly above Mathf.Deg2Rad.
+			// factor, slightly below Mathf.Deg2Rad.
 			move=new Vector3(Mathf.Sin(-ang*0.017444445f),0f,-Mathf.Cos(-ang*0.017444445f));
 			
 			move*=en_info.chase_speed*_gamedata.life_time_delta*walk_factor;
@@ -2229,8 +2229,8 @@ public class chasing_enemy : super_class
 				}
 				
 
-				// _lives counts whole deaths. Each death below zero lives respawns the instance
-				// instead of disabling it.
+				// _lives counts whole deaths. Each death that leaves lives above zero respawns the
+				// instance instead of disabling it.
 				_lives--;
 				
 				if (_lives<=0)
