@@ -174,17 +174,17 @@ public class chasing_enemy : super_class
 		if (_state_machine.get_state()==(int)state.hide || _state_machine.get_state()==(int)state.respawning)
 			return;
 
-		AnimatorStateInfo plr_s = animator.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo anim_s = animator.GetCurrentAnimatorStateInfo(0);
 
 		// A warn is ignored while the enemy is hidden, respawning, flashing from a hit, in its
 		// fall or hit animation, below 1 life, or at least walk_range from the target.
 		if (hit_time>0f)
 			return;
 
-		if (plr_s.fullPathHash == ht_fall)
+		if (anim_s.fullPathHash == ht_fall)
 			return;
 
-		if (plr_s.fullPathHash == ht_hit)
+		if (anim_s.fullPathHash == ht_hit)
 			return;
 
 		if (life<1f)
@@ -1385,9 +1385,9 @@ public class chasing_enemy : super_class
 
 	internal override void state_appear_update ()
 	{
-		AnimatorStateInfo plr_s = animator.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo anim_s = animator.GetCurrentAnimatorStateInfo(0);
 		
-		if (plr_s.fullPathHash != ht_appear)
+		if (anim_s.fullPathHash != ht_appear)
 		{
 			_state_machine.change_state((int)state.idle,0f);
 		}
