@@ -132,7 +132,7 @@ public class anim_extra_state_machine : StateMachineBehaviour{
 
 				extra_efx_event e = extra.events[it];
 
-				bool hit_low = false;
+				bool hit_l = false;
 
 
 				bool invulne_l = false;
@@ -161,7 +161,7 @@ public class anim_extra_state_machine : StateMachineBehaviour{
 						if(HitCommand!=null){
 							HitCommand(true);
 						}
-						hit_low = true;
+						hit_l = true;
 					}
 
 					if(e.command == anim_cmd.Invulnerable){
@@ -201,7 +201,7 @@ public class anim_extra_state_machine : StateMachineBehaviour{
 
 				// The *_l flags stop an event from closing its window in the same frame it opened
 				// it, even when start and end are equal.
-				if(!hit_low && _time >= e.time_range.rangeEnd/100 && e.command == anim_cmd.Hit){
+				if(!hit_l && _time >= e.time_range.rangeEnd/100 && e.command == anim_cmd.Hit){
 					if(HitCommand!=null)
 						HitCommand(false);
 				}
