@@ -114,7 +114,7 @@ public class anims_bank : MonoBehaviour {
 		animation = gameObject.GetComponent<Animation>();
 		// Sized to match the AnimType entries before Null, which is also the array index of each
 		// slot.
-		anim_infos = new anim_info[21];
+		anim_infos = new anim_info[(int)AnimType.Null];
 		anim_infos[(int)AnimType.Open] = open;
 		anim_infos[(int)AnimType.Close] = close;
 		anim_infos[(int)AnimType.Activate] = activate;
