@@ -1194,7 +1194,6 @@ public class chasing_enemy : super_class
 		
 		Vector3 rot=_instance.transform.rotation.eulerAngles;
 		
-		float ang= angle_to_player-180f;
 		
 		rot.y=Mathf.SmoothDampAngle(rot.y,angle_to_player,ref dmp_angle,en_info.rot_damping,500);
 		_instance.transform.rotation=Quaternion.Euler(rot);
@@ -1395,7 +1394,6 @@ public class chasing_enemy : super_class
 
 	internal override void state_appear_exit ()
 	{
-		int gg=1;
 	}
 
 
@@ -1496,7 +1494,6 @@ public class chasing_enemy : super_class
 			// rotacion aleatoria
 
 			Vector3 rot=_instance.transform.rotation.eulerAngles;
-			float ary=bobo_random_angle;
 			if (bobo_rotation_time>0f)
 			{
 				
@@ -1608,7 +1605,6 @@ public class chasing_enemy : super_class
 			
 			Vector3 rot=_instance.transform.rotation.eulerAngles;
 			
-			float ang= angle_to_player-180f;
 			
 			if (en_info.type!=enemy_info.EnemyType.hide && en_info.follow_player)
 			{
@@ -2062,7 +2058,6 @@ public class chasing_enemy : super_class
 		if (timer>0)
 		{
 			
-			bool check=false;
 			
 			// chequear que no hay enemigos en el radio de deteccion
 			
