@@ -174,17 +174,17 @@ public class chasing_enemy : super_class
 		if (_state_machine.get_state()==(int)state.hide || _state_machine.get_state()==(int)state.respawning)
 			return;
 
-		AnimatorStateInfo plr_s = animator.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo anim_s = animator.GetCurrentAnimatorStateInfo(0);
 
 		// A warn is ignored while the enemy is hidden, respawning, flashing from a hit, in its
 		// fall or hit animation, below 1 life, or at least walk_range from the target.
 		if (hit_time>0f)
 			return;
 
-		if (plr_s.fullPathHash == ht_fall)
+		if (anim_s.fullPathHash == ht_fall)
 			return;
 
-		if (plr_s.fullPathHash == ht_hit)
+		if (anim_s.fullPathHash == ht_hit)
 			return;
 
 		if (life<1f)
@@ -1095,7 +1095,7 @@ public class chasing_enemy : super_class
 			
 			
 			// The forward step along yaw ang+180. 0.017444445 is used as the degree-to-radian
-			// factor, slightly above Mathf.Deg2Rad.
+			// factor, slightly below Mathf.Deg2Rad.
 			move=new Vector3(Mathf.Sin(-ang*0.017444445f),0f,-Mathf.Cos(-ang*0.017444445f));
 			
 			move*=en_info.chase_speed*_gamedata.life_time_delta*walk_factor;
@@ -1194,7 +1194,6 @@ public class chasing_enemy : super_class
 		
 		Vector3 rot=_instance.transform.rotation.eulerAngles;
 		
-		float ang= angle_to_player-180f;
 		
 		rot.y=Mathf.SmoothDampAngle(rot.y,angle_to_player,ref dmp_angle,en_info.rot_damping,500);
 		_instance.transform.rotation=Quaternion.Euler(rot);
@@ -1385,9 +1384,9 @@ public class chasing_enemy : super_class
 
 	internal override void state_appear_update ()
 	{
-		AnimatorStateInfo plr_s = animator.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo anim_s = animator.GetCurrentAnimatorStateInfo(0);
 		
-		if (plr_s.fullPathHash != ht_appear)
+		if (anim_s.fullPathHash != ht_appear)
 		{
 			_state_machine.change_state((int)state.idle,0f);
 		}
@@ -1395,7 +1394,6 @@ public class chasing_enemy : super_class
 
 	internal override void state_appear_exit ()
 	{
-		int gg=1;
 	}
 
 
@@ -1496,7 +1494,6 @@ public class chasing_enemy : super_class
 			// rotacion aleatoria
 
 			Vector3 rot=_instance.transform.rotation.eulerAngles;
-			float ary=bobo_random_angle;
 			if (bobo_rotation_time>0f)
 			{
 				
@@ -1608,7 +1605,6 @@ public class chasing_enemy : super_class
 			
 			Vector3 rot=_instance.transform.rotation.eulerAngles;
 			
-			float ang= angle_to_player-180f;
 			
 			if (en_info.type!=enemy_info.EnemyType.hide && en_info.follow_player)
 			{
@@ -2062,7 +2058,6 @@ public class chasing_enemy : super_class
 		if (timer>0)
 		{
 			
-			bool check=false;
 			
 			// chequear que no hay enemigos en el radio de deteccion
 			
@@ -2229,8 +2224,8 @@ public class chasing_enemy : super_class
 				}
 				
 
-				// _lives counts whole deaths. Each death below zero lives respawns the instance
-				// instead of disabling it.
+				// _lives counts whole deaths. Each death that leaves lives above zero respawns the
+				// instance instead of disabling it.
 				_lives--;
 				
 				if (_lives<=0)
