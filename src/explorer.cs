@@ -752,7 +752,7 @@ public class explorer : MonoBehaviour {
 			
 			// Jump 24 is the fallback start point when no saved reference resolves. The index must
 			// exist in island_jumps, which has 25 slots.
-			if(pref_to_enter == null) jump_to = island_jumps[24];
+			if(pref_to_enter == null) jump_to = island_jumps[(int)_jumps.JUMP_START];
 			else {
 				island_prefab = _game.get_game_parms().islands[pref_to_enter.nisland];
 			}
@@ -1024,7 +1024,7 @@ public class explorer : MonoBehaviour {
 			// Clears every key whose enum name starts with "room" on each entry, for values
 			// 0..250. Keys outside that range are not cleared. These keys are also never written
 			// to the save in set_key().
-			for(int i = 0; i < 251; i++) {
+			for(int i = 0; i < (int)_keys.max; i++) {
 				
 				_keys key = (_keys)i;
 				
@@ -1525,7 +1525,7 @@ public class explorer : MonoBehaviour {
 		// Pass 1 only logs: for each link value 1..26 it counts the doors and stairs that carry it
 		// across every island, and flags more than two, because a link is resolved as a pair of
 		// endpoints in island_links[i].references[0] and [1].
-		for(int i = 1; i < 27; i++) {
+		for(int i = 1; i < (int)_links.max; i++) {
 
 			int prn_ctr = 0;
 			
@@ -1577,7 +1577,7 @@ public class explorer : MonoBehaviour {
 		///////////////////////////////
 		
 		// calcolare
-		island_jumps = new island_jump[25];
+		island_jumps = new island_jump[(int)_jumps.max];
 		
 		// Jump slots 0..24. Slot 0 is left empty, and every other slot keeps the last door or
 		// stair in island/room/child order whose jump value equals i. A jump value above 24 has no
@@ -1646,7 +1646,7 @@ public class explorer : MonoBehaviour {
 		////////////////////////////////
 		// Now...checking which other doors/stairs are linked with the doors found
 		// and setting island_link object to reference them.
-		island_links = new island_link[27];											
+		island_links = new island_link[(int)_links.max];											
 
 		// Index 0 stays an empty island_link and is never matched, because link value 0 is
 		// skipped; real links occupy 1..26. The array has 27 slots, so a link value of 27 or more
