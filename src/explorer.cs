@@ -247,7 +247,7 @@ public class explorer : MonoBehaviour {
 
 			for(int i = 0; i < braziers.Length; i++) 
 				if(braziers[i].get_obj_info().brazier_ignore_for_lighting == false) 
-					if(braziers[i].get_state() == 1) light_dst += dvd;
+					if(braziers[i].get_state() == (int)super_class.state.active) light_dst += dvd;
 
 			dark_halo bl = dark_halo.gameObject.GetComponent<dark_halo>();
 
