@@ -71,7 +71,7 @@ public class door : super_class
 
 		// Key-locked doors that memorize start open only if saved as done; other doors keep their
 		// current is_open.
-		if ((need_key || need_boss_key != 0) && memorize) {
+		if ((need_key || need_boss_key != _keys.none) && memorize) {
 			if (get_done()) {
 				_state_machine.set_initial_state( (int)super_class.state.open);
 			}
@@ -99,7 +99,7 @@ public class door : super_class
 
 	internal override void state_idle_enter() {
 		// A done key door opens here, then the is_open check below applies as well.
-		if (need_key || need_boss_key != 0) {
+		if (need_key || need_boss_key != _keys.none) {
 			if (get_done()) {
 				open(true);
 			}
@@ -127,7 +127,7 @@ public class door : super_class
 		if (_instance == null) {
 			return;
 		}
-		if (need_key || need_boss_key != 0) {
+		if (need_key || need_boss_key != _keys.none) {
 			if (memorize) {
 				set_done(false);
 				save();
