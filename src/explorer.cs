@@ -243,7 +243,7 @@ public class explorer : MonoBehaviour {
 		if(braziers != null && brazier_cnt > 0) {
 			float light_dst = 0;
 
-			float dvd = 1.0f / (float)brazier_cnt;
+			float dvd = 1.0f / brazier_cnt;
 
 			for(int i = 0; i < braziers.Length; i++) 
 				if(braziers[i].get_obj_info().brazier_ignore_for_lighting == false) 
