@@ -398,10 +398,10 @@ public class explorer : MonoBehaviour {
 
 		string[] gsent = new string[10];
 		
-		int o = 0;
+		int npages = 0;
 		
 		float dialog_width = 0;
-		int dialog_nwords = 0;
+		int dialog_nlines = 0;
 		
 		string sentence = string.Empty;
 		
@@ -409,7 +409,7 @@ public class explorer : MonoBehaviour {
 		
 		foreach(string s in words) {
 			
-			float sentence_width = 0;
+			float word_width = 0;
 			foreach(char c in s) {
 				
 				if(!dialog_text.font.GetCharacterInfo(c, out ci, dialog_text.fontSize, dialog_text.fontStyle)) {
@@ -417,16 +417,16 @@ public class explorer : MonoBehaviour {
 				} else {
 					
 					dialog_width += ci.advance;
-					sentence_width += ci.advance;
+					word_width += ci.advance;
 				}
 			}
 
 			if(dialog_width > 350) {
 				dialog_width = 0;
-				dialog_nwords++;
+				dialog_nlines++;
 			}
 			
-			if(dialog_nwords < 4) {
+			if(dialog_nlines < 4) {
 				
 				dialog_text.font.GetCharacterInfo(' ', out ci, dialog_text.fontSize, dialog_text.fontStyle);
 				
@@ -436,20 +436,20 @@ public class explorer : MonoBehaviour {
 			} else {
 				
 				dialog_width = 0;
-				dialog_nwords = 0;
+				dialog_nlines = 0;
 				
-				gsent[o++] =  sentence;
+				gsent[npages++] =  sentence;
 				
-				dialog_width = sentence_width;
+				dialog_width = word_width;
 				
 				sentence =  (s + " ");
 			}
 		}
 		
-		gsent[o++] = sentence;
+		gsent[npages++] = sentence;
 		
-		_gamedata.dialog_sentences = new string[o];
-		for(int i = 0; i < o; i++) _gamedata.dialog_sentences[i] = gsent[i];
+		_gamedata.dialog_sentences = new string[npages];
+		for(int i = 0; i < npages; i++) _gamedata.dialog_sentences[i] = gsent[i];
 		
 		_gamedata.current_sentence = 0;
 		_gamedata.current_letter = 0;
