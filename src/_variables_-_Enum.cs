@@ -76,7 +76,7 @@ public enum _jumps : int
 	JUMP_U,
 	JUMP_V,
 	/// <summary>
-	/// JUMP_Z follows JUMP_V straight away, so JUMP_START is 23.
+	/// JUMP_Z follows JUMP_V straight away, so JUMP_Z is 23 and JUMP_START 24.
 	/// </summary>
 	JUMP_Z,
 

@@ -387,7 +387,7 @@ public class explorer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Words are grouped into pages of up to 10. dialog_width rolls over at 350 advance units, and
+	/// Words are grouped into pages, at most 10. dialog_width rolls over at 350 advance units, and
 	/// each rollover counts as a line; after 4 lines a new page starts with the current word. gsent
 	/// holds 10 pages, so longer text overflows the array. Characters without font info are logged
 	/// and contribute zero width.
@@ -579,7 +579,7 @@ public class explorer : MonoBehaviour {
 	// if a room with the specified key has been found, it gets switched on and all the object of the room are checked, since they have been activated
 	// at the beginning of this method.
 	// once the rooms has been checked, it is deactivated again.
-	// called when automatic check fails in order to search for a key in different islands and rooms from the current one.
+	// called after each room check with a pending key, to search for it in the other rooms of the current island.
 	public void external_check(_keys lk) {
 		
 		foreach(Transform t in _island.transform) {
@@ -713,7 +713,7 @@ public class explorer : MonoBehaviour {
 
 		//BEGIN
 		if(jump_to != null) {			// DICE DI SALTARE DA [_room --> nuovo small ring]
-			// Both the jump and island-link cases clear _island. The block at 725 only builds a
+			// Both the jump and island-link cases clear _island. The block below only builds a
 			// new island when _island is null.
 			if (_island != null) Destroy (_island.gameObject);
 			_island = null;
@@ -1749,7 +1749,7 @@ public class explorer : MonoBehaviour {
 														if(sst != null) o_stairstair++;
 													} 
 													
-													// The room loop stops as soon as references[ref_idx]
+													// The child scan of each later room stops at once when references[ref_idx]
 													// has a door or stair index. This relies on an
 													// island_link starting its references with -1
 													// fields, so a partner not yet found is
@@ -1776,8 +1776,8 @@ public class explorer : MonoBehaviour {
 								if(st != null) n_stair++;
 							} 
 							
-							// After the nested search has filled references[1], this ends the
-							// child scan. The breaks at 1646 and 1632 end the remaining loops, so
+							// Once the nested search has filled references[1], this ends the child scan
+							// of each later room, and the test after the room loop ends the island scan, so
 							// the first match in island order wins.
 							if(island_links[i].references[ref_idx].ndoor != -1 || island_links[i].references[ref_idx].nstair != -1) break;
 						}

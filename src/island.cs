@@ -149,7 +149,7 @@ public class island : MonoBehaviour {
 							}
 						}
 						// The pair is linked as soon as two doors are found, and fills is not
-						// reset, so later rooms do not relink it.
+						// reset, so later rooms only link the same pair again.
 						if(fills>=2) {
 							doors[0].linked_door=doors[1].transform;
 							doors[1].linked_door=doors[0].transform;
