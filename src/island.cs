@@ -163,7 +163,7 @@ public class island : MonoBehaviour {
 	
 	void corrects_parenthood(room _r) {
 		Transform[] pending_childs;
-		int nnn=0;
+		int n_pending=0;
 		naps_path rp=_r.get_perimeter();
 		
 		foreach (Transform r in transform) {
@@ -180,22 +180,22 @@ public class island : MonoBehaviour {
 			// Direct children that are neither room nor door_link count as loose objects, as do
 			// non-door_link children of every room.
 			if (tr==null && jr==null) {
-				nnn++;
+				n_pending++;
 			}
 			else if(tr!=null) {
 				
 				foreach(Transform child in r) {
 					door_link jrch=child.gameObject.GetComponent<door_link>();
 					if(jrch==null) {
-						nnn++;
+						n_pending++;
 					}
 				}
 			}
 		}
 		// The second pass must apply exactly the same filters as the counting pass, or the array
 		// index overruns or leaves null slots.
-		if(nnn>0) {
-			pending_childs=new Transform[nnn];
+		if(n_pending>0) {
+			pending_childs=new Transform[n_pending];
 			int ii=0;
 			foreach (Transform r in transform) {
 				room tr=r.gameObject.GetComponent<room>();
