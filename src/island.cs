@@ -54,10 +54,9 @@ public class island : MonoBehaviour {
 		}
 		
 		for(int i=0;i<rooms.Length;i++) {
-			room _r=rooms[i];
 			// Reparenting runs before link_doors so loose objects already sit under their
 			// containing room when doors are matched.
-			corrects_parenthood(_r);
+			corrects_parenthood(rooms[i]);
 		}
 		
 		// Doors must be linked before init_unique_ids and initialize, which run on the final
