@@ -612,7 +612,7 @@ public class explorer : MonoBehaviour {
 	
 	public void set_key(_keys k, bool t, bool chk = true) {
 		
-		bool increment_night_ref_num = true;
+		bool flip_night = true;
 
 		// The night key is not written here; it is toggled below. The XOR with true flips its
 		// stored value, and the player is then respawned through the last or respawn door or stair
@@ -644,7 +644,7 @@ public class explorer : MonoBehaviour {
 
 		if(k == _keys.night) {
 
-			_gamedata.set_key((int)k, get_key(_keys.night) ^ increment_night_ref_num);
+			_gamedata.set_key((int)k, get_key(_keys.night) ^ flip_night);
 			_gamedata.plr_data.save_key(_gamedata.get_save_wrapper(), (int)k);
 			respawning = true;
 
