@@ -243,11 +243,11 @@ public class explorer : MonoBehaviour {
 		if(braziers != null && brazier_cnt > 0) {
 			float light_dst = 0;
 
-			float dvd = 1.0f / (float)brazier_cnt;
+			float dvd = 1.0f / brazier_cnt;
 
 			for(int i = 0; i < braziers.Length; i++) 
 				if(braziers[i].get_obj_info().brazier_ignore_for_lighting == false) 
-					if(braziers[i].get_state() == 1) light_dst += dvd;
+					if(braziers[i].get_state() == (int)super_class.state.active) light_dst += dvd;
 
 			dark_halo bl = dark_halo.gameObject.GetComponent<dark_halo>();
 
@@ -387,7 +387,7 @@ public class explorer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Words are grouped into pages of up to 10. dialog_width rolls over at 350 advance units, and
+	/// Words are grouped into pages, at most 10. dialog_width rolls over at 350 advance units, and
 	/// each rollover counts as a line; after 4 lines a new page starts with the current word. gsent
 	/// holds 10 pages, so longer text overflows the array. Characters without font info are logged
 	/// and contribute zero width.
@@ -398,10 +398,10 @@ public class explorer : MonoBehaviour {
 
 		string[] gsent = new string[10];
 		
-		int o = 0;
+		int npages = 0;
 		
 		float dialog_width = 0;
-		int dialog_nwords = 0;
+		int dialog_nlines = 0;
 		
 		string sentence = string.Empty;
 		
@@ -409,7 +409,7 @@ public class explorer : MonoBehaviour {
 		
 		foreach(string s in words) {
 			
-			float sentence_width = 0;
+			float word_width = 0;
 			foreach(char c in s) {
 				
 				if(!dialog_text.font.GetCharacterInfo(c, out ci, dialog_text.fontSize, dialog_text.fontStyle)) {
@@ -417,16 +417,16 @@ public class explorer : MonoBehaviour {
 				} else {
 					
 					dialog_width += ci.advance;
-					sentence_width += ci.advance;
+					word_width += ci.advance;
 				}
 			}
 
 			if(dialog_width > 350) {
 				dialog_width = 0;
-				dialog_nwords++;
+				dialog_nlines++;
 			}
 			
-			if(dialog_nwords < 4) {
+			if(dialog_nlines < 4) {
 				
 				dialog_text.font.GetCharacterInfo(' ', out ci, dialog_text.fontSize, dialog_text.fontStyle);
 				
@@ -436,20 +436,20 @@ public class explorer : MonoBehaviour {
 			} else {
 				
 				dialog_width = 0;
-				dialog_nwords = 0;
+				dialog_nlines = 0;
 				
-				gsent[o++] =  sentence;
+				gsent[npages++] =  sentence;
 				
-				dialog_width = sentence_width;
+				dialog_width = word_width;
 				
 				sentence =  (s + " ");
 			}
 		}
 		
-		gsent[o++] = sentence;
+		gsent[npages++] = sentence;
 		
-		_gamedata.dialog_sentences = new string[o];
-		for(int i = 0; i < o; i++) _gamedata.dialog_sentences[i] = gsent[i];
+		_gamedata.dialog_sentences = new string[npages];
+		for(int i = 0; i < npages; i++) _gamedata.dialog_sentences[i] = gsent[i];
 		
 		_gamedata.current_sentence = 0;
 		_gamedata.current_letter = 0;
@@ -579,7 +579,7 @@ public class explorer : MonoBehaviour {
 	// if a room with the specified key has been found, it gets switched on and all the object of the room are checked, since they have been activated
 	// at the beginning of this method.
 	// once the rooms has been checked, it is deactivated again.
-	// called when automatic check fails in order to search for a key in different islands and rooms from the current one.
+	// called after each room check with a pending key, to search for it in the other rooms of the current island.
 	public void external_check(_keys lk) {
 		
 		foreach(Transform t in _island.transform) {
@@ -612,7 +612,7 @@ public class explorer : MonoBehaviour {
 	
 	public void set_key(_keys k, bool t, bool chk = true) {
 		
-		bool increment_night_ref_num = true;
+		bool flip_night = true;
 
 		// The night key is not written here; it is toggled below. The XOR with true flips its
 		// stored value, and the player is then respawned through the last or respawn door or stair
@@ -644,7 +644,7 @@ public class explorer : MonoBehaviour {
 
 		if(k == _keys.night) {
 
-			_gamedata.set_key((int)k, get_key(_keys.night) ^ increment_night_ref_num);
+			_gamedata.set_key((int)k, get_key(_keys.night) ^ flip_night);
 			_gamedata.plr_data.save_key(_gamedata.get_save_wrapper(), (int)k);
 			respawning = true;
 
@@ -713,7 +713,7 @@ public class explorer : MonoBehaviour {
 
 		//BEGIN
 		if(jump_to != null) {			// DICE DI SALTARE DA [_room --> nuovo small ring]
-			// Both the jump and island-link cases clear _island. The block at 725 only builds a
+			// Both the jump and island-link cases clear _island. The block below only builds a
 			// new island when _island is null.
 			if (_island != null) Destroy (_island.gameObject);
 			_island = null;
@@ -752,7 +752,7 @@ public class explorer : MonoBehaviour {
 			
 			// Jump 24 is the fallback start point when no saved reference resolves. The index must
 			// exist in island_jumps, which has 25 slots.
-			if(pref_to_enter == null) jump_to = island_jumps[24];
+			if(pref_to_enter == null) jump_to = island_jumps[(int)_jumps.JUMP_START];
 			else {
 				island_prefab = _game.get_game_parms().islands[pref_to_enter.nisland];
 			}
@@ -1024,7 +1024,7 @@ public class explorer : MonoBehaviour {
 			// Clears every key whose enum name starts with "room" on each entry, for values
 			// 0..250. Keys outside that range are not cleared. These keys are also never written
 			// to the save in set_key().
-			for(int i = 0; i < 251; i++) {
+			for(int i = 0; i < (int)_keys.max; i++) {
 				
 				_keys key = (_keys)i;
 				
@@ -1525,7 +1525,7 @@ public class explorer : MonoBehaviour {
 		// Pass 1 only logs: for each link value 1..26 it counts the doors and stairs that carry it
 		// across every island, and flags more than two, because a link is resolved as a pair of
 		// endpoints in island_links[i].references[0] and [1].
-		for(int i = 1; i < 27; i++) {
+		for(int i = 1; i < (int)_links.max; i++) {
 
 			int prn_ctr = 0;
 			
@@ -1577,7 +1577,7 @@ public class explorer : MonoBehaviour {
 		///////////////////////////////
 		
 		// calcolare
-		island_jumps = new island_jump[25];
+		island_jumps = new island_jump[(int)_jumps.max];
 		
 		// Jump slots 0..24. Slot 0 is left empty, and every other slot keeps the last door or
 		// stair in island/room/child order whose jump value equals i. A jump value above 24 has no
@@ -1646,7 +1646,7 @@ public class explorer : MonoBehaviour {
 		////////////////////////////////
 		// Now...checking which other doors/stairs are linked with the doors found
 		// and setting island_link object to reference them.
-		island_links = new island_link[27];											
+		island_links = new island_link[(int)_links.max];											
 
 		// Index 0 stays an empty island_link and is never matched, because link value 0 is
 		// skipped; real links occupy 1..26. The array has 27 slots, so a link value of 27 or more
@@ -1749,7 +1749,7 @@ public class explorer : MonoBehaviour {
 														if(sst != null) o_stairstair++;
 													} 
 													
-													// The room loop stops as soon as references[ref_idx]
+													// The child scan of each later room stops at once when references[ref_idx]
 													// has a door or stair index. This relies on an
 													// island_link starting its references with -1
 													// fields, so a partner not yet found is
@@ -1776,8 +1776,8 @@ public class explorer : MonoBehaviour {
 								if(st != null) n_stair++;
 							} 
 							
-							// After the nested search has filled references[1], this ends the
-							// child scan. The breaks at 1646 and 1632 end the remaining loops, so
+							// Once the nested search has filled references[1], this ends the child scan
+							// of each later room, and the test after the room loop ends the island scan, so
 							// the first match in island order wins.
 							if(island_links[i].references[ref_idx].ndoor != -1 || island_links[i].references[ref_idx].nstair != -1) break;
 						}

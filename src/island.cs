@@ -54,10 +54,9 @@ public class island : MonoBehaviour {
 		}
 		
 		for(int i=0;i<rooms.Length;i++) {
-			room _r=rooms[i];
 			// Reparenting runs before link_doors so loose objects already sit under their
 			// containing room when doors are matched.
-			corrects_parenthood(_r);
+			corrects_parenthood(rooms[i]);
 		}
 		
 		// Doors must be linked before init_unique_ids and initialize, which run on the final
@@ -149,7 +148,7 @@ public class island : MonoBehaviour {
 							}
 						}
 						// The pair is linked as soon as two doors are found, and fills is not
-						// reset, so later rooms do not relink it.
+						// reset, so later rooms only link the same pair again.
 						if(fills>=2) {
 							doors[0].linked_door=doors[1].transform;
 							doors[1].linked_door=doors[0].transform;
@@ -163,7 +162,7 @@ public class island : MonoBehaviour {
 	
 	void corrects_parenthood(room _r) {
 		Transform[] pending_childs;
-		int nnn=0;
+		int n_pending=0;
 		naps_path rp=_r.get_perimeter();
 		
 		foreach (Transform r in transform) {
@@ -180,22 +179,22 @@ public class island : MonoBehaviour {
 			// Direct children that are neither room nor door_link count as loose objects, as do
 			// non-door_link children of every room.
 			if (tr==null && jr==null) {
-				nnn++;
+				n_pending++;
 			}
 			else if(tr!=null) {
 				
 				foreach(Transform child in r) {
 					door_link jrch=child.gameObject.GetComponent<door_link>();
 					if(jrch==null) {
-						nnn++;
+						n_pending++;
 					}
 				}
 			}
 		}
 		// The second pass must apply exactly the same filters as the counting pass, or the array
 		// index overruns or leaves null slots.
-		if(nnn>0) {
-			pending_childs=new Transform[nnn];
+		if(n_pending>0) {
+			pending_childs=new Transform[n_pending];
 			int ii=0;
 			foreach (Transform r in transform) {
 				room tr=r.gameObject.GetComponent<room>();
