@@ -442,7 +442,7 @@ public class dungeon_object : super_class {
 					default:
 						// Types not listed above reactivate on their own when the idle timer ends,
 						// unless gated by activation rules.
-						if (is_activable() || (int)Activation.behaviour == 0)
+						if (is_activable() || Activation.behaviour == ActivationType.None)
 							activate();
 					break;
 				}
