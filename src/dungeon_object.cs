@@ -454,16 +454,14 @@ public class dungeon_object : super_class {
 
 	public override void modified_key(_keys k, bool v)
 	{
-		// Always true, so the XOR below inverts the key: holding the key means going forward,
-		// releasing it means going backward.
-		bool last_v = true;
+		// Holding the key means going forward, releasing it means going backward.
 
 		// Room couldn't be assigned here yet
 		if (	obj_info != null	&& 
 				_explorer != null 	&& 
 				obj_info.type == object_info.ObjectType.onkey && 
 				interaction_key == k)
-			current_path_verse = _explorer.get_key(interaction_key) ^ last_v;
+			current_path_verse = !_explorer.get_key(interaction_key);
 	}
 
 	// MAIN FUNCTIONS FOR EVERY STATE
@@ -650,7 +648,6 @@ public class dungeon_object : super_class {
 	private void path_ai(float dt)
 	{
 		// Basic path Logic.
-		bool last_v = true;
 		if (path != null)
 			if (path.get_n_points() > 1)
 			{
@@ -678,7 +675,7 @@ public class dungeon_object : super_class {
 					float tim_sq_delta 	= (1f/((seg_dir.magnitude)/Mathf.Abs(speed)))*dt;
 					// Positive speed moves forward while current_path_verse is false. Negative
 					// speed inverts this.
-					bool go_fwds		= (speed > 0f ? current_path_verse : current_path_verse ^ last_v);
+					bool go_fwds		= (speed > 0f ? current_path_verse : !current_path_verse);
 
 					if (!go_fwds)
 					{
@@ -724,7 +721,7 @@ public class dungeon_object : super_class {
 									else
 									{
 										current_segment_pos = 1f;
-										current_path_verse ^= last_v;
+										current_path_verse ^= true;
 										// At the far end, the pause comes from the end point
 										// itself, not from the segment start.
 										path_pause_timer		= path.get_point_info(current_path_point + 1).pause;
@@ -776,7 +773,7 @@ public class dungeon_object : super_class {
 									else
 									{
 										current_segment_pos = 0f;
-										current_path_verse ^= last_v;
+										current_path_verse ^= true;
 										path_pause_timer		= path.get_point_info(current_path_point).pause;
 									}
 								break;

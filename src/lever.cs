@@ -56,12 +56,11 @@ public class lever : super_class {
 	}//
 	
 	public void operate() {
-		bool new_state=true;
 		if(touch_once && touched) return;
 		
 		touched=true;
 		// XOR with true flips the state on every accepted operate.
-		state^=new_state;
+		state^=true;
 		// The key is written back so other objects on the same key follow this lever.
 		_explorer.set_key(operates_on_key,state,true);
 	}
