@@ -46,12 +46,7 @@ public class brush : super_class
 
         if (c != ItemType.Random && c != ItemType.None)
         {
-            bool spawn = true;
-
-            if (spawn == true)
-            {
-                _gamedata._explorer.release_collectible(c, _instance.position, null, true);
-            }
+            _gamedata._explorer.release_collectible(c, _instance.position, null, true);
         }
         else if (c == ItemType.Random)
         {

@@ -287,8 +287,7 @@ public class dungeon_object : super_class {
 							{
 								Transform b	= Object.Instantiate(obj_info.bullet_prefab, new Vector3(0f, 0f, 0f), new Quaternion(0f, 0f, 0f, 0f)) as Transform;
 								b.SetParent(_room.transform);
-								Vector3 inp	= _instance.transform.position;
-								b.position	= inp;
+								b.position	= _instance.transform.position;
 								b.rotation	= _instance.transform.rotation;
 								b.localScale	= obj_info.bullet_prefab.localScale;
 								b.gameObject.GetComponent<bullet>().set_launcher(_instance.transform);
