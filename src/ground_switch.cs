@@ -148,8 +148,6 @@ public class ground_switch : super_class {
 	public void check_touched() {
 
 		int n_touchers = 0;
-		float pmuldown;
-		Vector3 swc_pos = this.transform.position;
 
 		// Detectar si el jugador esta
 		if (check_transform_over(_explorer.get_player().transform))
@@ -245,8 +243,6 @@ public class ground_switch : super_class {
 
 	private void remove_from_touchers(Transform t)
 	{
-		bool t_exist = false;
-
 		for (int i = 0; i < touchers_list.Length; i++)
 		{
 			if (touchers_list[i] == t)

@@ -407,7 +407,6 @@ public class npc : super_class
         else
         {
             Vector3 angles = _instance.transform.rotation.eulerAngles;
-            float angle = angle_to_player - 180f;
 
             if (_npc_info.follow_player && distance_to_player <= _npc_info.look_range)
             {
