@@ -284,8 +284,7 @@ public class npc : super_class
         move.y = -5f * _gamedata.life_time_delta; 
         if (controller != null)
         {
-            if (controller != null)
-                controller.Move(move);
+            controller.Move(move);
         }
         else
         {
