@@ -55,7 +55,7 @@ public class sea_game : MonoBehaviour {
 		
 		if (input_class.get_click(0)) {
 			Vector2 pt = input_class.get_click_pos();
-			Vector2 start = new Vector2(0,0);
+			Vector2 drag = new Vector2(0,0);
 			// On the first pressed frame only the drag origin and starting angle and height are
 			// captured; movement begins next frame.
 			if (!pressed) {
@@ -66,20 +66,20 @@ public class sea_game : MonoBehaviour {
 
 			}
 			else {
-				start = pt - start_drag;
+				drag = pt - start_drag;
 
 				// Drag is scaled by screen size: a full-width drag turns 90 degrees, a full-height
 				// drag changes height by 4, clamped to -2 to 2.
-				start.x /= Screen.width;
-				start.y /= Screen.height;
+				drag.x /= Screen.width;
+				drag.y /= Screen.height;
 				
-				start.x *= 90;
+				drag.x *= 90;
 
 				
-				target_angle = start_angle + start;
+				target_angle = start_angle + drag;
 
 				
-				target_height = start_height - start.y * 4;
+				target_height = start_height - drag.y * 4;
 				target_height = Mathf.Clamp(target_height, -2, 2);
 
 			}
@@ -139,8 +139,8 @@ public class sea_game : MonoBehaviour {
 			
 			lp = target.position + c_offset;
 			
-			Quaternion angle = Quaternion.EulerAngles(0,offset_angle * (3.14f / 180),0);
-			Matrix4x4 m = Matrix4x4.TRS(new Vector3(0,0,0), angle, new Vector3(1,1,1));
+			Quaternion rot = Quaternion.EulerAngles(0,offset_angle * (3.14f / 180),0);
+			Matrix4x4 m = Matrix4x4.TRS(new Vector3(0,0,0), rot, new Vector3(1,1,1));
 			
 			// look_offset turns with the orbit angle so the look point stays fixed relative to the
 			// camera direction.
