@@ -57,7 +57,7 @@ public class info : super_class  {
 		{
 			initialized = true;
 
-			// THIS BLOCK RUNS ONLY IF INITIALIZED.
+			// THIS BLOCK RUNS ONLY ONCE.
 			instantiate();
 		}
 

@@ -170,7 +170,7 @@ public class dungeon_object : super_class {
 
 			// The instance, collider, info and path lookups happen only on the first call. Later
 			// calls only reset timers and the path position.
-			instantiate();	// THIS BLOCK RUNS ONLY IF INITIALIZED.
+			instantiate();	// THIS BLOCK RUNS ONLY ONCE.
 
 			// Inherit transform
 			_instance.localRotation = _prefab.localRotation;
