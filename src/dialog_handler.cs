@@ -57,7 +57,7 @@ public class dialog_handler : MonoBehaviour {
 		sentence+="</color>";
 		text.text = sentence;
 		
-		// The continue marker blinks only when another sentence follows; bit 4 of a 30 fps frame
+		// The continue marker blinks only when another sentence follows; the 4 bit of a 30 fps frame
 		// count flips about every 0.13 s.
 		if ((_gamedata.sentence_over)&&(_gamedata.current_sentence < _gamedata.dialog_sentences.Length-1))
 		{
