@@ -284,8 +284,7 @@ public class npc : super_class
         move.y = -5f * _gamedata.life_time_delta; 
         if (controller != null)
         {
-            if (controller != null)
-                controller.Move(move);
+            controller.Move(move);
         }
         else
         {
@@ -407,7 +406,6 @@ public class npc : super_class
         else
         {
             Vector3 angles = _instance.transform.rotation.eulerAngles;
-            float angle = angle_to_player - 180f;
 
             if (_npc_info.follow_player && distance_to_player <= _npc_info.look_range)
             {
