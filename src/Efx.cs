@@ -13,7 +13,7 @@ public class efx : super_class  {
 		{
 			initialized = true;
 			
-			// THIS BLOCK RUNS ONLY IF INITIALIZED.
+			// THIS BLOCK RUNS ONLY ONCE.
 			instantiate();
 			// Keeps the prefab's scale on the spawned instance.
 			_instance.transform.localScale 	= get_prefab().transform.localScale;
