@@ -329,18 +329,18 @@ public class player : MonoBehaviour {
 
             _state_machine = new state_machine();
 
-            // States 1 to 11 are set here, except 1.
-            _state_machine.init(0, 11);
-            _state_machine.set_state(0, new state_machine.state_enter(this.state_play_enter), new state_machine.state_update(this.state_play_update), new state_machine.state_exit(this.state_play_exit));
-            _state_machine.set_state(9, new state_machine.state_enter(this.state_fall_enter), new state_machine.state_update(this.state_fall_update), new state_machine.state_exit(this.state_fall_exit));
-            _state_machine.set_state(10, new state_machine.state_enter(this.state_falling_enter), new state_machine.state_update(this.state_falling_update), new state_machine.state_exit(this.state_falling_exit));
-            _state_machine.set_state(2, new state_machine.state_enter(this.state_dead_enter), new state_machine.state_update(this.state_dead_update), new state_machine.state_exit(this.state_dead_exit));
-            _state_machine.set_state(3, new state_machine.state_enter(this.state_dialog_enter), new state_machine.state_update(this.state_dialog_update), new state_machine.state_exit(this.state_dialog_exit));
-            _state_machine.set_state(4, new state_machine.state_enter(this.state_dialog_info_enter), new state_machine.state_update(this.state_dialog_info_update), new state_machine.state_exit(this.state_dialog_info_exit));
-            _state_machine.set_state(5, new state_machine.state_enter(this.state_doorin_enter), new state_machine.state_update(this.state_doorin_update), new state_machine.state_exit(this.state_doorin_exit));
-            _state_machine.set_state(6, new state_machine.state_enter(this.state_doorout_enter), new state_machine.state_update(this.state_doorout_update), new state_machine.state_exit(this.state_doorout_exit));
-            _state_machine.set_state(8, new state_machine.state_enter(this.state_stairin_enter), new state_machine.state_update(this.state_stairin_update), new state_machine.state_exit(this.state_stairin_exit));
-            _state_machine.set_state(7, new state_machine.state_enter(this.state_stairout_enter), new state_machine.state_update(this.state_stairout_update), new state_machine.state_exit(this.state_stairout_exit));
+            // Every state but freeze is set here.
+            _state_machine.init((int)player_state.play, (int)player_state.max);
+            _state_machine.set_state((int)player_state.play, new state_machine.state_enter(this.state_play_enter), new state_machine.state_update(this.state_play_update), new state_machine.state_exit(this.state_play_exit));
+            _state_machine.set_state((int)player_state.fall, new state_machine.state_enter(this.state_fall_enter), new state_machine.state_update(this.state_fall_update), new state_machine.state_exit(this.state_fall_exit));
+            _state_machine.set_state((int)player_state.falling, new state_machine.state_enter(this.state_falling_enter), new state_machine.state_update(this.state_falling_update), new state_machine.state_exit(this.state_falling_exit));
+            _state_machine.set_state((int)player_state.dead, new state_machine.state_enter(this.state_dead_enter), new state_machine.state_update(this.state_dead_update), new state_machine.state_exit(this.state_dead_exit));
+            _state_machine.set_state((int)player_state.dialog, new state_machine.state_enter(this.state_dialog_enter), new state_machine.state_update(this.state_dialog_update), new state_machine.state_exit(this.state_dialog_exit));
+            _state_machine.set_state((int)player_state.dialog_info, new state_machine.state_enter(this.state_dialog_info_enter), new state_machine.state_update(this.state_dialog_info_update), new state_machine.state_exit(this.state_dialog_info_exit));
+            _state_machine.set_state((int)player_state.doorin, new state_machine.state_enter(this.state_doorin_enter), new state_machine.state_update(this.state_doorin_update), new state_machine.state_exit(this.state_doorin_exit));
+            _state_machine.set_state((int)player_state.doorout, new state_machine.state_enter(this.state_doorout_enter), new state_machine.state_update(this.state_doorout_update), new state_machine.state_exit(this.state_doorout_exit));
+            _state_machine.set_state((int)player_state.stairin, new state_machine.state_enter(this.state_stairin_enter), new state_machine.state_update(this.state_stairin_update), new state_machine.state_exit(this.state_stairin_exit));
+            _state_machine.set_state((int)player_state.stairout, new state_machine.state_enter(this.state_stairout_enter), new state_machine.state_update(this.state_stairout_update), new state_machine.state_exit(this.state_stairout_exit));
         }
 
         controller.Move(new Vector3(0, 0, 0));
@@ -352,19 +352,19 @@ public class player : MonoBehaviour {
     {
         if (_gamedata.plr_data.lives > 0)
         {
-            if (_state_machine.get_state() == 0) return true;
+            if (_state_machine.get_state() == (int)player_state.play) return true;
         }
         return false;
     }
 
     public void enter_room_from_door()
     {
-        _state_machine.change_state(5, 0.5f);
+        _state_machine.change_state((int)player_state.doorin, 0.5f);
     }
 
     public void enter_room_from_stair()
     {
-        _state_machine.change_state(8, 0.5f);
+        _state_machine.change_state((int)player_state.stairin, 0.5f);
     }
 
     void state_doorin_enter()
@@ -402,7 +402,7 @@ public class player : MonoBehaviour {
 
         if (_state_machine.get_timer() <= 0)
         {
-            _state_machine.change_state(0); // regresa a play
+            _state_machine.change_state((int)player_state.play); // regresa a play
         }
     }
 
@@ -468,7 +468,7 @@ public class player : MonoBehaviour {
     {
         if (_state_machine.get_timer() <= 0)
         {
-            _state_machine.change_state(0); // regresa a play
+            _state_machine.change_state((int)player_state.play); // regresa a play
         }
     }
 
@@ -720,7 +720,7 @@ public class player : MonoBehaviour {
     {
         _gamedata._explorer.end_dialog();
         delay_dialog = 0.5f;
-        _state_machine.change_state(0);
+        _state_machine.change_state((int)player_state.play);
     }
 
     void state_dialog_exit()
@@ -786,12 +786,12 @@ public class player : MonoBehaviour {
             // entered.
             if (meters_down < _gamedata.game_params.player_die_fall_meters)
             {
-                _state_machine.change_state(0);
+                _state_machine.change_state((int)player_state.play);
                 meters_down = 0;
             }
             else
             {
-                _state_machine.change_state(2);
+                _state_machine.change_state((int)player_state.dead);
                 _gamedata.plr_data.lives = 0;
             }
         }
@@ -968,7 +968,7 @@ public class player : MonoBehaviour {
                     {
                         if (_do.get_obj_info().hit_player_bottom_platform == true)
                         {
-                            _state_machine.change_state(2);
+                            _state_machine.change_state((int)player_state.dead);
                         }
                     }
                 }
@@ -1066,7 +1066,7 @@ public class player : MonoBehaviour {
         // counting meters_down.
         if (meters_down >= _gamedata.game_params.player_start_fall_meters)
         {
-            _state_machine.change_state(10);
+            _state_machine.change_state((int)player_state.falling);
             return;
         }
 
@@ -1332,7 +1332,7 @@ public class player : MonoBehaviour {
                 }
                 else if (carry_object == null && carry_bomb == null && over_stair != null && over_stair.gameObject.activeSelf )
                 {
-                    _state_machine.change_state(7, 0.5f); // exit animation
+                    _state_machine.change_state((int)player_state.stairout, 0.5f); // exit animation
                     entering_rotation = over_stair.transform.rotation.eulerAngles.y + 180;
                     if (over_stair.linked_stair != null)
                     {
@@ -1401,7 +1401,7 @@ public class player : MonoBehaviour {
                                             {
                                                 _gamedata.dialog_npc = r[a];
                                                 r[a].start_dialog(false);
-                                                _state_machine.change_state(3);
+                                                _state_machine.change_state((int)player_state.dialog);
                                                 avoid_dialog = true;
                                                 break;
                                             }
@@ -1436,7 +1436,7 @@ public class player : MonoBehaviour {
                                 float angle = -(Mathf.Atan2(_i.transform.localPosition.z - transform.localPosition.z, _i.transform.localPosition.x - transform.localPosition.x) * Mathf.Rad2Deg) + 180;
                                 angle = angle % 180;
                                 _camera.setups[1].offset_angle = angle;
-                                _state_machine.change_state(4);
+                                _state_machine.change_state((int)player_state.dialog_info);
                                 avoid_dialog = true;
                             }
                         }
@@ -2435,7 +2435,7 @@ public class player : MonoBehaviour {
 
     void OnTriggerStay(Collider _hit)
     {
-        if (_state_machine.get_state() != 0) return;
+        if (_state_machine.get_state() != (int)player_state.play) return;
 
         dungeon_object _do = _hit.gameObject.GetComponent<dungeon_object>();
         if (_do == null)
@@ -2520,7 +2520,7 @@ public class player : MonoBehaviour {
                     {
                         _gamedata.dialog_npc = _np;
                         _np.start_dialog(true);
-                        _state_machine.change_state(3);
+                        _state_machine.change_state((int)player_state.dialog);
                     }
                 }
             }
@@ -2555,7 +2555,7 @@ public class player : MonoBehaviour {
         {
             if (_falling.get_type() == object_info.ObjectType.falling_ground && _falling._state_machine.get_state() == 1)
             {
-                _state_machine.change_state(9);
+                _state_machine.change_state((int)player_state.fall);
             }
         }
 
@@ -2574,7 +2574,7 @@ public class player : MonoBehaviour {
                 switch (_z.type)
                 {
                     case ZoneType.Fall:
-                        _state_machine.change_state(9);
+                        _state_machine.change_state((int)player_state.fall);
                         break;
                     case ZoneType.Hit:
                         hitme();
@@ -2602,7 +2602,7 @@ public class player : MonoBehaviour {
     void OnTriggerEnter(Collider hit)
     {
 
-        if (_state_machine.get_state() != 0) return;
+        if (_state_machine.get_state() != (int)player_state.play) return;
         if (_gamedata.life_time_delta <= 0) return;
 
         {
@@ -2641,7 +2641,7 @@ public class player : MonoBehaviour {
         if (dor.external_link != _links.none)
         {
             // Door exits play for 2.5 s. The room is cleaned before the linked target is entered.
-            _state_machine.change_state(6, 2.5f); // exit animation
+            _state_machine.change_state((int)player_state.doorout, 2.5f); // exit animation
             _explorer.get_room().clean();
 
             _gamedata._explorer.island_enter(dor.gameObject.GetComponent<door>());
@@ -2649,7 +2649,7 @@ public class player : MonoBehaviour {
         else if (dor.linked_door != null)
         {
 
-            _state_machine.change_state(6, 2.5f); // exit animation
+            _state_machine.change_state((int)player_state.doorout, 2.5f); // exit animation
             _explorer.get_room().clean();
 
             if (dor.linked_door.gameObject.GetComponent<door>() != null)
@@ -2691,7 +2691,7 @@ public class player : MonoBehaviour {
         _gamedata.dialog_dobj = null;
         play_sound (_gamedata.game_params.snd_tada);
         animator.Play("Collect");
-        _state_machine.change_state(3);
+        _state_machine.change_state((int)player_state.dialog);
     }
 
     public bool start_object_dialog(dungeon_object dob)
@@ -2703,7 +2703,7 @@ public class player : MonoBehaviour {
             _gamedata.dialog_npc = null;
             _gamedata.dialog_info = null;
             _gamedata.dialog_item = null;
-            _state_machine.change_state(3);
+            _state_machine.change_state((int)player_state.dialog);
             return true;
         }
         return false;
@@ -2718,7 +2718,7 @@ public class player : MonoBehaviour {
             _gamedata.dialog_npc = null;
             _gamedata.dialog_info = null;
             _gamedata.dialog_item = null;
-            _state_machine.change_state(3);
+            _state_machine.change_state((int)player_state.dialog);
             return true;
         }
         return false;
@@ -2777,7 +2777,7 @@ public class player : MonoBehaviour {
         // Losing the last life moves to the dead state (2), which calls die after 1.5 s.
         if (_gamedata.plr_data.lives <= 0)
         {
-            _state_machine.change_state(2);
+            _state_machine.change_state((int)player_state.dead);
         }
         // The return value is true only for a reflected bullet. A hit that deals damage also
         // returns false.
