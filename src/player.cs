@@ -1862,7 +1862,7 @@ public class player : MonoBehaviour {
                             }
                             if (_br != null)
                             {
-                                if (_br._state_machine.get_state() == 0)
+                                if (_br._state_machine.get_state() == (int)super_class.state.idle)
                                 {
                                     _br.activate(false);
                                 }
@@ -2401,7 +2401,7 @@ public class player : MonoBehaviour {
         {
             // Zone states 0 and 1 count as active. Exit only clears the flags set by zones in
             // those states.
-            if (lt._state_machine.get_state() == 1 || lt._state_machine.get_state() == 0)
+            if (lt._state_machine.get_state() == (int)super_class.state.active || lt._state_machine.get_state() == (int)super_class.state.idle)
             {
                 switch (lt.type)
                 {
@@ -2553,7 +2553,7 @@ public class player : MonoBehaviour {
         dungeon_object _falling = _hit.gameObject.GetComponent<dungeon_object>();
         if (_falling != null)
         {
-            if (_falling.get_type() == object_info.ObjectType.falling_ground && _falling._state_machine.get_state() == 1)
+            if (_falling.get_type() == object_info.ObjectType.falling_ground && _falling._state_machine.get_state() == (int)super_class.state.active)
             {
                 _state_machine.change_state((int)player_state.fall);
             }
@@ -2569,7 +2569,7 @@ public class player : MonoBehaviour {
         }
         if (_z != null)
         {
-            if (_z._state_machine.get_state() == 1 || _z._state_machine.get_state() == 0)
+            if (_z._state_machine.get_state() == (int)super_class.state.active || _z._state_machine.get_state() == (int)super_class.state.idle)
             {
                 switch (_z.type)
                 {
