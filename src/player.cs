@@ -164,7 +164,7 @@ public class player : MonoBehaviour {
         // collected for the hit tint.
         chr = Instantiate(pref.skins[_gamedata.plr_data.current_armour], new Vector3(0, 0, 0), Quaternion.Euler(0, 180, 0)) as Transform;
 
-        int id; int wp = _gamedata.plr_data.current_shield; id = _gamedata.plr_data.current_weapon;
+        int wp; int sh = _gamedata.plr_data.current_shield; wp = _gamedata.plr_data.current_weapon;
 
         chr.gameObject.GetComponent<actor>().set_dress(true);
 
@@ -176,7 +176,7 @@ public class player : MonoBehaviour {
 
         if (_explorer.get_key(_keys.item_shield))
         {
-            chr.gameObject.GetComponent<actor>().set_shield(wp);
+            chr.gameObject.GetComponent<actor>().set_shield(sh);
         }
         else
         {
@@ -185,7 +185,7 @@ public class player : MonoBehaviour {
 
         if (_explorer.get_key(_keys.item_sword))
         {
-            chr.gameObject.GetComponent<actor>().set_weapon(id);
+            chr.gameObject.GetComponent<actor>().set_weapon(wp);
         }
         else
         {
@@ -1299,15 +1299,15 @@ public class player : MonoBehaviour {
                         carry_object.transform.localRotation = transform.localRotation;
                         Vector3 fw = transform.position;
 
-                        bool dont_launch_special = true;
+                        bool launchable = true;
                         if (carry_object._instance.gameObject.GetComponent<carryable_info>() != null)
-                            dont_launch_special = carry_object._instance.gameObject.GetComponent<carryable_info>().launchable;
+                            launchable = carry_object._instance.gameObject.GetComponent<carryable_info>().launchable;
 
                         if (inp.sqrMagnitude > 0.25f)
                         {
                             if (_ast.fullPathHash == ht_idle || _ast.fullPathHash == ht_idle_carry || _ast.fullPathHash == ht_idle_lamp)
                             {
-                                if (dont_launch_special == true)
+                                if (launchable == true)
                                 {
                                     carry_object.GetComponent<carryable>().launch();
                                     push_back = 0.5f;
@@ -2731,11 +2731,11 @@ public class player : MonoBehaviour {
         // gets knockback and takes no damage.
         if (ast.fullPathHash == ht_shield && hitter != null)
         {
-            bullet arrow = hitter.gameObject.GetComponent<bullet>();
-            if (arrow != null)
+            bullet _bullet = hitter.gameObject.GetComponent<bullet>();
+            if (_bullet != null)
             {
-                arrow.set_launcher(transform);
-                arrow.revert();
+                _bullet.set_launcher(transform);
+                _bullet.revert();
 
                 push_back = 1;
                 push_back_force = 1;
