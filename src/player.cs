@@ -1060,8 +1060,6 @@ public class player : MonoBehaviour {
     void controls()
     {
 
-        bool fh = true;
-
         // A fall past the start threshold hands control to the falling state (10), which keeps
         // counting meters_down.
         if (meters_down >= _gamedata.game_params.player_start_fall_meters)
@@ -1125,7 +1123,7 @@ public class player : MonoBehaviour {
                     {
                         case (int)ItemType.Itm_Lantern:
                             // XOR with true toggles the lantern.
-                            lantern_out ^= fh;
+                            lantern_out ^= true;
                             if (lantern_out == true)
                             {
                                 chr.gameObject.GetComponent<actor>().wear_lamp();
@@ -2140,7 +2138,6 @@ public class player : MonoBehaviour {
 
     public void remove_from_hit_list(Transform t)
     {
-        bool res = false;
         for (int a = 0; a < hit_list.Length; a++)
         {
             if (hit_list[a] == t)
@@ -2356,8 +2353,6 @@ public class player : MonoBehaviour {
 
     void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        moveable_block _mb = null;
-
         if (hit.gameObject.GetComponent<Renderer>() != null)
         {
             Material mtl = hit.gameObject.GetComponent<Renderer>().sharedMaterial;
