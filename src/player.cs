@@ -2312,9 +2312,9 @@ public class player : MonoBehaviour {
 
         if (invulnerable_time > 0)
         {
-            // The invulnerability timer runs at 60 steps per second. Bit 4 toggles rendering every
-            // 4 steps, roughly 7.5 times a second. Rendering is turned back on when the timer runs
-            // out.
+            // The invulnerability timer runs at 60 steps per second. Bit 2 (value 4) hides the model
+            // for 4 steps in every 8, a blink 7.5 times a second. Rendering is turned back on when the
+            // timer runs out.
             int er = Mathf.FloorToInt(invulnerable_time * 60);
 
             if ((er & 4) > 0)
