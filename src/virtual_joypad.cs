@@ -238,8 +238,8 @@ public class virtual_joypad : MonoBehaviour {
 					// Scales the fraction by screen size in centimetres, so the axis equals the
 					// physical drag distance in cm before clamping to 1.
 					if (Screen.dpi != 0) {
-						float real_scr_x = Screen.width/(float)Screen.dpi * 2.54f;
-						float real_scr_y = Screen.height/(float)Screen.dpi * 2.54f;
+						float real_scr_x = Screen.width/Screen.dpi * 2.54f;
+						float real_scr_y = Screen.height/Screen.dpi * 2.54f;
 						axis.x *= real_scr_x;
 						axis.y *= real_scr_y;
 						
