@@ -92,9 +92,9 @@ public class actor : MonoBehaviour {
 
 		if( dress )
 		{
-			// Item 5 keeps whatever is on the shield mount; any other current item clears it
+			// The lantern keeps whatever is on the shield mount; any other current item clears it
 			// first.
-			if( _gamedata.plr_data.current_item != 5 )
+			if( _gamedata.plr_data.current_item != (int)ItemType.Itm_Lantern )
 			{
 				wear_nothing();
 			}
