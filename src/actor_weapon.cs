@@ -62,7 +62,7 @@ public class actor_weapon : MonoBehaviour
 	    bool hit	= false;
 	    // Hits farther than 1 unit vertically are ignored, so with nothing closer ground_distance
 	    // stays 1.
-	    float lhs	= 1.0f;
+	    float min_dy	= 1.0f;
 	    float ys	= 0.0f;
 	    for( int i = 0; i < hits.Length; i++ )
 	    {
@@ -71,14 +71,14 @@ public class actor_weapon : MonoBehaviour
 			// Skips its own collider so the weapon doesn't measure itself.
 			if( hit_info.collider.transform == transform ) continue;
 			
-			if(  Mathf.Abs( hit_info.point.y - transform.position.y ) < lhs ) 
+			if(  Mathf.Abs( hit_info.point.y - transform.position.y ) < min_dy ) 
 			{
-	    		lhs = Mathf.Abs( hit_info.point.y - transform.position.y );
+	    		min_dy = Mathf.Abs( hit_info.point.y - transform.position.y );
 	    		ys = hit_info.point.y;
 			}
 		}
 
-		ground_distance 	= lhs;	    
+		ground_distance 	= min_dy;	    
 	}
 	
     /// <summary>
