@@ -164,7 +164,7 @@ public class player : MonoBehaviour {
         // collected for the hit tint.
         chr = Instantiate(pref.skins[_gamedata.plr_data.current_armour], new Vector3(0, 0, 0), Quaternion.Euler(0, 180, 0)) as Transform;
 
-        int id; int wp = _gamedata.plr_data.current_shield; id = _gamedata.plr_data.current_weapon;
+        int wp; int sh = _gamedata.plr_data.current_shield; wp = _gamedata.plr_data.current_weapon;
 
         chr.gameObject.GetComponent<actor>().set_dress(true);
 
@@ -176,7 +176,7 @@ public class player : MonoBehaviour {
 
         if (_explorer.get_key(_keys.item_shield))
         {
-            chr.gameObject.GetComponent<actor>().set_shield(wp);
+            chr.gameObject.GetComponent<actor>().set_shield(sh);
         }
         else
         {
@@ -185,7 +185,7 @@ public class player : MonoBehaviour {
 
         if (_explorer.get_key(_keys.item_sword))
         {
-            chr.gameObject.GetComponent<actor>().set_weapon(id);
+            chr.gameObject.GetComponent<actor>().set_weapon(wp);
         }
         else
         {
@@ -329,18 +329,18 @@ public class player : MonoBehaviour {
 
             _state_machine = new state_machine();
 
-            // States 1 to 11 are set here, except 1.
-            _state_machine.init(0, 11);
-            _state_machine.set_state(0, new state_machine.state_enter(this.state_play_enter), new state_machine.state_update(this.state_play_update), new state_machine.state_exit(this.state_play_exit));
-            _state_machine.set_state(9, new state_machine.state_enter(this.state_fall_enter), new state_machine.state_update(this.state_fall_update), new state_machine.state_exit(this.state_fall_exit));
-            _state_machine.set_state(10, new state_machine.state_enter(this.state_falling_enter), new state_machine.state_update(this.state_falling_update), new state_machine.state_exit(this.state_falling_exit));
-            _state_machine.set_state(2, new state_machine.state_enter(this.state_dead_enter), new state_machine.state_update(this.state_dead_update), new state_machine.state_exit(this.state_dead_exit));
-            _state_machine.set_state(3, new state_machine.state_enter(this.state_dialog_enter), new state_machine.state_update(this.state_dialog_update), new state_machine.state_exit(this.state_dialog_exit));
-            _state_machine.set_state(4, new state_machine.state_enter(this.state_dialog_info_enter), new state_machine.state_update(this.state_dialog_info_update), new state_machine.state_exit(this.state_dialog_info_exit));
-            _state_machine.set_state(5, new state_machine.state_enter(this.state_doorin_enter), new state_machine.state_update(this.state_doorin_update), new state_machine.state_exit(this.state_doorin_exit));
-            _state_machine.set_state(6, new state_machine.state_enter(this.state_doorout_enter), new state_machine.state_update(this.state_doorout_update), new state_machine.state_exit(this.state_doorout_exit));
-            _state_machine.set_state(8, new state_machine.state_enter(this.state_stairin_enter), new state_machine.state_update(this.state_stairin_update), new state_machine.state_exit(this.state_stairin_exit));
-            _state_machine.set_state(7, new state_machine.state_enter(this.state_stairout_enter), new state_machine.state_update(this.state_stairout_update), new state_machine.state_exit(this.state_stairout_exit));
+            // Every state but freeze is set here.
+            _state_machine.init((int)player_state.play, (int)player_state.max);
+            _state_machine.set_state((int)player_state.play, new state_machine.state_enter(this.state_play_enter), new state_machine.state_update(this.state_play_update), new state_machine.state_exit(this.state_play_exit));
+            _state_machine.set_state((int)player_state.fall, new state_machine.state_enter(this.state_fall_enter), new state_machine.state_update(this.state_fall_update), new state_machine.state_exit(this.state_fall_exit));
+            _state_machine.set_state((int)player_state.falling, new state_machine.state_enter(this.state_falling_enter), new state_machine.state_update(this.state_falling_update), new state_machine.state_exit(this.state_falling_exit));
+            _state_machine.set_state((int)player_state.dead, new state_machine.state_enter(this.state_dead_enter), new state_machine.state_update(this.state_dead_update), new state_machine.state_exit(this.state_dead_exit));
+            _state_machine.set_state((int)player_state.dialog, new state_machine.state_enter(this.state_dialog_enter), new state_machine.state_update(this.state_dialog_update), new state_machine.state_exit(this.state_dialog_exit));
+            _state_machine.set_state((int)player_state.dialog_info, new state_machine.state_enter(this.state_dialog_info_enter), new state_machine.state_update(this.state_dialog_info_update), new state_machine.state_exit(this.state_dialog_info_exit));
+            _state_machine.set_state((int)player_state.doorin, new state_machine.state_enter(this.state_doorin_enter), new state_machine.state_update(this.state_doorin_update), new state_machine.state_exit(this.state_doorin_exit));
+            _state_machine.set_state((int)player_state.doorout, new state_machine.state_enter(this.state_doorout_enter), new state_machine.state_update(this.state_doorout_update), new state_machine.state_exit(this.state_doorout_exit));
+            _state_machine.set_state((int)player_state.stairin, new state_machine.state_enter(this.state_stairin_enter), new state_machine.state_update(this.state_stairin_update), new state_machine.state_exit(this.state_stairin_exit));
+            _state_machine.set_state((int)player_state.stairout, new state_machine.state_enter(this.state_stairout_enter), new state_machine.state_update(this.state_stairout_update), new state_machine.state_exit(this.state_stairout_exit));
         }
 
         controller.Move(new Vector3(0, 0, 0));
@@ -352,19 +352,19 @@ public class player : MonoBehaviour {
     {
         if (_gamedata.plr_data.lives > 0)
         {
-            if (_state_machine.get_state() == 0) return true;
+            if (_state_machine.get_state() == (int)player_state.play) return true;
         }
         return false;
     }
 
     public void enter_room_from_door()
     {
-        _state_machine.change_state(5, 0.5f);
+        _state_machine.change_state((int)player_state.doorin, 0.5f);
     }
 
     public void enter_room_from_stair()
     {
-        _state_machine.change_state(8, 0.5f);
+        _state_machine.change_state((int)player_state.stairin, 0.5f);
     }
 
     void state_doorin_enter()
@@ -402,7 +402,7 @@ public class player : MonoBehaviour {
 
         if (_state_machine.get_timer() <= 0)
         {
-            _state_machine.change_state(0); // regresa a play
+            _state_machine.change_state((int)player_state.play); // regresa a play
         }
     }
 
@@ -468,7 +468,7 @@ public class player : MonoBehaviour {
     {
         if (_state_machine.get_timer() <= 0)
         {
-            _state_machine.change_state(0); // regresa a play
+            _state_machine.change_state((int)player_state.play); // regresa a play
         }
     }
 
@@ -720,7 +720,7 @@ public class player : MonoBehaviour {
     {
         _gamedata._explorer.end_dialog();
         delay_dialog = 0.5f;
-        _state_machine.change_state(0);
+        _state_machine.change_state((int)player_state.play);
     }
 
     void state_dialog_exit()
@@ -786,12 +786,12 @@ public class player : MonoBehaviour {
             // entered.
             if (meters_down < _gamedata.game_params.player_die_fall_meters)
             {
-                _state_machine.change_state(0);
+                _state_machine.change_state((int)player_state.play);
                 meters_down = 0;
             }
             else
             {
-                _state_machine.change_state(2);
+                _state_machine.change_state((int)player_state.dead);
                 _gamedata.plr_data.lives = 0;
             }
         }
@@ -968,7 +968,7 @@ public class player : MonoBehaviour {
                     {
                         if (_do.get_obj_info().hit_player_bottom_platform == true)
                         {
-                            _state_machine.change_state(2);
+                            _state_machine.change_state((int)player_state.dead);
                         }
                     }
                 }
@@ -1060,13 +1060,11 @@ public class player : MonoBehaviour {
     void controls()
     {
 
-        bool fh = true;
-
         // A fall past the start threshold hands control to the falling state (10), which keeps
         // counting meters_down.
         if (meters_down >= _gamedata.game_params.player_start_fall_meters)
         {
-            _state_machine.change_state(10);
+            _state_machine.change_state((int)player_state.falling);
             return;
         }
 
@@ -1125,7 +1123,7 @@ public class player : MonoBehaviour {
                     {
                         case (int)ItemType.Itm_Lantern:
                             // XOR with true toggles the lantern.
-                            lantern_out ^= fh;
+                            lantern_out ^= true;
                             if (lantern_out == true)
                             {
                                 chr.gameObject.GetComponent<actor>().wear_lamp();
@@ -1299,15 +1297,15 @@ public class player : MonoBehaviour {
                         carry_object.transform.localRotation = transform.localRotation;
                         Vector3 fw = transform.position;
 
-                        bool dont_launch_special = true;
+                        bool launchable = true;
                         if (carry_object._instance.gameObject.GetComponent<carryable_info>() != null)
-                            dont_launch_special = carry_object._instance.gameObject.GetComponent<carryable_info>().launchable;
+                            launchable = carry_object._instance.gameObject.GetComponent<carryable_info>().launchable;
 
                         if (inp.sqrMagnitude > 0.25f)
                         {
                             if (_ast.fullPathHash == ht_idle || _ast.fullPathHash == ht_idle_carry || _ast.fullPathHash == ht_idle_lamp)
                             {
-                                if (dont_launch_special == true)
+                                if (launchable == true)
                                 {
                                     carry_object.GetComponent<carryable>().launch();
                                     push_back = 0.5f;
@@ -1332,7 +1330,7 @@ public class player : MonoBehaviour {
                 }
                 else if (carry_object == null && carry_bomb == null && over_stair != null && over_stair.gameObject.activeSelf )
                 {
-                    _state_machine.change_state(7, 0.5f); // exit animation
+                    _state_machine.change_state((int)player_state.stairout, 0.5f); // exit animation
                     entering_rotation = over_stair.transform.rotation.eulerAngles.y + 180;
                     if (over_stair.linked_stair != null)
                     {
@@ -1401,7 +1399,7 @@ public class player : MonoBehaviour {
                                             {
                                                 _gamedata.dialog_npc = r[a];
                                                 r[a].start_dialog(false);
-                                                _state_machine.change_state(3);
+                                                _state_machine.change_state((int)player_state.dialog);
                                                 avoid_dialog = true;
                                                 break;
                                             }
@@ -1436,7 +1434,7 @@ public class player : MonoBehaviour {
                                 float angle = -(Mathf.Atan2(_i.transform.localPosition.z - transform.localPosition.z, _i.transform.localPosition.x - transform.localPosition.x) * Mathf.Rad2Deg) + 180;
                                 angle = angle % 180;
                                 _camera.setups[1].offset_angle = angle;
-                                _state_machine.change_state(4);
+                                _state_machine.change_state((int)player_state.dialog_info);
                                 avoid_dialog = true;
                             }
                         }
@@ -1862,7 +1860,7 @@ public class player : MonoBehaviour {
                             }
                             if (_br != null)
                             {
-                                if (_br._state_machine.get_state() == 0)
+                                if (_br._state_machine.get_state() == (int)super_class.state.idle)
                                 {
                                     _br.activate(false);
                                 }
@@ -2140,7 +2138,6 @@ public class player : MonoBehaviour {
 
     public void remove_from_hit_list(Transform t)
     {
-        bool res = false;
         for (int a = 0; a < hit_list.Length; a++)
         {
             if (hit_list[a] == t)
@@ -2315,9 +2312,9 @@ public class player : MonoBehaviour {
 
         if (invulnerable_time > 0)
         {
-            // The invulnerability timer runs at 60 steps per second. Bit 4 toggles rendering every
-            // 4 steps, roughly 7.5 times a second. Rendering is turned back on when the timer runs
-            // out.
+            // The invulnerability timer runs at 60 steps per second. Bit 2 (value 4) hides the model
+            // for 4 steps in every 8, a blink 7.5 times a second. Rendering is turned back on when the
+            // timer runs out.
             int er = Mathf.FloorToInt(invulnerable_time * 60);
 
             if ((er & 4) > 0)
@@ -2356,8 +2353,6 @@ public class player : MonoBehaviour {
 
     void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        moveable_block _mb = null;
-
         if (hit.gameObject.GetComponent<Renderer>() != null)
         {
             Material mtl = hit.gameObject.GetComponent<Renderer>().sharedMaterial;
@@ -2401,7 +2396,7 @@ public class player : MonoBehaviour {
         {
             // Zone states 0 and 1 count as active. Exit only clears the flags set by zones in
             // those states.
-            if (lt._state_machine.get_state() == 1 || lt._state_machine.get_state() == 0)
+            if (lt._state_machine.get_state() == (int)super_class.state.active || lt._state_machine.get_state() == (int)super_class.state.idle)
             {
                 switch (lt.type)
                 {
@@ -2435,7 +2430,7 @@ public class player : MonoBehaviour {
 
     void OnTriggerStay(Collider _hit)
     {
-        if (_state_machine.get_state() != 0) return;
+        if (_state_machine.get_state() != (int)player_state.play) return;
 
         dungeon_object _do = _hit.gameObject.GetComponent<dungeon_object>();
         if (_do == null)
@@ -2520,7 +2515,7 @@ public class player : MonoBehaviour {
                     {
                         _gamedata.dialog_npc = _np;
                         _np.start_dialog(true);
-                        _state_machine.change_state(3);
+                        _state_machine.change_state((int)player_state.dialog);
                     }
                 }
             }
@@ -2553,9 +2548,9 @@ public class player : MonoBehaviour {
         dungeon_object _falling = _hit.gameObject.GetComponent<dungeon_object>();
         if (_falling != null)
         {
-            if (_falling.get_type() == object_info.ObjectType.falling_ground && _falling._state_machine.get_state() == 1)
+            if (_falling.get_type() == object_info.ObjectType.falling_ground && _falling._state_machine.get_state() == (int)super_class.state.active)
             {
-                _state_machine.change_state(9);
+                _state_machine.change_state((int)player_state.fall);
             }
         }
 
@@ -2569,12 +2564,12 @@ public class player : MonoBehaviour {
         }
         if (_z != null)
         {
-            if (_z._state_machine.get_state() == 1 || _z._state_machine.get_state() == 0)
+            if (_z._state_machine.get_state() == (int)super_class.state.active || _z._state_machine.get_state() == (int)super_class.state.idle)
             {
                 switch (_z.type)
                 {
                     case ZoneType.Fall:
-                        _state_machine.change_state(9);
+                        _state_machine.change_state((int)player_state.fall);
                         break;
                     case ZoneType.Hit:
                         hitme();
@@ -2602,7 +2597,7 @@ public class player : MonoBehaviour {
     void OnTriggerEnter(Collider hit)
     {
 
-        if (_state_machine.get_state() != 0) return;
+        if (_state_machine.get_state() != (int)player_state.play) return;
         if (_gamedata.life_time_delta <= 0) return;
 
         {
@@ -2641,7 +2636,7 @@ public class player : MonoBehaviour {
         if (dor.external_link != _links.none)
         {
             // Door exits play for 2.5 s. The room is cleaned before the linked target is entered.
-            _state_machine.change_state(6, 2.5f); // exit animation
+            _state_machine.change_state((int)player_state.doorout, 2.5f); // exit animation
             _explorer.get_room().clean();
 
             _gamedata._explorer.island_enter(dor.gameObject.GetComponent<door>());
@@ -2649,7 +2644,7 @@ public class player : MonoBehaviour {
         else if (dor.linked_door != null)
         {
 
-            _state_machine.change_state(6, 2.5f); // exit animation
+            _state_machine.change_state((int)player_state.doorout, 2.5f); // exit animation
             _explorer.get_room().clean();
 
             if (dor.linked_door.gameObject.GetComponent<door>() != null)
@@ -2691,7 +2686,7 @@ public class player : MonoBehaviour {
         _gamedata.dialog_dobj = null;
         play_sound (_gamedata.game_params.snd_tada);
         animator.Play("Collect");
-        _state_machine.change_state(3);
+        _state_machine.change_state((int)player_state.dialog);
     }
 
     public bool start_object_dialog(dungeon_object dob)
@@ -2703,7 +2698,7 @@ public class player : MonoBehaviour {
             _gamedata.dialog_npc = null;
             _gamedata.dialog_info = null;
             _gamedata.dialog_item = null;
-            _state_machine.change_state(3);
+            _state_machine.change_state((int)player_state.dialog);
             return true;
         }
         return false;
@@ -2718,7 +2713,7 @@ public class player : MonoBehaviour {
             _gamedata.dialog_npc = null;
             _gamedata.dialog_info = null;
             _gamedata.dialog_item = null;
-            _state_machine.change_state(3);
+            _state_machine.change_state((int)player_state.dialog);
             return true;
         }
         return false;
@@ -2731,11 +2726,11 @@ public class player : MonoBehaviour {
         // gets knockback and takes no damage.
         if (ast.fullPathHash == ht_shield && hitter != null)
         {
-            bullet arrow = hitter.gameObject.GetComponent<bullet>();
-            if (arrow != null)
+            bullet _bullet = hitter.gameObject.GetComponent<bullet>();
+            if (_bullet != null)
             {
-                arrow.set_launcher(transform);
-                arrow.revert();
+                _bullet.set_launcher(transform);
+                _bullet.revert();
 
                 push_back = 1;
                 push_back_force = 1;
@@ -2777,7 +2772,7 @@ public class player : MonoBehaviour {
         // Losing the last life moves to the dead state (2), which calls die after 1.5 s.
         if (_gamedata.plr_data.lives <= 0)
         {
-            _state_machine.change_state(2);
+            _state_machine.change_state((int)player_state.dead);
         }
         // The return value is true only for a reflected bullet. A hit that deals damage also
         // returns false.
