@@ -270,7 +270,7 @@ public class explorer : MonoBehaviour {
 			if(is_night) RenderSettings.ambientLight = external_room.ambient_color_night; else RenderSettings.ambientLight = external_room.ambient_color;
 		}
 
-		if(get_player().get_state() == 0 && get_dialog_on() == false) {
+		if(get_player().get_state() == (int)player_state.play && get_dialog_on() == false) {
 			if(check_time > 0) {
 				check_time -= Time.deltaTime;
 				if(check_time <= 0) {
@@ -1226,7 +1226,7 @@ public class explorer : MonoBehaviour {
 	
 	public void enter_inventory() {
 
-		// Bit 4 of tutorial_mask marks that the inventory has been opened, and it is saved once.
+		// Bit 2 (value 4) of tutorial_mask marks that the inventory has been opened, and it is saved once.
 		if((_gamedata.plr_data.tutorial_mask & 4) == 0) {
 
 			_gamedata.plr_data.tutorial_mask |= 4;
