@@ -2237,14 +2237,9 @@ public class chasing_enemy : super_class
 						killed_locally=true;
 					}
 
-					if ((int)this.contains!=(int)(collectible.pickup.none))
+					if (this.contains!=ItemType.None)
 					{					
-						bool can_contains=true;
-						
-						if (can_contains)
-						{
-							_room.release_collectible(this.contains, _instance.transform.position, null, true);
-						}
+						_room.release_collectible(this.contains, _instance.transform.position, null, true);
 
 
 						

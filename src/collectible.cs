@@ -6,8 +6,6 @@ using UnityEngine;
 [System.Serializable]
 public class collectible {
 
-	public enum pickup { none = 0 }
-
 	public ItemType type;
 	public int count;
 }
